@@ -1,0 +1,349 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interop;
+namespace FendaTor
+{
+    /// <summary>
+    /// Interaction logic for pageTuningMenu.xaml
+    /// </summary>
+    public partial class pageTuningMenu : System.Windows.Controls.Page
+    {
+        System.Windows.Threading.DispatcherTimer m_DispatcherTimer = new System.Windows.Threading.DispatcherTimer();
+        private bool m_bFirstModeToggle = true;
+
+        public pageTuningMenu()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Reload controls and refresh
+        /// </summary>
+        public void DeviceSettingsChangedEventhandler()
+        {
+            // This assumes m_device is not null. The steering wheel family is set again before the
+            // styles are re-applied.
+            MainWindow.m_device.SetDeviceFamilySteeringWheel();
+            RefreshUIElements();
+        }
+
+        /// <summary>
+        /// Handles Page Loaded event.
+        /// </summary>
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            // When both a device and USB pedals are present, the device wins and the USB pedal
+            // panel stays hidden.
+            if (MainWindow.m_device != null)
+            {
+                /* The device object of the main window becomes the data context of this page,
+                 * so the controls of this page bind to the fields of the device object.
+                 */
+                this.DataContext = MainWindow.m_device;
+            }
+            else if (MainWindow.m_deviceUsbPedals != null)
+            {
+                this.DataContext = MainWindow.m_deviceUsbPedals;
+                // The dock panel and the group box both start collapsed in XAML, so both must be
+                // shown. Nothing on this page collapses them again.
+                dpUsbPedalSettings.Visibility = Visibility.Visible;
+                gbUsbPedalSettings.Visibility = Visibility.Visible;
+            }
+            RefreshUIElements();
+        }
+
+        /// <summary>
+        /// Handles Page Unloaded event.
+        /// </summary>
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Refreshes UI elements based on the device family.
+        /// </summary>
+        private void RefreshUIElements()
+        {
+            // The null checks run inside the queued delegate, when it executes.
+            // ApplyDeviceFamilyStyles relies on them, since it reads m_device and Sdk without
+            // checking.
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                // With only USB pedals connected, m_device is null, so the controls keep the
+                // styles set in XAML.
+                if (MainWindow.m_device == null)
+                    return;
+                if (MainWindow.m_device.Sdk == null)
+                    return;
+
+                ApplyDeviceFamilyStyles();
+            }), System.Windows.Threading.DispatcherPriority.Normal);
+        }
+
+        /// <summary>
+        /// Applies device-family specific styles (colours) to sliders and toggle buttons
+        /// </summary>
+        private void ApplyDeviceFamilyStyles()
+        {
+            //init prossible device styles
+            Style s = (Style)Application.Current.Resources["CSLSliderStyle"];
+            // Each style starts as the CSL variant, so hardware with no matching family flag is
+            // shown in CSL colours.
+            Style rs = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
+            Style b = (Style)Application.Current.Resources["CSLButtonStyle"];
+            Style t = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
+            Style r = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
+            Style y = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
+            Style s2 = (Style)Application.Current.Resources["CSLSliderStyle"];
+            Style s3 = (Style)Application.Current.Resources["CSLSliderStyle"];
+
+            //wheel base
+            if (MainWindow.m_device.isPodiumWheelBase)
+            {
+                // Only the first matching flag counts, checked in the order Podium, ClubSport,
+                // CSL.
+                s = (Style)Application.Current.Resources["PodiumSliderStyle"];
+                rs = (Style)Application.Current.Resources["PodiumRadioButtonStyle"];
+                b = (Style)Application.Current.Resources["PodiumButtonStyle"];
+                t = (Style)Application.Current.Resources["PodiumToggleButtonStyle"];
+            }
+            else if (MainWindow.m_device.isClubSportWheelBase)
+            {
+                s = (Style)Application.Current.Resources["ClubSportSliderStyle"];
+                rs = (Style)Application.Current.Resources["ClubSportRadioButtonStyle"];
+                b = (Style)Application.Current.Resources["ClubSportButtonStyle"];
+                t = (Style)Application.Current.Resources["ClubSportToggleButtonStyle"];
+            }
+            else if (MainWindow.m_device.isCSLWheelBase)
+            {
+                s = (Style)Application.Current.Resources["CSLSliderStyle"];
+                rs = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
+                b = (Style)Application.Current.Resources["CSLButtonStyle"];
+                t = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
+            }
+
+            //steering wheel
+            if (MainWindow.m_device.isPodiumSteeringWheel)
+            {
+                r = (Style)Application.Current.Resources["PodiumRadioButtonStyle"];
+                y = (Style)Application.Current.Resources["PodiumToggleButtonStyle"];
+                s2 = (Style)Application.Current.Resources["PodiumSliderStyle"];
+            }
+            else if (MainWindow.m_device.isClubSportSteeringWheel)
+            {
+                r = (Style)Application.Current.Resources["ClubSportRadioButtonStyle"];
+                y = (Style)Application.Current.Resources["ClubSportToggleButtonStyle"];
+                s2 = (Style)Application.Current.Resources["ClubSportSliderStyle"];
+            }
+            else if (MainWindow.m_device.isCSLSteeringWheel)
+            {
+                r = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
+                y = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
+                s2 = (Style)Application.Current.Resources["CSLSliderStyle"];
+            }
+
+            //pedals
+            if (MainWindow.m_device.isPodiumPedals)
+            {
+                // Pedals are checked in a different order from the wheel base and steering wheel:
+                // Podium, CSL, ClubSport.
+                s3 = (Style)Application.Current.Resources["PodiumSliderStyle"];
+            }
+            else if (MainWindow.m_device.isCSLPedals)
+            {
+                s3 = (Style)Application.Current.Resources["CSLSliderStyle"];
+            }
+            else if (MainWindow.m_device.isClubSportPedals)
+            {
+                s3 = (Style)Application.Current.Resources["ClubSportSliderStyle"];
+            }
+
+
+            //wheel base settings style
+            tgbSettingsModeToggle.Style = t;
+            rbtSetSA.Style = rs;
+            rbtSetSC.Style = rs;
+            rbtSetAA.Style = rs;
+            rbtSetA1.Style = rs;
+            rbtSetA2.Style = rs;
+            rbtSetA3.Style = rs;
+            rbtSetA4.Style = rs;
+            rbtSetA5.Style = rs;
+            btnTmResetAdvancedMode.Style = b;
+            rbtSet1.Style = rs;
+            rbtSet2.Style = rs;
+            rbtSet3.Style = rs;
+            rbtSet4.Style = rs;
+            rbtSet5.Style = rs;
+            btnTmReset.Style = b;
+            sldDPR.Style = s;
+            sldFEI.Style = s;
+            sldFFB.Style = s;
+            sldFOR.Style = s;
+            sldINT.Style = s;
+            sldNDP.Style = s;
+            sldNFR.Style = s;
+            sldNIN.Style = s;
+            sldSEN.Style = s;
+            sldDRI.Style = s;
+            sldSPR.Style = s;
+            tgbSettingsFFBLinearityEnable.Style = t;
+            tgbSettingsFFBLinearityASEnable.Style = t;
+            //steering wheel style
+            tgbSettingsSHOAS.Style = y;
+            rbtApmAnA.Style = r;
+            rbtApmBt.Style = r;
+            rbtApmCbP.Style = r;
+            rbtApmCH.Style = r;
+            rbtMpsAuto.Style = r;
+            rbtMpsConst.Style = r;
+            rbtMpsEnc.Style = r;
+            rbtMpsPulse.Style = r;
+            rbtMpsAutoAS.Style = r;
+            rbtMpsEncAS.Style = r;
+            rbtMpsConstAS.Style = r;
+            rbtMpsPulseAS.Style = r;
+            rbtMpsAutoASMissingEnc.Style = r;
+            rbtMpsConstASMissingEnc.Style = r;
+            rbtMpsPulseASMissingEnc.Style = r;
+            sldCBP.Style = s2;
+            //pedal styles
+            sldBRF.Style = s3;
+            sldBRG.Style = s3;
+            // sldBLI always gets the ClubSport slider style, whatever hardware is connected.
+            sldBLI.Style = (Style)Application.Current.Resources["ClubSportSliderStyle"];
+            //other settings style
+            sldSHO.Style = s;
+
+            //refresh hints
+            ResourceDictionary rd = new ResourceDictionary();
+            // Hints are always read from the English hint dictionary, which is loaded anew on each
+            // refresh.
+            rd.Source = new Uri("/FendaTor;component/Strings/HintsEnglish.xaml", UriKind.RelativeOrAbsolute);
+
+            // The FFS toggle and its label always show the same hint, chosen by whether the tuning
+            // menu FFS is enabled.
+            if (MainWindow.m_device.Sdk.IsTuningMenuFFSEnabled)
+                tgbSettingsFFBLinearityASEnable.ToolTip = rd["HintFFS"].ToString();
+            else
+                tgbSettingsFFBLinearityASEnable.ToolTip = rd["HintFFSDisabled"].ToString();
+
+            if (MainWindow.m_device.Sdk.IsTuningMenuFFSEnabled)
+                txtFFS.ToolTip = rd["HintFFS"].ToString();
+            else
+                txtFFS.ToolTip = rd["HintFFSDisabled"].ToString();
+        }
+
+        //call start timer method after each tuning menu setting change
+        private void TimerTuningSettingsChangeStart(int DelayInSeconds = 3)
+        {
+            //setup timer for timeout
+            m_DispatcherTimer.Interval = System.TimeSpan.FromMilliseconds(DelayInSeconds * 1000);
+            // The interval is DelayInSeconds * 1000 ms: 3 gives 3000 ms, 10 gives 10000 ms.
+            m_DispatcherTimer.Tick += new System.EventHandler(TimerTick);
+            m_DispatcherTimer.Start();
+        }
+
+        //timer tick re-enables the controls once the tuning menu change is done
+        private void TimerTick(object sender, System.EventArgs e)
+        {
+            // Re-enables both the mode and reset controls and the setting groups, whichever of
+            // them the change disabled, and hides the reset notice.
+            ModeAndResetControlTemporaryDisable(true);
+            OnResetControlSettings(true);
+            if (MainWindow.m_device != null)
+            {
+                // Clears the device's mode-changed flag once the lock period ends. This is skipped
+                // when no device is present.
+                MainWindow.m_device.Sdk.WheelTuningMenu.ModeChanged = false;
+            }
+            // Stopping here makes each start produce a single tick.
+            m_DispatcherTimer.Stop();
+        }
+
+        /// <summary>
+        /// Tuning menu settings re-set
+        /// </summary>
+        private void btnTmReset_Click(object sender, RoutedEventArgs e)
+        {
+            // Any answer but Yes leaves the settings unchanged.
+            if (System.Windows.MessageBox.Show("Tuning Menu settings will reset to factory default. Continue?", "Tuning Menu settings", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+            {
+                MainWindow.m_device.Sdk.WheelTuningMenu.FactoryDefaultReset();
+                // Disables and dims the setting groups and shows the reset notice until the timer
+                // ticks.
+                OnResetControlSettings(false);
+                // A factory reset keeps the controls locked for 10 seconds, against 3 for a mode
+                // change.
+                TimerTuningSettingsChangeStart(10);
+            }
+        }
+
+        /// <summary>
+        /// User triggered mode change method, reset (disable) control settings until new mode was loaded.
+        /// </summary>
+        private void TuningMenuModeChanged()
+        {
+            //avoid wrong mode change at page first loading
+            if (m_bFirstModeToggle)
+            {
+                // The first Checked or Unchecked event after construction is swallowed, so a
+                // toggle state set while the page loads does not start a mode change. Nothing sets
+                // the flag back to true.
+                m_bFirstModeToggle = false;
+                return;
+            }
+
+            // The device setup group is disabled during a factory reset until the timer ticks, so
+            // a toggle in that window starts no timer.
+            if (gbxDeviceSetup.IsEnabled == true) //only after first page load, avoid mode change at first load
+            {
+                TimerTuningSettingsChangeStart(3);
+                // A mode change disables only the mode and reset controls. The setting groups stay
+                // enabled and the reset notice stays hidden.
+                ModeAndResetControlTemporaryDisable(false);
+            }
+        }
+
+        /// <summary>
+        /// Temporary disable mode and reset controls (while Tuning Menu mode change)
+        /// </summary>
+        private void ModeAndResetControlTemporaryDisable(bool IsEnabled)
+        {
+            tgbSettingsModeToggle.IsEnabled = IsEnabled;
+            tbSettingsMode.IsEnabled = IsEnabled;
+            btnTmResetAdvancedMode.IsEnabled = IsEnabled;
+            btnTmResetStandardMode.IsEnabled = IsEnabled;
+        }
+
+        /// <summary>
+        /// Temporary reset control display
+        /// </summary>
+        private void OnResetControlSettings(bool IsEnabled)
+        {
+            gbxDeviceSetup.IsEnabled = IsEnabled;
+            gbxWheelBaseSettings.IsEnabled = IsEnabled;
+            gbxSteeringWheelSettings.IsEnabled = IsEnabled;
+            gbxPedalSettings.IsEnabled = IsEnabled;
+            gbxOtherSettings.IsEnabled = IsEnabled;
+            // Half opacity marks the locked groups.
+            gbxDeviceSetup.Opacity = IsEnabled ? 1.0 : 0.5;
+            gbxWheelBaseSettings.Opacity = IsEnabled ? 1.0 : 0.5;
+            gbxSteeringWheelSettings.Opacity = IsEnabled ? 1.0 : 0.5;
+            gbxPedalSettings.Opacity = IsEnabled ? 1.0 : 0.5;
+            gbxOtherSettings.Opacity = IsEnabled ? 1.0 : 0.5;
+            pnlTmReset.Visibility = IsEnabled ? Visibility.Collapsed : Visibility.Visible;
+        }
+
+        private void tgbSettingsModeToggle_Unchecked(object sender, RoutedEventArgs e)
+        {
+            TuningMenuModeChanged();
+        }
+
+        private void tgbSettingsModeToggle_Checked(object sender, RoutedEventArgs e)
+        {
+            TuningMenuModeChanged();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalvaTia {
+    /// <summary>
+    /// Takes no arguments, so handlers learn only completion, not any outcome.
+    /// </summary>
+    public delegate void DelegatePBMWFirmwareUpdateFinished();
+
+}

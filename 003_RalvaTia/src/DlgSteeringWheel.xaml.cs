@@ -1,0 +1,26 @@
+using System.Windows;
+
+namespace RalvaTia
+{
+    /// <summary>
+    /// Interaction logic for DlgSteeringWheel.xaml
+    /// </summary>
+    public partial class DlgSteeringWheel : Window
+    {
+        public DlgSteeringWheel()
+        {
+            InitializeComponent();
+        }
+
+        private void btnFinished_Click(object sender, RoutedEventArgs e)
+        {
+            // The sense is inverted: Finished gives true and Update gives false.
+            this.DialogResult = true;
+        }
+
+        private void btnUpdate_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = false;
+        }
+    }
+}

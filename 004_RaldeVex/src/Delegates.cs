@@ -1,0 +1,7 @@
+namespace RaldeVex
+{
+	/// <summary>
+	/// Update the GUI
+	/// </summary>
+	public delegate void DelegateUpdateGui();
+}
