@@ -1,4 +1,4 @@
-using EndorFanatecSdkDll;
+using WelmeniaJalnerioSdkDll;
 using RaldeVex;
 using System;
 using System.Collections.ObjectModel;
@@ -526,7 +526,7 @@ namespace FendaTor
             // Handlers are attached before InputReportGetBegin so the first report is delivered to
             // them. ColFF is used only for wheels and only when present. Col01 is used for every
             // device type, so it must exist.
-            if (FanatecSdkLibAdapter.FS_DEVICE_TYPE.WHEEL == Sdk.DeviceType)
+            if (JalnerioSdkLibAdapter.FS_DEVICE_TYPE.WHEEL == Sdk.DeviceType)
             {
                 if (Hid.ColFF != null)
                 {
@@ -534,7 +534,7 @@ namespace FendaTor
                     Hid.ColFF.InputReportGetBegin();
                 }
             }
-            else if (FanatecSdkLibAdapter.FS_DEVICE_TYPE.SHIFTER == Sdk.DeviceType)
+            else if (JalnerioSdkLibAdapter.FS_DEVICE_TYPE.SHIFTER == Sdk.DeviceType)
             {
                 Hid.Col01.ReceiveDataRaw += new DelegateGetDeviceStateRaw(UsbShifterDeviceStateGetRaw);
             }
@@ -544,7 +544,7 @@ namespace FendaTor
         }
         private void InputReportEventUnsubscribe()
         {
-            if (FanatecSdkLibAdapter.FS_DEVICE_TYPE.WHEEL == Sdk.DeviceType)
+            if (JalnerioSdkLibAdapter.FS_DEVICE_TYPE.WHEEL == Sdk.DeviceType)
             {
                 if (Hid.ColFF != null)
                 {
@@ -553,7 +553,7 @@ namespace FendaTor
                     Hid.ColFF.ReceiveDataRaw -= new DelegateGetDeviceStateRaw(GetDeviceStateColFFRaw);
                 }
             }
-            else if (FanatecSdkLibAdapter.FS_DEVICE_TYPE.SHIFTER == Sdk.DeviceType)
+            else if (JalnerioSdkLibAdapter.FS_DEVICE_TYPE.SHIFTER == Sdk.DeviceType)
             {
                 Hid.Col01.ReceiveDataRaw -= new DelegateGetDeviceStateRaw(UsbShifterDeviceStateGetRaw);
             }
@@ -569,7 +569,7 @@ namespace FendaTor
         }
         private void GetDeviceStateColFFRaw(ref byte[] InputReport)
         {
-            if (FanatecSdkLibAdapter.FS_DEVICE_TYPE.WHEEL == Sdk.DeviceType)
+            if (JalnerioSdkLibAdapter.FS_DEVICE_TYPE.WHEEL == Sdk.DeviceType)
             {
                 if (0x07 == InputReport[1])    //FormulaEvolution V2
                 {
@@ -611,6 +611,15 @@ namespace FendaTor
             {
                 Sdk.IsShifterViaUSBCalibrationRequired = calibRequired;
             }
+        }
+        /// <summary>
+        /// Pedals system config byte: bit 2 set = automatic calibration, bit 3 set = calibration
+        /// in progress.
+        /// </summary>
+        public void SystemConfigParse(byte SystemConfig)
+        {
+            Sdk.IsWbPedalsManualModeEnabled = (0 == (SystemConfig & 0x04));
+            Sdk.IsWbPedalsBusy = (0 != (SystemConfig & 0x08));
         }
         //
         public bool IsShifterInputSet()
@@ -683,7 +692,7 @@ namespace FendaTor
             string imgRim = string.Empty;
 
             //wheel type: GT500/CSW V1
-            if (FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSW == Sdk.WheelBaseType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSW == Sdk.WheelBaseType)
             {
                 imgRim = res["imgBase_CSW_V1"].ToString();
                 // If this picture is already shown, nothing else is touched. IconName, the no-rim
@@ -696,7 +705,7 @@ namespace FendaTor
                 DeviceFamilyWheelBase = "ClubSport";
                 return;
             }
-            if (FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSWV2 == Sdk.WheelBaseType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSWV2 == Sdk.WheelBaseType)
             {
                 imgRim = res["imgBase_CSW_V2"].ToString();
                 if (imgRim.Equals(PicWheelBase)) return;
@@ -706,7 +715,7 @@ namespace FendaTor
                 DeviceFamilyWheelBase = "ClubSport";
                 return;
             }
-            if (FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == Sdk.WheelBaseType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == Sdk.WheelBaseType)
             {
                 imgRim = res["imgBase_CSW_V2_5"].ToString();
                 if (imgRim.Equals(PicWheelBase)) return;
@@ -718,7 +727,7 @@ namespace FendaTor
             }
 
             //wheel type: CSL Elite (MCL_TYPE_CSLE = 0x6)
-            if (FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSLE == Sdk.WheelBaseType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSLE == Sdk.WheelBaseType)
             {
                 // A CSL Elite base that can update its motor firmware gets the V1.1 picture;
                 // otherwise it gets the V1.0 picture.
@@ -739,7 +748,7 @@ namespace FendaTor
                 DeviceFamilyWheelBase = "CSL";
                 return;
             }
-            if (FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == Sdk.WheelBaseType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == Sdk.WheelBaseType)
             {
                 imgRim = res["imgBase_CSL_E_PS4"].ToString();       // CSL Elite PS4
                 if (imgRim.Equals(PicWheelBase)) return;
@@ -752,7 +761,7 @@ namespace FendaTor
             }
 
             //wheel type: PDD10 (MCL_TYPE_DD10  0x8)
-            if (FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD10 == Sdk.WheelBaseType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10 == Sdk.WheelBaseType)
             {
                 imgRim = res["imgBase_DD1"].ToString();       // Podiumwheel DD1
                 if (imgRim.Equals(PicWheelBase)) return;
@@ -760,7 +769,7 @@ namespace FendaTor
                 IconName = imgRim;
                 // Only the no-rim picture depends on BaseType, and because of the early return it
                 // is refreshed only when the main picture changes.
-                if (FanatecSdkLibAdapter.FS_WHEEL_BASETYPE.PDD1_PS4 == Sdk.BaseType)
+                if (JalnerioSdkLibAdapter.FS_WHEEL_BASETYPE.PDD1_PS4 == Sdk.BaseType)
                 {
                     PicWheelBaseNoRim = res["imgBase_DD1_PS4_no_rim"].ToString();
                 }
@@ -774,7 +783,7 @@ namespace FendaTor
             }
 
             //wheel type: PDD20 (MCL_TYPE_DD20 = 0x9)
-            if (FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD20 == Sdk.WheelBaseType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD20 == Sdk.WheelBaseType)
             {
                 imgRim = res["imgBase_DD2"].ToString();      // Podiumwheel DD2
                 if (imgRim.Equals(PicWheelBase)) return;
@@ -787,7 +796,7 @@ namespace FendaTor
             }
 
             //wheel type: GT DD Pro, CSL DD (MCL_TYPE_DD20 = 0xF)
-            if (FanatecSdkLibAdapter.FS_WHEEL_TYPE.DDCSL == Sdk.WheelBaseType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DDCSL == Sdk.WheelBaseType)
             {
                 imgRim = res["imgBase_DD_CSL"].ToString();      // CSL DD
                 if (imgRim.Equals(PicWheelBase)) return;
@@ -798,7 +807,7 @@ namespace FendaTor
                 DeviceFamilyWheelBase = "CSL";
                 return;
             }
-            if (FanatecSdkLibAdapter.FS_WHEEL_TYPE.GTDDPRO == Sdk.WheelBaseType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.GTDDPRO == Sdk.WheelBaseType)
             {
                 imgRim = res["imgBase_DD_GT"].ToString();      // GT DD Pro
                 if (imgRim.Equals(PicWheelBase)) return;
@@ -811,11 +820,11 @@ namespace FendaTor
             }
 
             //wheel type: GENERIC (MCL_TYPE_GENERIC = 0x19)
-            if (FanatecSdkLibAdapter.FS_WHEEL_TYPE.GENERIC == Sdk.WheelBaseType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.GENERIC == Sdk.WheelBaseType)
             {
                 // A GENERIC base with any other BaseType falls through to the ClubSport V1 default
                 // below.
-                if (FanatecSdkLibAdapter.FS_WHEEL_BASETYPE.CSDD == Sdk.BaseType || FanatecSdkLibAdapter.FS_WHEEL_BASETYPE.CSDDPLUS == Sdk.BaseType)
+                if (JalnerioSdkLibAdapter.FS_WHEEL_BASETYPE.CSDD == Sdk.BaseType || JalnerioSdkLibAdapter.FS_WHEEL_BASETYPE.CSDDPLUS == Sdk.BaseType)
                 {
                     imgRim = res["imgBase_CS_DD"].ToString();           //CS DD or CS DD+
                     if (imgRim.Equals(PicWheelBase)) return;
@@ -842,14 +851,14 @@ namespace FendaTor
             string imgRim = string.Empty;
 
             //SW type: PDD Universal Hub Extension (MCL_TYPE_PBME = 0xD)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SW_MODULETYPE.PBME == Sdk.SteeringWheelModuleType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SW_MODULETYPE.PBME == Sdk.SteeringWheelModuleType)
             {
                 // The paddle module takes priority over the hub type when choosing the picture.
                 if (Sdk.HasWheelRimAdvancePaddleModule)
                 {
                     imgRim = res["imgRim_PBME_APM"].ToString();
                 }
-                else if ((FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == Sdk.SteeringWheelType) || (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSUHV2 == Sdk.SteeringWheelType))
+                else if ((JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == Sdk.SteeringWheelType) || (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSUHV2 == Sdk.SteeringWheelType))
                 {
                     imgRim = res["imgRim_PBME_UHX"].ToString();
                 }
@@ -866,13 +875,13 @@ namespace FendaTor
                 return;
             }
             //SW type: PDD Universal Hub Rim Module (MCL_TYPE_PBMR = 0xE)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SW_MODULETYPE.PBMR == Sdk.SteeringWheelModuleType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SW_MODULETYPE.PBMR == Sdk.SteeringWheelModuleType)
             {
                 if (Sdk.HasWheelRimAdvancePaddleModule)
                 {
                     imgRim = res["imgRim_PBMR_APM"].ToString();
                 }
-                else if ((FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == Sdk.SteeringWheelType) || (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSUHV2 == Sdk.SteeringWheelType))
+                else if ((JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == Sdk.SteeringWheelType) || (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSUHV2 == Sdk.SteeringWheelType))
                 {
                     imgRim = res["imgRim_PBMR_UHX"].ToString();
                 }
@@ -890,7 +899,7 @@ namespace FendaTor
             }
 
             //SW type: CSWRBMW (MCL_TYPE_SW_CRW = 0xA)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRBMW == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRBMW == Sdk.SteeringWheelType)
             {
                 imgRim = res["imgRim_CSW_BMW"].ToString();
                 if (imgRim.Equals(PicWheelRim)) return;
@@ -901,7 +910,7 @@ namespace FendaTor
                 return;
             }
             //SW type: CSSWBMWV2 (MCL_TYPE_SW_CRW = 0xA)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSSWBMWV2 == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSSWBMWV2 == Sdk.SteeringWheelType)
             {
                 if (Sdk.HasWheelRimAdvancePaddleModule)
                 {
@@ -920,7 +929,7 @@ namespace FendaTor
                 return;
             }
             //SW type: CSWRFORM (MCL_TYPE_SW_CRW = 0xA)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORM == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORM == Sdk.SteeringWheelType)
             {
                 imgRim = res["imgRim_CSW_Formula_Carbon"].ToString();
                 if (imgRim.Equals(PicWheelRim)) return;
@@ -931,7 +940,7 @@ namespace FendaTor
                 return;
             }
             //SW type: CSSWF1ESV2 (MCL_TYPE_SW_CRW_FORMULAESPORT_V2))
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSSWF1ESV2 == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSSWF1ESV2 == Sdk.SteeringWheelType)
             {
                 if (Sdk.HasWheelRimAdvancePaddleModule)
                 {
@@ -950,7 +959,7 @@ namespace FendaTor
                 return;
             }
             //SW type: CSWRPORSCHE (MCL_TYPE_SW_CRW_PORSCHE_918RSR = 0x09)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRPORSCHE == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRPORSCHE == Sdk.SteeringWheelType)
             {
                 imgRim = res["imgRim_CSW_Porsche"].ToString();
                 if (imgRim.Equals(PicWheelRim)) return;
@@ -961,7 +970,7 @@ namespace FendaTor
                 return;
             }
             //SW type: CSSWRS (MCL_TYPE_PBCON  0x12)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSSWRS == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSSWRS == Sdk.SteeringWheelType)
             {
                 if (Sdk.HasWheelRimAdvancePaddleModule)
                 {
@@ -981,7 +990,7 @@ namespace FendaTor
             }
 
             //SW type: CSWRUH  (MCL_TYPE_UH = 0x0B)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUH == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUH == Sdk.SteeringWheelType)
             {
                 imgRim = res["imgRim_RUHX_ALT"].ToString();
                 if (imgRim.Equals(PicWheelRim)) return;
@@ -992,7 +1001,7 @@ namespace FendaTor
                 return;
             }
             //SW type: CSWRUHX (MCL_TYPE_UHX =0x0C)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == Sdk.SteeringWheelType)
             {
                 imgRim = (Sdk.HasWheelRimAdvancePaddleModule == true) ? res["imgRim_RUHX_APM_ALT"].ToString() : res["imgRim_RUHX_ALT"].ToString();
                 // The rotated picture is assigned before the early return below. It therefore
@@ -1007,7 +1016,7 @@ namespace FendaTor
             }
 
             //SW type: CSSWUH_V2 (MCL_TYPE_CSUHV2 = 0x0D)	
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSUHV2 == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSUHV2 == Sdk.SteeringWheelType)
             {
                 if (Sdk.IsWheelRimXboxCompatible)
                 {
@@ -1029,7 +1038,7 @@ namespace FendaTor
             }
 
             //SW type: CSWRP1X (MCL_TYPE_RACINGP1X = 0x22)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1X == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1X == Sdk.SteeringWheelType)
             {
                 //Check for original or alcantara version
                 if (Properties.Settings.Default.Variant_CSLRP1X == 0)
@@ -1048,7 +1057,7 @@ namespace FendaTor
                 return;
             }
             //SW type: CSWRP1PS4 (MCL_TYPE_SW_RIM_P1 = 0x24)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1PS4 == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1PS4 == Sdk.SteeringWheelType)
             {
                 //Check for P1V2 or P1V2 Black Friday Edition version
                 if (Properties.Settings.Default.Variant_CSLRP1 == 0)
@@ -1076,7 +1085,7 @@ namespace FendaTor
             }
 
             //SW type: CSWRMCL (MCL_TYPE_RACINGMCL = 0x25)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCL == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCL == Sdk.SteeringWheelType)
             {
                 //Check for 'Racing style caps' or 'Original style caps' version
                 if (Properties.Settings.Default.Variant_CSLRMCL == 1)
@@ -1096,7 +1105,7 @@ namespace FendaTor
             }
             
             //SW type: CSWRFORMV2 (MCL_TYPE_SW_CRW_FORMULA_V2 = 0x26)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORMV2 == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORMV2 == Sdk.SteeringWheelType)
             {
                 if (Sdk.HasWheelRimAdvancePaddleModule)
                 {
@@ -1116,7 +1125,7 @@ namespace FendaTor
             }
 
             //SW type: CSLRMCLV1_1 (MCL_TYPE_RACING_MCL_V1_1 = 0x27)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCLV1_1 == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCLV1_1 == Sdk.SteeringWheelType)
             {
                 //Check for 'Racing style caps' or 'Original style caps' version
                 if (Properties.Settings.Default.Variant_CSLRMCLV1_1 == 1)
@@ -1136,7 +1145,7 @@ namespace FendaTor
             }
             
             //SW type: PHUB (MCL_TYPE_PHUB = 0xC)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.PHUB == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.PHUB == Sdk.SteeringWheelType)
             {
                 if (Sdk.HasWheelRimAdvancePaddleModule)
                 {
@@ -1159,7 +1168,7 @@ namespace FendaTor
             }
 
             //SW type: CSLRUH (MCL_TYPE_SW_RIM_UH = 0x13)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH == Sdk.SteeringWheelType)
             {
                 // A stored 0 selects the V2 picture, and any other value selects the first-version
                 // picture.
@@ -1180,7 +1189,7 @@ namespace FendaTor
             }
 
             //SW type: CSLRWRC (MCL_TYPE_RACING_WRC = 0x1A)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRWRC == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRWRC == Sdk.SteeringWheelType)
             {
                 imgRim = res["imgRim_CSLRWRC"].ToString();
                 if (imgRim.Equals(PicWheelRim)) return;
@@ -1192,7 +1201,7 @@ namespace FendaTor
             }
 
             //SW type: SW_GT
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.DDRGT == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.DDRGT == Sdk.SteeringWheelType)
             {
                 imgRim = res["imgRim_GT"].ToString();
                 if (imgRim.Equals(PicWheelRim)) return;
@@ -1204,7 +1213,7 @@ namespace FendaTor
             }
 
             //SW type: SW_PVBENT (0x15)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBENT == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBENT == Sdk.SteeringWheelType)
             {
                 imgRim = res["imgRim_PBENT"].ToString();
                 if (imgRim.Equals(PicWheelRim)) return;
@@ -1216,7 +1225,7 @@ namespace FendaTor
             }
             
             //SW type: SW_PVBMW (MCL_TYPE_BMW_V2 = 0x21)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBMW == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBMW == Sdk.SteeringWheelType)
             {
                 imgRim = res["imgRim_PBMW"].ToString();
                 if (imgRim.Equals(PicWheelRim)) return;
@@ -1228,7 +1237,7 @@ namespace FendaTor
             }
             
             //SW type: SW_GT500 (MCL_TYPE_RIM_GT500 = 0x85)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.GTSWX == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.GTSWX == Sdk.SteeringWheelType)
             {
                 imgRim = res["imgRim_SW_RESERVED_1"].ToString();
                 if (imgRim.Equals(PicWheelRim)) return;
@@ -1240,7 +1249,7 @@ namespace FendaTor
             }
 
             //SW type: SW_PVGT (MCL_TYPE_RIM_PVGT = 0xc3)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSSWPVGT == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSSWPVGT == Sdk.SteeringWheelType)
             {
                 imgRim = res["imgRim_SW_PVGT"].ToString();
                 if (imgRim.Equals(PicWheelRim)) return;
@@ -1276,7 +1285,7 @@ namespace FendaTor
             string imgRim = string.Empty;
 
             //pedals type: ANALOG
-            if (FanatecSdkLibAdapter.FS_PEDALSTYPE.ANALOG == Sdk.PedalsType)
+            if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.ANALOG == Sdk.PedalsType)
             {
                 // The stored variant is compared against PedalsInUse values. A value matching none
                 // of them shows the CSL P with clutch kit picture.
@@ -1310,7 +1319,7 @@ namespace FendaTor
                 return;
             }
             //pedals: CSPV3      (0x24)
-            if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
+            if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
             {
                 if (Properties.Settings.Default.Variant_CSPV3 == 1)
                 {
@@ -1329,7 +1338,7 @@ namespace FendaTor
             }
 
             //pedals: CSL_ELITE with clutch      (0xE1)
-            if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC == Sdk.PedalsType)
+            if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC == Sdk.PedalsType)
             {
                 imgRim = res["pedals_CSLEPLC"].ToString();
                 if (imgRim.Equals(PicPedals)) return;
@@ -1340,7 +1349,7 @@ namespace FendaTor
             }
 
             //pedals: CSL_PEDAL with clutch      (0xE2)
-            if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK == Sdk.PedalsType)
+            if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK == Sdk.PedalsType)
             {
                 imgRim = res["pedals_CSLPLCK"].ToString();
                 if (imgRim.Equals(PicPedals)) return;
@@ -1351,7 +1360,7 @@ namespace FendaTor
             }
 
             //pedals: CSL_ELITE       (0xE3)
-            if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEP == Sdk.PedalsType)
+            if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEP == Sdk.PedalsType)
             {
                 imgRim = res["pedals_CSLEP"].ToString();
                 if (imgRim.Equals(PicPedals)) return;
@@ -1362,7 +1371,7 @@ namespace FendaTor
             }
 
             //pedals: CSL_ELITE_v2             (0xE4)
-            if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2 == Sdk.PedalsType)
+            if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2 == Sdk.PedalsType)
             {
                 imgRim = res["pedals_CSLEPLCv2"].ToString();
                 if (imgRim.Equals(PicPedals)) return;
@@ -1378,7 +1387,7 @@ namespace FendaTor
         /// </summary>
         public void PedalsDeviceFamilySet()
         {
-            if (FanatecSdkLibAdapter.FS_PEDALSTYPE.ANALOG == Sdk.PedalsType)
+            if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.ANALOG == Sdk.PedalsType)
             {
                 // Only the two CSP variants count as ClubSport. Every other stored value, unknown
                 // ones included, maps to CSL.
@@ -1391,23 +1400,23 @@ namespace FendaTor
                     DeviceFamilyPedals = "CSL";
                 }
             }
-            else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
+            else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
             {
                 DeviceFamilyPedals = "ClubSport";
             }
-            else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC == Sdk.PedalsType)
+            else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC == Sdk.PedalsType)
             {
                DeviceFamilyPedals = "CSL";
             }
-            else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK == Sdk.PedalsType)
+            else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK == Sdk.PedalsType)
             {
                DeviceFamilyPedals = "CSL";
             }
-            else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEP == Sdk.PedalsType)
+            else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEP == Sdk.PedalsType)
             {
                DeviceFamilyPedals = "CSL";
             }
-            else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2 == Sdk.PedalsType)
+            else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2 == Sdk.PedalsType)
             {
                 DeviceFamilyPedals = "CSL";
             }
@@ -1424,7 +1433,7 @@ namespace FendaTor
             string imgRim = string.Empty;
 
             //pedals type: ANALOG
-            if (FanatecSdkLibAdapter.FS_PEDALSTYPE.ANALOG == Sdk.PedalsType)
+            if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.ANALOG == Sdk.PedalsType)
             {
                 // For legacy USB pedals, a stored 0 selects CSP V2 and any other value selects CSP
                 // V1/V2. This matches IDs 0 and 1 in the USB list of PedalsVariantUpdate.
@@ -1458,7 +1467,7 @@ namespace FendaTor
                 }
             }
             //pedals: CSPV3      (0x24)
-            else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
+            else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
             {
                 //Check for V3 / V3 inverted variant
                 if (Properties.Settings.Default.Variant_CSPV3 == 1)
@@ -1477,7 +1486,7 @@ namespace FendaTor
                 return;
             }
             //pedals: CSL_ELITE with clutch      (0xE1)
-            else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC == Sdk.PedalsType)
+            else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC == Sdk.PedalsType)
             {
                 imgRim = res["pedals_CSLEPLC"].ToString();
                 if (imgRim.Equals(PicPedalsUsb)) return;
@@ -1488,7 +1497,7 @@ namespace FendaTor
                 return;
             }
             //pedals: CSL_PEDAL with clutch      (0xE2)
-            else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK == Sdk.PedalsType)
+            else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK == Sdk.PedalsType)
             {
                 imgRim = res["pedals_CSLPLCK"].ToString();
                 if (imgRim.Equals(PicPedalsUsb)) return;
@@ -1499,7 +1508,7 @@ namespace FendaTor
                 return;
             }
             //pedals: CSL_ELITE       (0xE3)
-            else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEP == Sdk.PedalsType)
+            else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEP == Sdk.PedalsType)
             {
                 imgRim = res["pedals_CSLEP"].ToString();
                 if (imgRim.Equals(PicPedalsUsb)) return;
@@ -1510,7 +1519,7 @@ namespace FendaTor
                 return;
             }
             //pedals: CSL_ELITE_v2             (0xE4)
-            else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2 == Sdk.PedalsType)
+            else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2 == Sdk.PedalsType)
             {
                 imgRim = res["pedals_CSLEPLCv2"].ToString();
                 if (imgRim.Equals(PicPedalsUsb)) return;
@@ -1587,7 +1596,7 @@ namespace FendaTor
             res.Source = new System.Uri("/FendaTor;component/Themes/Images.xaml", System.UriKind.RelativeOrAbsolute);
 
             //SW is CSLRMCL (Wheel Rim ClubSport MultiFunction Plus 6 Rotate and AxisMode)
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCL == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCL == Sdk.SteeringWheelType)
             {
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
@@ -1603,7 +1612,7 @@ namespace FendaTor
                 });
             }
             //SW is CSLRMCLV1_1 (Wheel Rim ClubSport MultiFunction Plus Mark II Rotate and AxisMode)
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCLV1_1 == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCLV1_1 == Sdk.SteeringWheelType)
             {
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
@@ -1619,63 +1628,63 @@ namespace FendaTor
                 });
             }
             //SW is CSLRP1X (MCL_TYPE_RACINGP1X = 0x22)
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1X == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1X == Sdk.SteeringWheelType)
             {
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
-                    IdRimVariant = (uint)FanatecSdkLibAdapter.SW_P1X_TYPE.ORIGINAL,
+                    IdRimVariant = (uint)JalnerioSdkLibAdapter.SW_P1X_TYPE.ORIGINAL,
                     PicWheelRimVariant = res["imgRim_CSL_RP1X_original"].ToString(),
-                    NameWheelRimVariant = UtilDevice.WheelRimP1TypeProductNameGet(FanatecSdkLibAdapter.SW_P1X_TYPE.ORIGINAL) + " (Original)"
+                    NameWheelRimVariant = UtilDevice.WheelRimP1TypeProductNameGet(JalnerioSdkLibAdapter.SW_P1X_TYPE.ORIGINAL) + " (Original)"
                 });
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
-                    IdRimVariant = (uint)FanatecSdkLibAdapter.SW_P1X_TYPE.ALCANTARA,
+                    IdRimVariant = (uint)JalnerioSdkLibAdapter.SW_P1X_TYPE.ALCANTARA,
                     PicWheelRimVariant = res["imgRim_CSL_RP1X"].ToString(),
-                    NameWheelRimVariant = UtilDevice.WheelRimP1TypeProductNameGet(FanatecSdkLibAdapter.SW_P1X_TYPE.ALCANTARA) + " (Alcantara)"
+                    NameWheelRimVariant = UtilDevice.WheelRimP1TypeProductNameGet(JalnerioSdkLibAdapter.SW_P1X_TYPE.ALCANTARA) + " (Alcantara)"
                 });
             }
             //SW is CSWRP1PS4 (MCL_TYPE_RACINGMCL = 0x24)
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1PS4 == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1PS4 == Sdk.SteeringWheelType)
             {
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
-                    IdRimVariant = (uint)FanatecSdkLibAdapter.SW_P1PS4_TYPE.P1V2,
+                    IdRimVariant = (uint)JalnerioSdkLibAdapter.SW_P1PS4_TYPE.P1V2,
                     PicWheelRimVariant = res["imgRim_CSLP1V2"].ToString(),
                     NameWheelRimVariant = "CSL Steering Wheel P1 V2"
                 });
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
-                    IdRimVariant = (uint)FanatecSdkLibAdapter.SW_P1PS4_TYPE.P1V2BFE,
+                    IdRimVariant = (uint)JalnerioSdkLibAdapter.SW_P1PS4_TYPE.P1V2BFE,
                     PicWheelRimVariant = res["imgRim_CSLP1V2BlackFridayEdition"].ToString(),
                     NameWheelRimVariant = "CSL Steering Wheel P1 V2 Black Friday Edition"
                 });
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
-                    IdRimVariant = (uint)FanatecSdkLibAdapter.SW_P1PS4_TYPE.BMW,
+                    IdRimVariant = (uint)JalnerioSdkLibAdapter.SW_P1PS4_TYPE.BMW,
                     PicWheelRimVariant = res["imgRim_CSLBMW"].ToString(),
                     NameWheelRimVariant = "CSL Steering Wheel BMW"
                 });
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
-                    IdRimVariant = (uint)FanatecSdkLibAdapter.SW_P1PS4_TYPE.ORIGINAL,
+                    IdRimVariant = (uint)JalnerioSdkLibAdapter.SW_P1PS4_TYPE.ORIGINAL,
                     PicWheelRimVariant = res["imgRim_CSL_E_RP1_PS4"].ToString(),
                     NameWheelRimVariant = "CSL Elite Steering Wheel P1 for PS4"
                 });
             }
             //SW is CSLRUH (MCL_TYPE_SW_RIM_UH = 0x13)
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH == Sdk.SteeringWheelType)
             {
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
                     IdRimVariant = 0,
                     PicWheelRimVariant = res["imgRim_CSLRUHV2"].ToString(),
-                    NameWheelRimVariant = UtilDevice.WheelRimProductNameGet(FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH, 0, false) + " V2"
+                    NameWheelRimVariant = UtilDevice.WheelRimProductNameGet(JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH, 0, false) + " V2"
                 });
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
                     IdRimVariant = 1,
                     PicWheelRimVariant = res["imgRim_CSLRUH"].ToString(),
-                    NameWheelRimVariant = UtilDevice.WheelRimProductNameGet(FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH, 0, false)
+                    NameWheelRimVariant = UtilDevice.WheelRimProductNameGet(JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH, 0, false)
                 });
             }
 
@@ -1696,39 +1705,39 @@ namespace FendaTor
         /// </summary>
         public int LoadRimVariant()
         {
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORM == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORM == Sdk.SteeringWheelType)
             {
                 return Properties.Settings.Default.Variant_CSWRFORM;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORMV2 == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORMV2 == Sdk.SteeringWheelType)
             {
                 return Properties.Settings.Default.Variant_CSWRFORMV2;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCL == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCL == Sdk.SteeringWheelType)
             {
                 return Properties.Settings.Default.Variant_CSLRMCL;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCLV1_1 == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCLV1_1 == Sdk.SteeringWheelType)
             {
                 return Properties.Settings.Default.Variant_CSLRMCLV1_1;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1X == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1X == Sdk.SteeringWheelType)
             {
                 return Properties.Settings.Default.Variant_CSLRP1X;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == Sdk.SteeringWheelType)
             {
                 return Properties.Settings.Default.Variant_CSWRUHX;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRWRC == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRWRC == Sdk.SteeringWheelType)
             {
                 return Properties.Settings.Default.Variant_CSLRWRC;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1PS4 == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1PS4 == Sdk.SteeringWheelType)
             {
                 return Properties.Settings.Default.Variant_CSLRP1;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH == Sdk.SteeringWheelType)
             {
                 return Properties.Settings.Default.Variant_CSLRUH;
             }
@@ -1740,55 +1749,55 @@ namespace FendaTor
         /// </summary>
         public void SaveRimVariant(int variant)
         {
-            if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORM == Sdk.SteeringWheelType)
+            if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORM == Sdk.SteeringWheelType)
             {
                 Properties.Settings.Default.Variant_CSWRFORM = variant;
                 Properties.Settings.Default.Save();
                 return;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORMV2 == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORMV2 == Sdk.SteeringWheelType)
             {
                 Properties.Settings.Default.Variant_CSWRFORMV2 = variant;
                 Properties.Settings.Default.Save();
                 return;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCL == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCL == Sdk.SteeringWheelType)
             {
                 Properties.Settings.Default.Variant_CSLRMCL = variant;
                 Properties.Settings.Default.Save();
                 return;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCLV1_1 == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCLV1_1 == Sdk.SteeringWheelType)
             {
                 Properties.Settings.Default.Variant_CSLRMCLV1_1 = variant;
                 Properties.Settings.Default.Save();
                 return;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1X == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1X == Sdk.SteeringWheelType)
             {
                 Properties.Settings.Default.Variant_CSLRP1X = variant;
                 Properties.Settings.Default.Save();
                 return;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == Sdk.SteeringWheelType)
             {
                 Properties.Settings.Default.Variant_CSWRUHX = variant;
                 Properties.Settings.Default.Save();
                 return;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRWRC == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRWRC == Sdk.SteeringWheelType)
             {
                 Properties.Settings.Default.Variant_CSLRWRC = variant;
                 Properties.Settings.Default.Save();
                 return;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1PS4 == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRP1PS4 == Sdk.SteeringWheelType)
             {
                 Properties.Settings.Default.Variant_CSLRP1 = variant;
                 Properties.Settings.Default.Save();
                 return;
             }
-            else if (FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH == Sdk.SteeringWheelType)
+            else if (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRUH == Sdk.SteeringWheelType)
             {
                 Properties.Settings.Default.Variant_CSLRUH = variant;
                 Properties.Settings.Default.Save();
@@ -1802,11 +1811,11 @@ namespace FendaTor
             // Over USB, the method continues only for legacy USB pedals, pedals on the USB
             // adapter, or CSPV3. Without USB, it continues only for analog pedals or CSPV3. In all
             // other cases the list keeps its previous entries.
-            if (IsViaUsb && !Sdk.IsUsbPedalsLegacy && !IsUsingUsbAdapter && Sdk.PedalsType != FanatecSdkLibAdapter.FS_PEDALSTYPE.CSPV3)
+            if (IsViaUsb && !Sdk.IsUsbPedalsLegacy && !IsUsingUsbAdapter && Sdk.PedalsType != JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSPV3)
             {
                 return;
             }
-            if (!IsViaUsb && (Sdk.PedalsType != FanatecSdkLibAdapter.FS_PEDALSTYPE.ANALOG && Sdk.PedalsType != FanatecSdkLibAdapter.FS_PEDALSTYPE.CSPV3))
+            if (!IsViaUsb && (Sdk.PedalsType != JalnerioSdkLibAdapter.FS_PEDALSTYPE.ANALOG && Sdk.PedalsType != JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSPV3))
             {
                 return;
             }
@@ -1818,7 +1827,7 @@ namespace FendaTor
             res.Source = new System.Uri("/FendaTor;component/Themes/Images.xaml", System.UriKind.RelativeOrAbsolute);
 
             //Pedals is CSPV3 (CSPV3Pedals_Variant)
-            if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
+            if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
             {
                 ListPedalsVariant.Add(new DeviceVariant
                 {
@@ -1909,7 +1918,7 @@ namespace FendaTor
         {
             // Keep this branch order identical to PedalsVariantUpdate and SavePedalsVariant, or a
             // loaded ID would index the wrong list.
-            if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
+            if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
             {
                 return Properties.Settings.Default.Variant_CSPV3;
             }
@@ -1929,7 +1938,7 @@ namespace FendaTor
         /// </summary>
         public void SavePedalsVariant(int variant, bool IsViaUsb, bool IsUsingUsbAdapter)
         {
-            if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
+            if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == Sdk.PedalsType)
             {
                 Properties.Settings.Default.Variant_CSPV3 = variant;
             }

@@ -2497,6 +2497,23 @@ namespace FendaTor
         public bool HasWheelRim3Rotaries { get; private set; }
         public bool HasWheelRim4Rotaries { get; private set; }
         public bool IsWheelRimMPSEncMissing { get; private set; }
+        /// <summary>
+        /// Which MPS codes show the rotary position bars. A rim with encoder mode counts MPS as
+        /// MpsEnum (constant 2, pulse 3); a rim without it as MpsEnumAS (constant 1, pulse 2), on
+        /// the rim itself (1) or on its button module (2).
+        /// </summary>
+        public bool MPSVisibility0
+        {
+            get { return !IsWheelRimMPSEncMissing; }
+        }
+        public bool MPSVisibility1
+        {
+            get { return IsWheelRimMPSEncMissing && !IsWheelRimButtonModuleConnected; }
+        }
+        public bool MPSVisibility2
+        {
+            get { return IsWheelRimMPSEncMissing && IsWheelRimButtonModuleConnected; }
+        }
         public bool HasWheelRimClutchPaddles { get; private set; }
         public bool HasWbPedalThrottleRumbleMotors { get; private set; }
         public bool HasWbPedalBrakeRumbleMotors { get; private set; }
@@ -2533,6 +2550,13 @@ namespace FendaTor
         public bool HasClutchPedal { get; private set; }
         public bool HasPedalsVariant { get; private set; }
         public bool HasPedalBrakeLoadCell { get; private set; }
+        /// <summary>
+        /// BLI drives the brake rumble motors, so it is shown when the pedals have them.
+        /// </summary>
+        public bool IsBLIVisible
+        {
+            get { return HasPedalBrakeRumbleMotors || HasWbPedalBrakeRumbleMotors; }
+        }
         public bool IsBrakeMaxVisible { get; private set; }
         public bool HandbrakeViaUsbPedalsVisibility { get; private set; }
         public uint HardwareExtFlags { get; private set; }
@@ -2715,6 +2739,36 @@ namespace FendaTor
             {
                 m_IsControlsEnabled = value;
                 NotifyPropertyChanged("IsControlsEnabled");
+            }
+        }
+
+        public static class Wheel
+        {
+            /// <summary>
+            /// Tuning menu ACP codes (ApmEnum): the clutch paddles stand in for the clutch (1),
+            /// clutch and handbrake (2) or brake and throttle (3); other codes mask no pedal.
+            /// </summary>
+            public enum ActiveControlPanel
+            {
+                Auto          = 0,
+                PedalsAnalog  = 1,
+                PedalsUSB     = 2,
+                PedalsAdapter = 3,
+            }
+        }
+
+        public static class PedalsAdapter
+        {
+            /// <summary>
+            /// Analog pedals on the wheel base, as indexed in FSDevice.ListPedalsVariant
+            /// (0 is the CSL P with clutch kit).
+            /// </summary>
+            public enum PedalsInUse
+            {
+                CSL_PEDALS    = 1,
+                CSL_ELITE     = 2,
+                CSP_V2        = 3,
+                CSP_V1_V2     = 4,
             }
         }
     }

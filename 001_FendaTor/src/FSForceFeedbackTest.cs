@@ -1,5 +1,3 @@
-using FendaTor.DashboardLib;
-using JalnerioStr;
 using System.ComponentModel;
 using System.IO;
 using System.Runtime.CompilerServices;

@@ -11,7 +11,7 @@ namespace FendaTor
     /// SetPropertiesWheelBase recomputes the flags from the connected device's SDK state: tuning
     /// mode, selected setup slot, wheel base type and rim features.
     /// </summary>
-    public class FSUIElemetsProperties : INotifyPropertyChanged
+    public class FSUIElementsProperties : INotifyPropertyChanged
     {
         #region Private members
 
@@ -199,7 +199,7 @@ namespace FendaTor
         /// All other flags start at the bool default of false. Until SetPropertiesWheelBase runs
         /// with a device present, every section and control is hidden and disabled.
         /// </summary>
-        public FSUIElemetsProperties()
+        public FSUIElementsProperties(FSDeviceSdk Sdk)
         {
             m_IsDeviceModeVisible = false;
             m_IsWheelBaseValuesVisible = false;
@@ -213,7 +213,7 @@ namespace FendaTor
         /// MainWindow.m_device without its own null check. Calling one of them directly therefore
         /// needs the same non-null guarantee this method gives.
         /// </summary>
-        public void SetPropertiesWheelBase(uint WheelType)
+        public void SetPropertiesWheelBase(uint WheelType, uint BaseType)
         {
            
             // With no device, nothing is touched. The flags keep their values from the last
@@ -572,7 +572,7 @@ namespace FendaTor
             // Second stage overrides the first: FFS is never shown on a base that the SDK does not
             // report as direct drive. For example, advanced mode on a non-direct-drive base still
             // ends hidden. The second argument is passed as given.
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSUtilIsWheelBaseDirectDrive(WheelType, 0) == false)
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSUtilIsWheelBaseDirectDrive(WheelType, 0) == false)
             {
                 m_IsFFSVisible = false;
             }
@@ -597,10 +597,10 @@ namespace FendaTor
             // DRI is hidden on exactly these four base types and shown on every other one.
             // DD10_PS4 is not in this list, so DRI stays visible for it, unlike NIN and INT below,
             // which treat DD10_PS4 with the other direct drive bases.
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DDCSL == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.GTDDPRO == WheelType)
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DDCSL == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.GTDDPRO == WheelType)
             {
                 m_IsDRIVisible = false;
             }
@@ -616,9 +616,9 @@ namespace FendaTor
         /// </summary>
         public void SetPropertiesLIN(uint WheelType)
         {
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DDCSL == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DDCSL == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
             {
                 m_IsLINVisible = false;
             }
@@ -645,8 +645,8 @@ namespace FendaTor
 
             // Hidden only on CSLEPS4 and CSWV25. Unlike NFR, NIN and INT, the tuning mode is not
             // checked, so NDP stays visible in simple tuning.
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
             {
                 m_IsNDPVisible = false;
             }
@@ -680,8 +680,8 @@ namespace FendaTor
             }
             else
             {
-                if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType ||
-                    WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
+                if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType ||
+                    WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
                 {
                     m_IsNFRVisible = false;
                 }
@@ -711,16 +711,16 @@ namespace FendaTor
             // The five direct drive types listed show NIN and CSLEPS4 or CSWV25 hide it. Any base
             // type in neither list keeps the visibility from the previous refresh. On a first
             // refresh that is the false default.
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DDCSL == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD10_PS4 == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.GTDDPRO == WheelType)
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DDCSL == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10_PS4 == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.GTDDPRO == WheelType)
             {
                 m_IsNINVisible = true;
             }
-            else if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType ||
-            WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
+            else if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType ||
+            WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
             {
                 m_IsNINVisible = false;
             }
@@ -749,16 +749,16 @@ namespace FendaTor
             }
 
             // Same lists as NIN. Base types in neither list keep the previous INT visibility.
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DDCSL == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD10_PS4 == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.GTDDPRO == WheelType)
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DDCSL == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10_PS4 == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.GTDDPRO == WheelType)
             {
                 m_IsINTVisible = true;
             }
-            else if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType ||
-            WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
+            else if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType ||
+            WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
             {
                 m_IsINTVisible = false;
             }
@@ -913,8 +913,8 @@ namespace FendaTor
             // The motor sensor calibration and erase controls always share one visibility. They
             // are shown only on DD10 and DD20. Other direct drive types, DD10_PS4 among them, do
             // not get them.
-            if ((WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType) ||
-                (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType))
+            if ((WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType) ||
+                (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType))
             {
                 m_IsCalMotorSensorVisible = true;
                 m_IsCalMotorEraseVisible = true;
@@ -1126,13 +1126,13 @@ namespace FendaTor
         public void SetPropertiesCBP()
         {
             // The outer check already requires clutch paddles, so the inner condition always holds
-            // here. In effect, CBP is visible only with clutch paddles and APMMode 1. Any other
-            // APMMode, or no clutch paddles, hides it.
+            // here. In effect, CBP is visible only with clutch paddles and ACP 1. Any other
+            // ACP, or no clutch paddles, hides it.
             if (MainWindow.m_device.Sdk.HasWheelRimClutchPaddles)
             {
                 if (MainWindow.m_device.Sdk.HasWheelRimClutchPaddles || MainWindow.m_device.Sdk.HasWheelRimAdvancePaddleModule)
                 {
-                    if (MainWindow.m_device.Sdk.WheelTuningMenu.APMMode == 1)
+                    if (MainWindow.m_device.Sdk.WheelTuningMenu.ACP == 1)
                     {
                         m_IsCBPVisible = true;
                     }
@@ -1143,7 +1143,7 @@ namespace FendaTor
                 }
                 else
                 {
-                    if (MainWindow.m_device.Sdk.WheelTuningMenu.APMMode == 1)
+                    if (MainWindow.m_device.Sdk.WheelTuningMenu.ACP == 1)
                     {
                         m_IsCBPVisible = false;
                     }
@@ -1183,7 +1183,7 @@ namespace FendaTor
             // is 4 on a rim with an advance paddle module, even if the joystick is present.
             if (MainWindow.m_device.Sdk.HasWheelRimAnalogJoystick)
             {
-                if ((MainWindow.m_device.Sdk.WheelTuningMenu.APM == 4) && (MainWindow.m_device.Sdk.HasWheelRimAdvancePaddleModule))
+                if ((MainWindow.m_device.Sdk.WheelTuningMenu.ACP == 4) && (MainWindow.m_device.Sdk.HasWheelRimAdvancePaddleModule))
                 {
                     m_IsJoystickVisible = false;
                 }
@@ -1199,7 +1199,7 @@ namespace FendaTor
 
             // Runs last and overrides the block above: the PSWBENT and PSWBMW rims never show the
             // joystick control, whatever their reported features.
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBENT == MainWindow.m_device.Sdk.SteeringWheelType || WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBMW == MainWindow.m_device.Sdk.SteeringWheelType)
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBENT == MainWindow.m_device.Sdk.SteeringWheelType || WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBMW == MainWindow.m_device.Sdk.SteeringWheelType)
             {
                 m_IsJoystickVisible = false;
             }
@@ -1223,7 +1223,7 @@ namespace FendaTor
             // This is a hide rule, not a show rule. The right paddle is hidden only with clutch
             // paddles and APM 1, and is visible in every other case, including on a rim without
             // clutch paddles.
-            if (MainWindow.m_device.Sdk.HasWheelRimClutchPaddles && (MainWindow.m_device.Sdk.WheelTuningMenu.APM == 1))
+            if (MainWindow.m_device.Sdk.HasWheelRimClutchPaddles && (MainWindow.m_device.Sdk.WheelTuningMenu.ACP == 1))
             {
                 m_IsRightAnaloguePaddleVisible = false;
             }
@@ -1237,9 +1237,9 @@ namespace FendaTor
         {
             // APM is disabled on exactly these three rim types and enabled on all others. Its
             // visibility is not computed here.
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCL == MainWindow.m_device.Sdk.SteeringWheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCLV1_1 == MainWindow.m_device.Sdk.SteeringWheelType ||
-                WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORMV2 == MainWindow.m_device.Sdk.SteeringWheelType)
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCL == MainWindow.m_device.Sdk.SteeringWheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSLRMCLV1_1 == MainWindow.m_device.Sdk.SteeringWheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRFORMV2 == MainWindow.m_device.Sdk.SteeringWheelType)
             {
                 m_IsAPMEnabled = false;
             }
@@ -1482,8 +1482,8 @@ namespace FendaTor
         //STEERING WHEEL RIM
         public void SetPropertiesTestRimRevLed()
         {
-            // Visibility follows the SDK's shown flag for rim rev LEDs, not a raw hardware check.
-            if (MainWindow.m_device.Sdk.IsRimRevLedShown)
+            // Visibility follows whether the rim has rev LEDs.
+            if (MainWindow.m_device.Sdk.HasWheelRimRevLeds)
             {
                 m_IsTestRimRevLedVisible = true;
             }
@@ -1508,8 +1508,8 @@ namespace FendaTor
 
         public void SetPropertiesTestRimRevStripe()
         {
-            // Visibility follows the SDK's shown flag for the rim rev stripe.
-            if (MainWindow.m_device.Sdk.IsRimRevStripeShown)
+            // Visibility follows whether the rim has a rev stripe.
+            if (MainWindow.m_device.Sdk.HasWheelRimRevStripe)
             {
                 m_IsTestRimRevStripeVisible = true;
             }

@@ -11,14 +11,14 @@ namespace FendaTor
 
     public class FSWheelTuningMenu : INotifyPropertyChanged
     {
-        private WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_INFO m_DeviceInfo;
+        private WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_INFO m_DeviceInfo;
         private FSThreadSdkEventHandler m_ThreadSdkEventHandler;
-        private WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.CallbackTmDataChanged m_CallbackTmDataChanged;
+        private WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.CallbackTmDataChanged m_CallbackTmDataChanged;
         private FSUIElementsProperties m_UIElementsProperty = null;
         private bool m_hasFFBSettingsChanged = false;
         public bool ModeChanged;
         private IntPtr m_pCmdWheelTuningMenu = IntPtr.Zero;
-        private WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA m_TuningMenuData = new WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA();
+        private WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA m_TuningMenuData = new WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA();
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -27,7 +27,7 @@ namespace FendaTor
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        public FSWheelTuningMenu(IntPtr InterfaceCmdWheelTuningMenu, WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_INFO DeviceInfo, FSUIElementsProperties UIElementsProperty)
+        public FSWheelTuningMenu(IntPtr InterfaceCmdWheelTuningMenu, WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_INFO DeviceInfo, FSUIElementsProperties UIElementsProperty)
         {
             this.m_DeviceInfo = DeviceInfo;
             this.m_pCmdWheelTuningMenu = InterfaceCmdWheelTuningMenu;
@@ -38,7 +38,7 @@ namespace FendaTor
 
             int LastError = 0;
             // A nonzero result means auto setup is available. LastError is only logged.
-            this.IsAutoSetupAvailable = (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSTmIsAutoSetupAvailable(this.m_pCmdWheelTuningMenu, ref LastError) != 0) ? true : false;
+            this.IsAutoSetupAvailable = (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSTmIsAutoSetupAvailable(this.m_pCmdWheelTuningMenu, ref LastError) != 0) ? true : false;
             UtilLogger.Log("FSWheelTuningMenu::FSWheelTuningMenu FSTmIsAutoSetupAvailable:" + this.IsAutoSetupAvailable + " errorCode:" + LastError);
 
             this.PrivateTuningMenuDataArrivalHandler();
@@ -485,8 +485,8 @@ namespace FendaTor
 
             // The delegate is kept in a field so the garbage collector cannot reclaim it while
             // native code still holds the callback pointer.
-            this.m_CallbackTmDataChanged = new WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.CallbackTmDataChanged(this.m_ThreadSdkEventHandler.SdkEventTuningMenuDataChanged);
-            WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSTmDataChangeEventSubscribe(this.m_pCmdWheelTuningMenu, this.m_CallbackTmDataChanged);
+            this.m_CallbackTmDataChanged = new WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.CallbackTmDataChanged(this.m_ThreadSdkEventHandler.SdkEventTuningMenuDataChanged);
+            WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSTmDataChangeEventSubscribe(this.m_pCmdWheelTuningMenu, this.m_CallbackTmDataChanged);
         }
 
         /// <summary>
@@ -503,7 +503,7 @@ namespace FendaTor
             }
         }
 
-        public void UpdateDeviceInfo(WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_INFO DeviceInfo)
+        public void UpdateDeviceInfo(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_INFO DeviceInfo)
         {
             this.m_DeviceInfo = DeviceInfo;
         }
@@ -517,7 +517,7 @@ namespace FendaTor
             }
 
             int ret = 0;
-            ret = WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSTmDataSave(this.m_pCmdWheelTuningMenu);
+            ret = WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSTmDataSave(this.m_pCmdWheelTuningMenu);
         }
 
         public void FactoryDefaultReset()
@@ -530,7 +530,7 @@ namespace FendaTor
             }
 
             int ret = 0;
-            ret = WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSTmDataReset(this.m_pCmdWheelTuningMenu);
+            ret = WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSTmDataReset(this.m_pCmdWheelTuningMenu);
         }
 
         #endregion
@@ -545,7 +545,7 @@ namespace FendaTor
         {
             bool currentTMMode = true;
 
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_ERROR.SUCCESS != WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSTmIsSetupModeStandard(this.m_pCmdWheelTuningMenu, ref currentTMMode))
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_ERROR.SUCCESS != WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSTmIsSetupModeStandard(this.m_pCmdWheelTuningMenu, ref currentTMMode))
             {
                 UtilLogger.Log("FSWheelTuningMenu::CurrentTuningMenuModeGet FSTmIsSimplifiedMode failed!");
                 // Returns before touching SimplifiedMode, so the previous mode value stays in
@@ -565,7 +565,7 @@ namespace FendaTor
         private void PrivateTuningMenuModeClick()
         {
             this.ModeChanged = true;    // Flag that the mode has changed so that the UI settings will not override the saved settings.
-            WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSTmSetupModeToggle(this.m_pCmdWheelTuningMenu);
+            WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSTmSetupModeToggle(this.m_pCmdWheelTuningMenu);
         }
 
         /// <summary>
@@ -634,11 +634,11 @@ namespace FendaTor
         private bool CurrentTuningMenuDataGet()
         {
             bool ret = true;
-            int MyStructSize = Marshal.SizeOf(typeof(WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA));
+            int MyStructSize = Marshal.SizeOf(typeof(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA));
             IntPtr pMem = Marshal.AllocHGlobal(MyStructSize);
             // The buffer is filled with a default structure first, so PtrToStructure below never
             // copies uninitialised memory, even when the report read fails.
-            Marshal.StructureToPtr(new WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA(), pMem, true);
+            Marshal.StructureToPtr(new WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA(), pMem, true);
             if (IntPtr.Zero == this.m_pCmdWheelTuningMenu || IntPtr.Zero == pMem)
             {
                 // Frees the buffer before returning so the early exit does not leak it.
@@ -650,10 +650,10 @@ namespace FendaTor
                 return false;
             }
 
-            int ret1 = WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSTmDataReportRead(this.m_pCmdWheelTuningMenu, pMem);
+            int ret1 = WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSTmDataReportRead(this.m_pCmdWheelTuningMenu, pMem);
             // A failed read is logged and reported through the return value. Processing continues
             // so the UI still gets refreshed.
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_ERROR.SUCCESS != ret1)
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_ERROR.SUCCESS != ret1)
             {
                 UtilLogger.Log("FSWheelTuningMenu::CurrentTuningMenuDataLoad FSTmDataReportRead failed!");
                 ret = false;
@@ -723,11 +723,11 @@ namespace FendaTor
             this.m_TuningMenuData.MPS = Convert.ToByte(param);
          
             bool ret = true;
-            int MyStructSize = Marshal.SizeOf(typeof(WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA));
+            int MyStructSize = Marshal.SizeOf(typeof(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA));
             IntPtr pMem = Marshal.AllocHGlobal(MyStructSize);
             Marshal.StructureToPtr(this.m_TuningMenuData, pMem, true);
-            int ret2 = WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSTmDataSet(this.m_pCmdWheelTuningMenu, pMem);
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_ERROR.SUCCESS != ret2)
+            int ret2 = WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSTmDataSet(this.m_pCmdWheelTuningMenu, pMem);
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_ERROR.SUCCESS != ret2)
             {
                 ret = false;
             }
@@ -758,11 +758,11 @@ namespace FendaTor
             this.ACP = Convert.ToByte(param);
          
             bool ret = true;
-            int MyStructSize = Marshal.SizeOf(typeof(WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA));
+            int MyStructSize = Marshal.SizeOf(typeof(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA));
             IntPtr pMem = Marshal.AllocHGlobal(MyStructSize);
             Marshal.StructureToPtr(this.m_TuningMenuData, pMem, true);
-            int ret2 = WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSTmDataSet(this.m_pCmdWheelTuningMenu, pMem);
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_ERROR.SUCCESS != ret2)
+            int ret2 = WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSTmDataSet(this.m_pCmdWheelTuningMenu, pMem);
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_ERROR.SUCCESS != ret2)
             {
                 ret = false;
             }
@@ -813,8 +813,8 @@ namespace FendaTor
 
             int ret = 0;
             // Only the setup index is sent here. The rest of the cached data is not written.
-            ret = WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSTmUserSetupSet(m_pCmdWheelTuningMenu, index);
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_ERROR.SUCCESS != ret)
+            ret = WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSTmUserSetupSet(m_pCmdWheelTuningMenu, index);
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_ERROR.SUCCESS != ret)
             {
                 return false;
             }
@@ -864,13 +864,13 @@ namespace FendaTor
             ValueNormalized();
 
             bool ret = true;
-            int MyStructSize = Marshal.SizeOf(typeof(WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA));
+            int MyStructSize = Marshal.SizeOf(typeof(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA));
             IntPtr pMem = Marshal.AllocHGlobal(MyStructSize);
             Marshal.StructureToPtr(this.m_TuningMenuData, pMem, true);
             // FSTmDataSet sends the whole structure, so every cached field is written back, not
             // just the slider that moved.
-            int ret2 = WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSTmDataSet(this.m_pCmdWheelTuningMenu, pMem);
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_ERROR.SUCCESS != ret2)
+            int ret2 = WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSTmDataSet(this.m_pCmdWheelTuningMenu, pMem);
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_ERROR.SUCCESS != ret2)
             {
                 ret = false;
             }
@@ -890,20 +890,20 @@ namespace FendaTor
             {
                 // In simplified mode, CSLEPS4 and every type from DD10 up to but not including MAX
                 // get 1090.
-                if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType || (WheelType >= WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.DD10) && (WheelType < WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.MAX))
+                if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == WheelType || (WheelType >= WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10) && (WheelType < WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.MAX))
                 {
                     return 1090;
                 }
             }
 
-            if (WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
+            if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSWV25 == WheelType)
             {
                 return 910;
             }
 
             // Otherwise the result is the base's maximum rotation plus 10. A maximum of 1080 gives
             // 1090.
-            return WelmeniaFanatecSdkDll.FanatecSdkLibAdapter.FSUtilWheelBaseMaxRotationGet(WheelType) + 10;
+            return WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSUtilWheelBaseMaxRotationGet(WheelType) + 10;
         }
 
         private void ParameterRangeLimitSet()

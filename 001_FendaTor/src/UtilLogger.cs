@@ -263,7 +263,7 @@ namespace FendaTor
                 GetFileName(file, ref FileName);
 
                 Copy(file, LogPath + "\\" + FileName, true);
-                Delete(LogPath + "\\" + FileName);
+                Delete(DIR.LOGFOLDER + "\\" + FileName);
             }
 
             // Only files count. An empty folder is removed and no archive is written, but the
@@ -427,9 +427,8 @@ namespace FendaTor
 
             try
             {
-                // The output path is fixed; the *.txt step in LogsCollect picks it up only when
-                // this path lies inside DIR.LOGFOLDER.
-                procInfo.Arguments = "/dontskip /whql:off /64bit /t \"C:\\Users\\Public\\Jalnerio Logs\\dxdiag.txt\"";
+                // The report goes into the log folder so the *.txt step in LogsCollect picks it up.
+                procInfo.Arguments = "/dontskip /whql:off /64bit /t \"" + Environment.ExpandEnvironmentVariables("%PUBLIC%") + "\\Jalnerio Logs\\dxdiag.txt\"";
                 using (Process proc = Process.Start(procInfo))
                 {
                     // No timeout, so the caller waits as long as DxDiag runs.

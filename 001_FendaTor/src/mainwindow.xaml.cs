@@ -34,6 +34,10 @@ namespace FendaTor
         public static FSSidePanel m_sidepanel;
         public static FSWebUpdate m_WebUpdate;
         /// <summary>
+        /// Pedals system config byte of the wheel, parsed by FSDevice.SystemConfigParse.
+        /// </summary>
+        public static int m_SystemConfig;
+        /// <summary>
         /// Exists only while a wheel is attached. It is created in PrivateDeviceWheelCreate and set
         /// to null on release.
         /// </summary>
@@ -60,17 +64,7 @@ namespace FendaTor
         #region Contructors
         public MainWindow()
         {
-            /* Prevent multi-start */
-            var thisprocessname = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
-            // This process is counted too, so a count above one means another instance with the
-            // same process name is running. Returning before InitializeComponent leaves the window
-            // without content or event subscriptions.
-            if (System.Diagnostics.Process.GetProcesses().Where(p => p.ProcessName == thisprocessname).Count() > 1)
-            {
-                this.Close();
-                return;
-            }
-
+            // The single-instance check runs in App before this window is created.
             InitializeComponent();
 
             m_sidepanel = new FSSidePanel(this);
@@ -348,7 +342,7 @@ namespace FendaTor
                 }
             }
             m_sidepanel.SetVisibilities();
-            this.m_sidepanel.ShowFWUpdateHintCheck();            
+            m_sidepanel.ShowFWUpdateHintCheck();            
         }
 
         /* Instructions for several connected devices (depending on device type: Wheel Base, USB Pedals, USB Shifter, USB Handbrake) */
@@ -376,7 +370,7 @@ namespace FendaTor
                 var messageBoxResult = MessageBox.Show(strMsg, "FendaTor", MessageBoxButton.YesNo, MessageBoxImage.Warning);
                 if (MessageBoxResult.Yes == messageBoxResult)
                 {
-                    Util.RegistryValueSet(@"SOFTWARE\Fanatec Endor AG\FanatecWheel", "IsManualUpdateEnableOnStartup", 1, RegistryValueKind.DWord);
+                    Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "IsManualUpdateEnableOnStartup", 1, RegistryValueKind.DWord);
                     Util.FirmwareManagerLaunch();
                     // This ends the process at once rather than closing the window. The registry
                     // value is written first so the firmware manager can read it on its start.
@@ -396,7 +390,7 @@ namespace FendaTor
                 var messageBoxResult = MessageBox.Show(strMsg, "FendaTor", MessageBoxButton.YesNo, MessageBoxImage.Warning);
                 if (MessageBoxResult.Yes == messageBoxResult)
                 {
-                    Util.RegistryValueSet(@"SOFTWARE\Fanatec Endor AG\FanatecWheel", "IsManualUpdateEnableOnStartup", 1, RegistryValueKind.DWord);
+                    Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "IsManualUpdateEnableOnStartup", 1, RegistryValueKind.DWord);
                     Util.FirmwareManagerLaunch();
                     Environment.Exit(0);
                 }
@@ -801,7 +795,7 @@ namespace FendaTor
             this.PrivateThreadDeviceSettingsEventExit();
 
             /* Show next available device */
-            TopAvailableDeviceHighlightSet(EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.WHEEL);
+            TopAvailableDeviceHighlightSet(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.WHEEL);
 
             m_device.Hid.Col01.DeviceStateChanged -= UpdateGuiMainContent;
             m_device.Release();
@@ -830,7 +824,7 @@ namespace FendaTor
             }
 
             /* Show next available device */
-            TopAvailableDeviceHighlightSet(EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.PEDAL);
+            TopAvailableDeviceHighlightSet(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.PEDAL);
 
             m_deviceUsbPedals.Release();
             m_deviceUsbPedals = null;
@@ -858,7 +852,7 @@ namespace FendaTor
             }
 
             /* Show next available device */
-            TopAvailableDeviceHighlightSet(EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.SHIFTER);
+            TopAvailableDeviceHighlightSet(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.SHIFTER);
 
             m_deviceUsbShifter.Release();
             m_deviceUsbShifter = null;
@@ -886,7 +880,7 @@ namespace FendaTor
             }
 
             /* Show next available device */
-            TopAvailableDeviceHighlightSet(EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.HANDBRAKE);
+            TopAvailableDeviceHighlightSet(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.HANDBRAKE);
 
             m_deviceUsbHandbrake.Release();
             m_deviceUsbHandbrake = null;
@@ -1053,7 +1047,7 @@ namespace FendaTor
 
             if (null == m_device)
             {
-                this.TopAvailableDeviceHighlightSet(EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.WHEEL);
+                this.TopAvailableDeviceHighlightSet(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.WHEEL);
                 return;
             }
 
@@ -1172,9 +1166,9 @@ namespace FendaTor
             // stays true on the side panel. Later detections only leave the hint in place.
             if (!m_sidepanel.ShowDriverUpdateHint)
             {
-                if(!this.m_sidepanel.isFWNotificationSeen)
+                if(!m_sidepanel.isFWNotificationSeen)
                 {
-                    this.m_sidepanel.isFWNotificationSeen = true;
+                    m_sidepanel.isFWNotificationSeen = true;
                     this.ReSetHighlights();
                     MainContent.Content = m_pageUpdate;
                     m_sidepanel.IsFirmwareUpdatHighlight = true;
@@ -1213,15 +1207,15 @@ namespace FendaTor
             */
         public void TopAvailableDeviceHighlightSet(UInt32 DeviceTypeRemoved)
         {
-            if ((EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.SHIFTER == DeviceTypeRemoved) && (false == m_sidepanel.IsUsbShifterHighlight))
+            if ((WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.SHIFTER == DeviceTypeRemoved) && (false == m_sidepanel.IsUsbShifterHighlight))
             {
                 return; /* Not the active device, keep nothing changes. */
 	        }
-            if ((EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.HANDBRAKE == DeviceTypeRemoved) && (false == m_sidepanel.IsUsbHandbrakeHighlight))
+            if ((WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.HANDBRAKE == DeviceTypeRemoved) && (false == m_sidepanel.IsUsbHandbrakeHighlight))
             {
                 return; /* Not the active device, keep nothing changes. */
             }
-            if ((EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.PEDAL == DeviceTypeRemoved) && (false == m_sidepanel.IsUsbPedalsHighlight))
+            if ((WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.PEDAL == DeviceTypeRemoved) && (false == m_sidepanel.IsUsbPedalsHighlight))
             {
                 return; /* Not the active device, keep nothing changes. */
             }
@@ -1229,7 +1223,7 @@ namespace FendaTor
             // The slot of the removed device is still filled when this runs, because each Release
             // method calls here before setting its field to null. The type checks skip that device
             // so it is never chosen as the next page.
-            if ((null != m_device) && (EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.WHEEL != DeviceTypeRemoved))
+            if ((null != m_device) && (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.WHEEL != DeviceTypeRemoved))
             {
                 this.ReSetHighlights();
                 m_sidepanel.IsWheelBaseHighlight = true;
@@ -1238,7 +1232,7 @@ namespace FendaTor
             }
 
             /* Wheelbase not there, bring UsbPedals to focus */
-            if ((null != m_deviceUsbPedals) && (EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.PEDAL != DeviceTypeRemoved))
+            if ((null != m_deviceUsbPedals) && (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.PEDAL != DeviceTypeRemoved))
             {
                 this.ReSetHighlights();
                 m_sidepanel.IsUsbPedalsHighlight = true;
@@ -1247,7 +1241,7 @@ namespace FendaTor
             }
 
             /* Wheelbase and UsbPedals not there, bring UsbShifter to focus */
-            if ((null != m_deviceUsbShifter) && (EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.SHIFTER != DeviceTypeRemoved))
+            if ((null != m_deviceUsbShifter) && (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.SHIFTER != DeviceTypeRemoved))
             {
                 this.ReSetHighlights();
                 m_sidepanel.IsUsbShifterHighlight = true;
@@ -1256,7 +1250,7 @@ namespace FendaTor
             }
 
             /* All the rest is not there, UsbHandbrake - if available. */
-            if ((null != m_deviceUsbHandbrake) && (EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_DEVICE_TYPE.HANDBRAKE != DeviceTypeRemoved))
+            if ((null != m_deviceUsbHandbrake) && (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.HANDBRAKE != DeviceTypeRemoved))
             {
                 this.ReSetHighlights();
                 m_sidepanel.IsUsbHandbrakeHighlight = true;
@@ -1437,11 +1431,11 @@ namespace FendaTor
         {
             if (true == this.chkDoNotShowUpdateFailedAgain.IsChecked)
             {
-                Util.RegistryValueSet(@"SOFTWARE\Fanatec Endor AG\FanatecWheel", "DoNotShowUpdateFailedAgain", 1, RegistryValueKind.DWord);
+                Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "DoNotShowUpdateFailedAgain", 1, RegistryValueKind.DWord);
             }
             else
             {
-                Util.RegistryValueSet(@"SOFTWARE\Fanatec Endor AG\FanatecWheel", "DoNotShowUpdateFailedAgain", 0, RegistryValueKind.DWord);
+                Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "DoNotShowUpdateFailedAgain", 0, RegistryValueKind.DWord);
             }
 
             this.ppuUpdateCheckFailed.Visibility = Visibility.Collapsed;
@@ -1563,8 +1557,8 @@ namespace FendaTor
             }
 
             /* Device may have flags which are not available/cannot be set (WheelBaseType.UNINITIALIZED and ProductId=0) */
-            if ((EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.UNINITIALIZED == m_device.Sdk.WheelBaseType) ||
-                (EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.UNKNOWN == m_device.Sdk.WheelBaseType) )
+            if ((WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.UNINITIALIZED == m_device.Sdk.WheelBaseType) ||
+                (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.UNKNOWN == m_device.Sdk.WheelBaseType) )
             {
                 // The install attempt needs a nonzero product id. With a product id of 0 nothing
                 // is tried, but the method still returns true so the wheel is treated as
@@ -1599,9 +1593,9 @@ namespace FendaTor
 
             // && binds tighter than ||, so this reads as (PWC <= type <= CSR) or (type > MAX).
             // Both ranges count as unsupported wheel bases.
-            if ((EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.PWC <= m_device.Sdk.WheelBaseType)  && 
-                (EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.CSR >= m_device.Sdk.WheelBaseType)  ||
-                 EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_WHEEL_TYPE.MAX  < m_device.Sdk.WheelBaseType)
+            if ((WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.PWC <= m_device.Sdk.WheelBaseType)  && 
+                (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSR >= m_device.Sdk.WheelBaseType)  ||
+                 WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.MAX  < m_device.Sdk.WheelBaseType)
             {
                 /* Connected Wheel cannot be controlled by FCP, device will not be created */
                 this.PrivateDeviceWheelRelease();
@@ -1630,8 +1624,8 @@ namespace FendaTor
         {
             if (null != m_deviceUsbPedals)
             {
-                if ((EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_PEDALSTYPE.UNKNOWN == m_deviceUsbPedals.Sdk.PedalsType) ||
-                    (EndorFanatecSdkDll.FanatecSdkLibAdapter.FS_PEDALSTYPE.MAX     == m_deviceUsbPedals.Sdk.PedalsType))
+                if ((WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_PEDALSTYPE.UNKNOWN == m_deviceUsbPedals.Sdk.PedalsType) ||
+                    (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_PEDALSTYPE.MAX     == m_deviceUsbPedals.Sdk.PedalsType))
                 {
                     /* Connected Pedals via USB, cannot be controlled by FCP, device will not be created */
                     this.PrivateDeviceUsbPedalsRelease();

@@ -77,7 +77,7 @@ namespace FendaTor
             MainWindow.m_device.Hid.Col01.updateGui += UpdateGui;
 
             // Refreshing: Pedals variant
-            lstPedalsVariant.ItemsSource = MainWindow.m_device.Sdk.ListPedalsVariant;
+            lstPedalsVariant.ItemsSource = MainWindow.m_device.ListPedalsVariant;
             // This must run after ItemsSource is set, because it selects the variant by index in
             // lstPedalsVariant.
             PrivatePedalsVariantUpdate();
@@ -122,7 +122,7 @@ namespace FendaTor
             Style styleBaseToggleButton = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
 
             // Define styles via device type.
-            if (MainWindow.isPodiumPedals)
+            if (MainWindow.m_device.isPodiumPedals)
             {
                 // Define Podium family styles.
                 styleBaseSlider = (Style)Application.Current.Resources["PodiumSliderStyle"];
@@ -130,7 +130,7 @@ namespace FendaTor
                 styleBaseButton = (Style)Application.Current.Resources["PodiumButtonStyle"];
                 styleBaseToggleButton = (Style)Application.Current.Resources["PodiumToggleButtonStyle"];
             }
-            else if (MainWindow.isClubSportPedals)
+            else if (MainWindow.m_device.isClubSportPedals)
             {
                 // Define ClubSport family styles.
                 styleBaseSlider = (Style)Application.Current.Resources["ClubSportSliderStyle"];
@@ -138,7 +138,7 @@ namespace FendaTor
                 styleBaseButton = (Style)Application.Current.Resources["ClubSportButtonStyle"];
                 styleBaseToggleButton = (Style)Application.Current.Resources["ClubSportToggleButtonStyle"];
             }
-            else if (MainWindow.isCSLPedals)
+            else if (MainWindow.m_device.isCSLPedals)
             {
                 // Define CSL family styles.
                 styleBaseSlider = (Style)Application.Current.Resources["CSLSliderStyle"];
@@ -330,21 +330,21 @@ namespace FendaTor
             ///////////////////////////////////////////////////////////////////////////////////////
 
             // Set default values
-            double pedalGas = MainWindow.m_deviceStateData.lAxisZ;
+            double pedalGas = MainWindow.m_device.DeviceStateData.lAxisZ;
             // Axis mapping: throttle reads Z, brake reads Rz, clutch reads Y, and handbrake reads
             // Slider.
-            double pedalBrake = MainWindow.m_deviceStateData.lAxisRz;
-            double pedalClutch = MainWindow.m_deviceStateData.lAxisY;
+            double pedalBrake = MainWindow.m_device.DeviceStateData.lAxisRz;
+            double pedalClutch = MainWindow.m_device.DeviceStateData.lAxisY;
             double pedalHandbrake;
 
             if (MainWindow.m_device.Sdk.IsWheelBaseHandbrakeConnected)
             {
                 // Jalnerio WheelBase handbrake module detected.
-                pedalHandbrake = MainWindow.m_deviceStateData.Slider;
+                pedalHandbrake = MainWindow.m_device.DeviceStateData.Slider;
             }
             else
             {
-                pedalHandbrake = MainWindow.m_deviceStateData.Slider;
+                pedalHandbrake = MainWindow.m_device.DeviceStateData.Slider;
             }
 
             // Set default values
@@ -358,9 +358,9 @@ namespace FendaTor
                 // With combined pedals on, gas and brake are forced to 0xFFFF so their bars show 0
                 // %. The clutch bar moves to the Rz axis, and the combined bar reads the Y axis.
                 pedalBrake = 0xFFFF;
-                pedalClutch = MainWindow.m_deviceStateData.lAxisRz;
-                pedalHandbrake = MainWindow.m_deviceStateData.Slider;
-                pedalCombined = MainWindow.m_deviceStateData.lAxisY;
+                pedalClutch = MainWindow.m_device.DeviceStateData.lAxisRz;
+                pedalHandbrake = MainWindow.m_device.DeviceStateData.Slider;
+                pedalCombined = MainWindow.m_device.DeviceStateData.lAxisY;
             }
 
             // Changed: Not to read but to write the Slider (sldThrottle) controls value solely when it has been modified by the user
@@ -478,39 +478,39 @@ namespace FendaTor
             switch (((Button)sender).Name)
             {
                 case "btnThrottleMax":
-                    MainWindow.m_device.Sdk.CommandWheelConfig.PedalsViaWbSingleAxisCalibration(0, 1);
+                    MainWindow.m_device.Sdk.PedalsViaWbSingleAxisCalibration(0, 1);
                     break;
 
                 case "btnThrottleMin":
-                    MainWindow.m_device.Sdk.CommandWheelConfig.PedalsViaWbSingleAxisCalibration(0, 0);
+                    MainWindow.m_device.Sdk.PedalsViaWbSingleAxisCalibration(0, 0);
                     break;
 
                 case "btnBrakeMax":
-                    MainWindow.m_device.Sdk.CommandWheelConfig.PedalsViaWbSingleAxisCalibration(1, 1);
+                    MainWindow.m_device.Sdk.PedalsViaWbSingleAxisCalibration(1, 1);
                     break;
 
                 case "btnBrakeMin":
-                    MainWindow.m_device.Sdk.CommandWheelConfig.PedalsViaWbSingleAxisCalibration(1, 0);
+                    MainWindow.m_device.Sdk.PedalsViaWbSingleAxisCalibration(1, 0);
                     break;
 
                 case "btnClutchMax":
-                    MainWindow.m_device.Sdk.CommandWheelConfig.PedalsViaWbSingleAxisCalibration(2, 1);
+                    MainWindow.m_device.Sdk.PedalsViaWbSingleAxisCalibration(2, 1);
                     break;
 
                 case "btnClutchMin":
-                    MainWindow.m_device.Sdk.CommandWheelConfig.PedalsViaWbSingleAxisCalibration(2, 0);
+                    MainWindow.m_device.Sdk.PedalsViaWbSingleAxisCalibration(2, 0);
                     break;
 
                 case "btnHandbrakeMax":
                 // Two buttons calibrate the handbrake: one in the handbrake group and one in the
                 // limit calibration panel. Both must stay listed here.
                 case "btnCalHandbrakeMax":
-                    MainWindow.m_device.Sdk.CommandWheelConfig.PedalsViaWbSingleAxisCalibration(3, 1);
+                    MainWindow.m_device.Sdk.PedalsViaWbSingleAxisCalibration(3, 1);
                     break;
 
                 case "btnHandbrakeMin":
                 case "btnCalHandbrakeMin":
-                    MainWindow.m_device.Sdk.CommandWheelConfig.PedalsViaWbSingleAxisCalibration(3, 0);
+                    MainWindow.m_device.Sdk.PedalsViaWbSingleAxisCalibration(3, 0);
                     break;
             }
         }
@@ -617,13 +617,13 @@ namespace FendaTor
             MainWindow.m_sidepanel.PicPedals = selectedVariant.PicDeviceVariant;
 
             // Save selected variant to user settings.
-            MainWindow.m_device.Sdk.SavePedalsVariant(lstPedalsVariant.SelectedIndex, false, false);
+            MainWindow.m_device.SavePedalsVariant(lstPedalsVariant.SelectedIndex, false, false);
 
             // Update analog pedals device family (SDK).
             MainWindow.m_device.PedalsDeviceFamilySet();
 
             // Update analog pedals device family (Resources).
-            MainWindow.SetDeviceFamilyPedals(MainWindow.m_device);
+            MainWindow.m_device.SetDeviceFamilyPedals();
 
             // Apply logo style
             ApplyLogoStyle();
@@ -643,10 +643,10 @@ namespace FendaTor
             }
 
             // Check list count
-            if (MainWindow.m_device.Sdk.ListPedalsVariant.Count > 0)
+            if (MainWindow.m_device.ListPedalsVariant.Count > 0)
             {
                 // Load and save setup to use.
-                int variantIndex = MainWindow.m_device.Sdk.LoadPedalsVariant(false, false);
+                int variantIndex = MainWindow.m_device.LoadPedalsVariant(false, false);
 
                 // Select variant ComboBox
                 lstPedalsVariant.SelectedIndex = variantIndex;

@@ -8,12 +8,7 @@ using System.Threading;
 using Microsoft.Win32;
 using System.Windows.Threading;
 
-using EndorFanatecSdkDll;
-using OSVersionLib;
-using NVModuleLib;
-using FanatecLedFeedback;
-using FanatecDisplayLcd;
-using FanatecPedalSettings;
+using WelmeniaJalnerioSdkDll;
 using RaldeVex;
 
 using System.Web.Helpers;
@@ -187,7 +182,7 @@ namespace FendaTor
             {
                 // Legacy analog pedals keep the CSPV3 logo. Any type not listed keeps the default
                 // logo.
-                if (FanatecSdkLibAdapter.FS_PEDALSTYPE.ANALOG == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
+                if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.ANALOG == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
                 {
                     if (MainWindow.m_deviceUsbPedals.Sdk.IsUsbPedalsLegacy)
                     {
@@ -198,50 +193,50 @@ namespace FendaTor
                         logoStyle = (Style)Application.Current.Resources["LogoCSLP_Style"];
                     }
                 }
-                else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
+                else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
                 {
                     logoStyle = (Style)Application.Current.Resources["LogoCSPV3_Style"];
                 }
-                else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
+                else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
                 {
                     logoStyle = (Style)Application.Current.Resources["LogoCSLEPLC_Style"];
                 }
-                else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
+                else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
                 {
                     logoStyle = (Style)Application.Current.Resources["LogoCSLPLCK_Style"];
                 }
-                else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEP == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
+                else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEP == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
                 {
                     logoStyle = (Style)Application.Current.Resources["LogoCSLEP_Style"];
                 }
-                else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2 == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
+                else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2 == MainWindow.m_deviceUsbPedals.Sdk.PedalsType)
                 {
                     logoStyle = (Style)Application.Current.Resources["LogoCSLEPLCv2_Style"];
                 }
             }
             else
             {
-                if (FanatecSdkLibAdapter.FS_PEDALSTYPE.ANALOG == MainWindow.m_device.Sdk.PedalsType)
+                if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.ANALOG == MainWindow.m_device.Sdk.PedalsType)
                 {
                     logoStyle = (Style)Application.Current.Resources["LogoCSLP_Style"];
                 }
-                else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == MainWindow.m_device.Sdk.PedalsType)
+                else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSPV3 == MainWindow.m_device.Sdk.PedalsType)
                 {
                     logoStyle = (Style)Application.Current.Resources["LogoCSPV3_Style"];
                 }
-                else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC == MainWindow.m_device.Sdk.PedalsType)
+                else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC == MainWindow.m_device.Sdk.PedalsType)
                 {
                     logoStyle = (Style)Application.Current.Resources["LogoCSLEPLC_Style"];
                 }
-                else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK == MainWindow.m_device.Sdk.PedalsType)
+                else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK == MainWindow.m_device.Sdk.PedalsType)
                 {
                     logoStyle = (Style)Application.Current.Resources["LogoCSLPLCK_Style"];
                 }
-                else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEP == MainWindow.m_device.Sdk.PedalsType)
+                else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEP == MainWindow.m_device.Sdk.PedalsType)
                 {
                     logoStyle = (Style)Application.Current.Resources["LogoCSLEP_Style"];
                 }
-                else if (FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2 == MainWindow.m_device.Sdk.PedalsType)
+                else if (JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2 == MainWindow.m_device.Sdk.PedalsType)
                 {
                     logoStyle = (Style)Application.Current.Resources["LogoCSLEPLCv2_Style"];
                 }
@@ -436,9 +431,9 @@ namespace FendaTor
                 {
                     // Only these three types use the 16-bit brake scale. Other load-cell types
                     // stay on the 4090 scale below.
-                    if ((MainWindow.m_deviceUsbPedals.Sdk.PedalsType == FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK) ||
-                        (MainWindow.m_deviceUsbPedals.Sdk.PedalsType == FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2) ||
-                        (MainWindow.m_deviceUsbPedals.Sdk.PedalsType == FanatecSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC))
+                    if ((MainWindow.m_deviceUsbPedals.Sdk.PedalsType == JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLPLCK) ||
+                        (MainWindow.m_deviceUsbPedals.Sdk.PedalsType == JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPV2) ||
+                        (MainWindow.m_deviceUsbPedals.Sdk.PedalsType == JalnerioSdkLibAdapter.FS_PEDALSTYPE.CSLEPLC))
                     {
                         double v_MaxBrakeLC = 65353;      // Decimal(65353)
                         double v_DifBrakeLC = 6553.5;     // Decimal(6553.5)
@@ -533,42 +528,42 @@ namespace FendaTor
             switch (((Button)sender).Name)
             {
                 case "btnThrottleMax":
-                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(FanatecSdkLibAdapter.PEDAL_AXIS.GAS, FanatecSdkLibAdapter.PEDAL_AXIS_POSITION.MAX);
+                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(JalnerioSdkLibAdapter.PEDAL_AXIS.GAS, JalnerioSdkLibAdapter.PEDAL_AXIS_POSITION.MAX);
                     TimerCalibrationStart();
                     break;
 
                 case "btnThrottleMin":
-                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(FanatecSdkLibAdapter.PEDAL_AXIS.GAS, FanatecSdkLibAdapter.PEDAL_AXIS_POSITION.MIN);
+                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(JalnerioSdkLibAdapter.PEDAL_AXIS.GAS, JalnerioSdkLibAdapter.PEDAL_AXIS_POSITION.MIN);
                     TimerCalibrationStart();
                     break;
 
                 case "btnBrakeMax":
-                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(FanatecSdkLibAdapter.PEDAL_AXIS.BRAKE, FanatecSdkLibAdapter.PEDAL_AXIS_POSITION.MAX);
+                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(JalnerioSdkLibAdapter.PEDAL_AXIS.BRAKE, JalnerioSdkLibAdapter.PEDAL_AXIS_POSITION.MAX);
                     TimerCalibrationStart();
                     break;
 
                 case "btnBrakeMin":
-                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(FanatecSdkLibAdapter.PEDAL_AXIS.BRAKE, FanatecSdkLibAdapter.PEDAL_AXIS_POSITION.MIN);
+                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(JalnerioSdkLibAdapter.PEDAL_AXIS.BRAKE, JalnerioSdkLibAdapter.PEDAL_AXIS_POSITION.MIN);
                     TimerCalibrationStart();
                     break;
 
                 case "btnClutchMax":
-                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(FanatecSdkLibAdapter.PEDAL_AXIS.CLUTCH, FanatecSdkLibAdapter.PEDAL_AXIS_POSITION.MAX);
+                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(JalnerioSdkLibAdapter.PEDAL_AXIS.CLUTCH, JalnerioSdkLibAdapter.PEDAL_AXIS_POSITION.MAX);
                     TimerCalibrationStart();
                     break;
 
                 case "btnClutchMin":
-                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(FanatecSdkLibAdapter.PEDAL_AXIS.CLUTCH, FanatecSdkLibAdapter.PEDAL_AXIS_POSITION.MIN);
+                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(JalnerioSdkLibAdapter.PEDAL_AXIS.CLUTCH, JalnerioSdkLibAdapter.PEDAL_AXIS_POSITION.MIN);
                     TimerCalibrationStart();
                     break;
 
                 case "btnHandbrakeMax":
-                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(FanatecSdkLibAdapter.PEDAL_AXIS.HANDBRAKE, FanatecSdkLibAdapter.PEDAL_AXIS_POSITION.MAX);
+                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(JalnerioSdkLibAdapter.PEDAL_AXIS.HANDBRAKE, JalnerioSdkLibAdapter.PEDAL_AXIS_POSITION.MAX);
                     TimerCalibrationStart();
                     break;
 
                 case "btnHandbrakeMin":
-                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(FanatecSdkLibAdapter.PEDAL_AXIS.HANDBRAKE, FanatecSdkLibAdapter.PEDAL_AXIS_POSITION.MIN);
+                    MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.AxisCalibrate(JalnerioSdkLibAdapter.PEDAL_AXIS.HANDBRAKE, JalnerioSdkLibAdapter.PEDAL_AXIS_POSITION.MIN);
                     TimerCalibrationStart();
                     break;
             }
@@ -730,7 +725,7 @@ namespace FendaTor
         private void btnUsbAdapterModeChange_Click(object sender, RoutedEventArgs e)
         {
             // This runs on a single click with no confirmation.
-            MainWindow.m_deviceUsbPedals.Sdk.UsbAdapterBootloaderModeSet(FanatecSdkLibAdapter.FS_DEVICE_TYPE.PEDAL);
+            MainWindow.m_deviceUsbPedals.Sdk.UsbAdapterBootloaderModeSet(JalnerioSdkLibAdapter.FS_DEVICE_TYPE.PEDAL);
         }
     }
 }

@@ -1,4 +1,4 @@
-using WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter;
+using static WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter;
 using RaldeVex;
 using System;
 using System.Windows;
@@ -6,12 +6,6 @@ using System.Windows.Controls;
 
 namespace FendaTor
 {
-    /// <summary>
-    /// Same parameters as a routed click handler, so the help link's click can be forwarded
-    /// unchanged to whoever hosts this page.
-    /// </summary>
-    public delegate void DelegatePageHelpEventLinkClick(object sender, RoutedEventArgs e);
-
     /// <summary>
     /// Interaction logic for pageForceFeedbackTest.xaml
     /// </summary>
@@ -336,7 +330,7 @@ namespace FendaTor
                 return;
             }
 
-            DeviceStateData deviceStateData = MainWindow.m_device.DeviceStateData;
+            RaldeVex.Win32.DEVICE_STATE deviceStateData = MainWindow.m_device.DeviceStateData;
         }
 
         private void UpdateGuiWheelButtonCol01Style()

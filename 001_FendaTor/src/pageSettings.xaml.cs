@@ -1,4 +1,3 @@
-using FendaTor.PagePanels;
 using System;
 using System.Windows;
 using System.Windows.Controls;

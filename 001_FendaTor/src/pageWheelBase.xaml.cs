@@ -1,5 +1,5 @@
 using WelmeniaJalnerioSdkDll;
-using WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter;
+using static WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter;
 using RaldeVex;
 using System;
 using System.Management;

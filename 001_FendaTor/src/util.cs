@@ -1,4 +1,4 @@
-using EndorFanatecSdkDll;
+using WelmeniaJalnerioSdkDll;
 using Microsoft.Win32;
 using System;
 using System.IO;
@@ -37,7 +37,7 @@ namespace FendaTor
                         foreach (string KeyName in DriverPack.GetSubKeyNames())
                         {
                             if (DriverPack.OpenSubKey(KeyName).GetValue("DisplayName") != null &&
-                            string.Equals(DriverPack.OpenSubKey(KeyName).GetValue("DisplayName").ToString(), "FANATEC driver package"))
+                            string.Equals(DriverPack.OpenSubKey(KeyName).GetValue("DisplayName").ToString(), "JALNERIO driver package"))
                             {
                                 string[] temp = DriverPack.OpenSubKey(KeyName).GetValue("DisplayVersion").ToString().Split('.');
                                 if (temp.Length == 0)
@@ -249,7 +249,7 @@ namespace FendaTor
                         foreach (string KeyName in DriverPack.GetSubKeyNames())
                         {
                             if (DriverPack.OpenSubKey(KeyName).GetValue("DisplayName") != null &&
-                            string.Equals(DriverPack.OpenSubKey(KeyName).GetValue("DisplayName").ToString(), "FANATEC driver package"))
+                            string.Equals(DriverPack.OpenSubKey(KeyName).GetValue("DisplayName").ToString(), "JALNERIO driver package"))
                             {
                                 // The uninstall subkey name is returned as it stands. The repair
                                 // step parses it as a GUID and refuses it otherwise.
@@ -293,7 +293,7 @@ namespace FendaTor
                                     // Every child of each product key is checked, so the entry
                                     // holding DisplayName is found without knowing its name.
                                     if ((UserInstallerKey.OpenSubKey(KeyName).GetValue("DisplayName") != null) &&
-                                        string.Equals(UserInstallerKey.OpenSubKey(KeyName).GetValue("DisplayName").ToString(), "FANATEC driver package"))
+                                        string.Equals(UserInstallerKey.OpenSubKey(KeyName).GetValue("DisplayName").ToString(), "JALNERIO driver package"))
                                     {
                                         // Returns the LocalPackage value, which is the path of the
                                         // cached package file, not a directory.
@@ -523,7 +523,7 @@ namespace FendaTor
         /// </summary>
         /// <param name="tempQrVer"></param>
         /// <returns></returns>
-        public static bool EufeQrFirmwareVersionGet(ref FanatecSdkLibAdapter.FS_FIRMWARE_VERSION tempQrVer)
+        public static bool EufeQrFirmwareVersionGet(ref JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION tempQrVer)
         {
             bool bReturn = false;
             #region ApplicationStart
@@ -596,7 +596,7 @@ namespace FendaTor
         /// <param name="IsExtension"></param>
         /// <param name="IsSwVideo"></param>
         /// <returns></returns>
-        public static bool EufeSwFirmwareVersionGet(ref FanatecSdkLibAdapter.FS_FIRMWARE_VERSION tempSwVer, bool IsExtension, bool IsSwVideo = false)
+        public static bool EufeSwFirmwareVersionGet(ref JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION tempSwVer, bool IsExtension, bool IsSwVideo = false)
         {
             UtilLogger.Log("Util::EufeSwFirmwareVersionGet IsExtension: " + IsExtension.ToString()); // Debug Only
             bool bReturn = false;

@@ -53,9 +53,10 @@ namespace RalvaTia
 
         /// <summary>
         /// Without hasMultiTLC the checkbox is forced unchecked and disabled, so a button click
-        /// sets bReloadTuningMenu to false.
+        /// sets bReloadTuningMenu to false. bFanWarningShow shows the fan note of a motor update;
+        /// without bShowTuningMenuReload the checkbox is unchecked and hidden.
         /// </summary>
-        public DlgUpdatePrompt(string Header, string Content, int iMessageBoxButton, int iDelayToProceed, int MessageLevel, bool hasMultiTLC)
+        public DlgUpdatePrompt(string Header, string Content, int iMessageBoxButton, int iDelayToProceed, int MessageLevel, bool hasMultiTLC, bool bFanWarningShow, bool bShowTuningMenuReload)
         {
             InitializeComponent();
 
@@ -72,6 +73,11 @@ namespace RalvaTia
                 chkTuningMenuSave.Opacity = 0.5;
                 chkTuningMenuSave.Content += Environment.NewLine + "(Available only in CSLE PS4, CSW V2.5 and" + Environment.NewLine + "Direct Drive wheel bases)";
             }
+            if (!bShowTuningMenuReload) {
+                chkTuningMenuSave.IsChecked = false;
+                chkTuningMenuSave.Visibility = Visibility.Collapsed;
+            }
+            txtFanWarning.Visibility = bFanWarningShow ? Visibility.Visible : Visibility.Collapsed;
 
             MessageBoxSettingsSet(iMessageBoxButton, iDelayToProceed, MessageLevel);
         }

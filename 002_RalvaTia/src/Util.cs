@@ -1,13 +1,14 @@
 using System;
 using System.Xml;
 using System.Diagnostics;
+using System.IO;
 using Microsoft.Win32;
 
 namespace RalvaTia 
 {
     public static class Util
     {
-        public static int DriverVersionGet()
+        public static string DriverVersionGet()
         {
             UtilLogger.Log("Util::DriverVersionGet >> ");
 
@@ -46,7 +47,7 @@ namespace RalvaTia
                 UtilLogger.Log("Util::DriverVersionGet failed! " + e.ToString());
             }
             UtilLogger.Log("Util::DriverVersionGet << ");
-            return Value - 10;
+            return (Value - 10).ToString();
         }
 
         /// <summary>
@@ -111,10 +112,11 @@ namespace RalvaTia
             }
         }
         /// <summary>
-        /// Writes a DWORD under HKLM, which needs write access to that key. A missing subkey is not
-        /// created: the null key throws, and the exception is logged and swallowed.
+        /// Writes a value of the given kind under HKLM, which needs write access to that key. A
+        /// missing subkey is not created: the null key throws, and the exception is logged and
+        /// swallowed.
         /// </summary>
-        public static void RegistryValueSet(string Subkey, string Name, int Value)
+        public static void RegistryValueSet(string Subkey, string Name, object Value, RegistryValueKind ValueKind)
         {
             if (String.IsNullOrEmpty(Subkey) || String.IsNullOrEmpty(Name))
             {
@@ -125,7 +127,7 @@ namespace RalvaTia
             try
             {
                 RegistryKey regPath = Registry.LocalMachine.OpenSubKey(Subkey, true);
-                regPath.SetValue(Name, Value, RegistryValueKind.DWord);
+                regPath.SetValue(Name, Value, ValueKind);
                 regPath.Close();
                 UtilLogger.Log(@"Util::RegistryValueSet | Subkey: " + Subkey + "Name: " + Name + "Value: " + Value.ToString());
             }
@@ -206,6 +208,138 @@ namespace RalvaTia
                 UtilLogger.Log("FirmwareManager::ChangelogTopGet error: " + Environment.NewLine + e.ToString());
                 message = "A problem has been encountered while reading changelog." + Environment.NewLine;
             }
+        }
+
+        /// <summary>
+        /// Display name of the driver package whose uninstall entry DriverVersionGet reads.
+        /// </summary>
+        public static string DriverNameGet()
+        {
+            return "JALNERIO driver package";
+        }
+
+        /// <summary>
+        /// Creates the log folder under %PUBLIC%, which UtilLogger.Initialize and LogsCollect
+        /// write into. An existing folder is left as it is.
+        /// </summary>
+        public static void AppDataFolderInitialize()
+        {
+            try
+            {
+                Directory.CreateDirectory(System.Environment.ExpandEnvironmentVariables("%PUBLIC%") + @"\Jalnerio Logs");
+            }
+            catch (Exception e)
+            {
+                UtilLogger.Log("Util::AppDataFolderInitialize failed! " + e.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Name of the part that a JalnerioDevice.CDC_MODE value puts into update mode.
+        /// </summary>
+        public static string UpdateModeStringNameGet(byte mode)
+        {
+            if (JalnerioDevice.CDC_MODE.MOTOR == mode)
+                return "Wheel Base Motor";
+            else if (JalnerioDevice.CDC_MODE.WQR == mode)
+                return "Quick Release";
+            else if (JalnerioDevice.CDC_MODE.STEERING_WHEEL == mode)
+                return "Steering Wheel";
+            else if (JalnerioDevice.CDC_MODE.BUTTON_MODULE == mode)
+                return "Button Module";
+            else if (JalnerioDevice.CDC_MODE.STEERING_WHEEL_USB == mode)
+                return "Steering Wheel (USB)";
+            else if (JalnerioDevice.CDC_MODE.STEERING_WHEEL_VIDEO_USB == mode)
+                return "Steering Wheel Video (USB)";
+            return "Unknown (" + mode + ")";
+        }
+
+        /// <summary>
+        /// Current firmware version of the Quick Release (QR) of an EUFE wheel base. The EUFE
+        /// updater is started with "241", writes the version to the registry value EufeFwVerQR as
+        /// "a.b.c.d.s", and the value is read after at most 2 s, also when the updater has not
+        /// ended by then.
+        /// </summary>
+        public static bool EufeQrFirmwareVersionGet(ref WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION tempQrVer)
+        {
+            return PrivateEufeFirmwareVersionGet("241", "EufeFwVerQR", ref tempQrVer);
+        }
+
+        /// <summary>
+        /// Current firmware version of the steering wheel (242, EufeFwVerSW), its extension module
+        /// (243, EufeFwVerSWEXT) or its video (244, EufeFwVerVideo), read like
+        /// EufeQrFirmwareVersionGet. IsSwVideo wins over IsExtension. IsUsb reads a steering wheel
+        /// attached to the PC by USB instead of through the wheel base. An all-zero version counts
+        /// as not read.
+        /// </summary>
+        public static bool EufeSwFirmwareVersionGet(ref WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION tempSwVer, bool IsExtension, bool IsSwVideo, bool IsUsb)
+        {
+            UtilLogger.Log("Util::EufeSwFirmwareVersionGet IsExtension: " + IsExtension + ", IsSwVideo: " + IsSwVideo + ", IsUsb: " + IsUsb);
+
+            bool bReturn = false;
+            if (IsSwVideo)
+            {
+                bReturn = PrivateEufeFirmwareVersionGet("244 0 1", "EufeFwVerVideo", ref tempSwVer);
+            }
+            else if (IsExtension)
+            {
+                bReturn = PrivateEufeFirmwareVersionGet("243", "EufeFwVerSWEXT", ref tempSwVer);
+            }
+            else
+            {
+                bReturn = PrivateEufeFirmwareVersionGet((IsUsb) ? "242 0 1" : "242", "EufeFwVerSW", ref tempSwVer);
+            }
+
+            if (bReturn && 0 == tempSwVer.Major && 0 == tempSwVer.Minor && 0 == tempSwVer.Patch && 0 == tempSwVer.Revision && 0 == tempSwVer.Status)
+            {
+                UtilLogger.Log("Util::EufeSwFirmwareVersionGet bReturn = false!");
+                bReturn = false;
+            }
+            return bReturn;
+        }
+
+        private static bool PrivateEufeFirmwareVersionGet(string Arguments, string ValueName, ref WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION tempVer)
+        {
+            bool bReturn = false;
+            try
+            {
+                ProcessStartInfo processInfo = new ProcessStartInfo();
+                processInfo.CreateNoWindow = false;
+                processInfo.UseShellExecute = false;
+                processInfo.FileName = "FirmwareUpdaterEufe.exe";
+                processInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                processInfo.Arguments = Arguments;
+                using (Process process = Process.Start(processInfo))
+                {
+                    UtilLogger.Log("Util::PrivateEufeFirmwareVersionGet " + Arguments + " Process.Started!");
+                    if (!process.WaitForExit(2000))
+                    {
+                        UtilLogger.Log("Util::PrivateEufeFirmwareVersionGet Process WaitForExit false!");
+                    }
+                }
+
+                // Fewer than five parts leave tempVer untouched and give false.
+                object value = RegistryValueGet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", ValueName);
+                if (null != value)
+                {
+                    string[] fwVer = value.ToString().Trim('\0').Split('.');
+                    if (fwVer.Length >= 5)
+                    {
+                        tempVer.Major = Convert.ToUInt16(fwVer[0]);
+                        tempVer.Minor = Convert.ToUInt16(fwVer[1]);
+                        tempVer.Patch = Convert.ToUInt16(fwVer[2]);
+                        tempVer.Revision = Convert.ToUInt16(fwVer[3]);
+                        tempVer.Status = Convert.ToUInt16(fwVer[4]);
+                        bReturn = true;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                UtilLogger.Log("Util::PrivateEufeFirmwareVersionGet " + Arguments + " failed! " + e.ToString());
+                return false;
+            }
+            return bReturn;
         }
     }
 }

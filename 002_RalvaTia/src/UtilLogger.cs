@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 
 
 
@@ -16,7 +19,7 @@ namespace RalvaTia
         /// <summary>
         /// Initialize log file name and header
         /// </summary>
-        public static void Initialize(int DriverVersion)
+        public static void Initialize(string DriverVersion)
         {
             // The Jalnerio Logs folder under %PUBLIC% must already exist, because File.Open does not
             // create directories and throws if it is missing. Append mode requires write-only
@@ -70,10 +73,70 @@ namespace RalvaTia
         }
 
         /// <summary>
+        /// Log with flush: bFlush (set for errors the user is shown) writes the text to the file
+        /// at once, so a following LogsCollect finds it there.
+        /// </summary>
+        public static void Log(string message, bool bFlush)
+        {
+            Log(message);
+            if (bFlush && null != m_LogFileWriter)
+            {
+                m_LogFileWriter.Flush();
+            }
+        }
+
+        /// <summary>
+        /// Copies the *.log and *.txt files of the log folder into
+        /// Compressed\JalnerioDiag_&lt;date&gt;_&lt;time&gt;.zip and opens the Compressed folder. Failures
+        /// are logged and give false.
+        /// </summary>
+        public static bool LogsCollect()
+        {
+            string LogFolder = System.Environment.ExpandEnvironmentVariables("%PUBLIC%") + @"\Jalnerio Logs";
+            string CompressedFolder = LogFolder + @"\Compressed";
+            string LogName = "JalnerioDiag_" + DateTime.Now.ToString(@"dd-MM-yyyy_HH-mm-ss", CultureInfo.InvariantCulture);
+            string LogPath = LogFolder + @"\" + LogName;
+
+            if (null != m_LogFileWriter)
+            {
+                m_LogFileWriter.Flush();
+            }
+
+            try
+            {
+                Directory.CreateDirectory(CompressedFolder);
+                Directory.CreateDirectory(LogPath);
+
+                foreach (string file in Directory.GetFiles(LogFolder, "*.log").Concat(Directory.GetFiles(LogFolder, "*.txt")))
+                {
+                    // FileShare.ReadWrite lets this read the log that is still open for writing.
+                    using (FileStream source = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    using (FileStream dest = File.Create(LogPath + @"\" + Path.GetFileName(file)))
+                    {
+                        source.CopyTo(dest);
+                    }
+                }
+
+                System.IO.Compression.ZipFile.CreateFromDirectory(LogPath, CompressedFolder + @"\" + LogName + ".zip");
+                Directory.Delete(LogPath, true);
+
+                //Open the compressed folder to show the collected logs
+                Process.Start(CompressedFolder);
+            }
+            catch (Exception ex)
+            {
+                Log("UtilLogger::LogsCollect failed! " + ex.ToString(), true);
+                return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
         /// splash screen data
         /// </summary>
         /// <param name="DriverVersion"></param>
-        private static void HeaderSet(int DriverVersion)
+        private static void HeaderSet(string DriverVersion)
         {
             if (null == m_LogFileWriter)
             {
@@ -81,7 +144,7 @@ namespace RalvaTia
             }
             m_LogFileWriter.Write("-------------------------------------------------------------------" + Environment.NewLine);
             m_LogFileWriter.Write("JALNERIO Firmware Updater Wizard" + Environment.NewLine);
-            m_LogFileWriter.Write("Driver Version: " + DriverVersion.ToString() + Environment.NewLine);
+            m_LogFileWriter.Write("Driver Version: " + DriverVersion + Environment.NewLine);
             // DateTime.Now gives local time in the current culture's format.
             m_LogFileWriter.Write("Call Date: " + System.DateTime.Now.ToString() + Environment.NewLine);
             m_LogFileWriter.Write("-------------------------------------------------------------------" + Environment.NewLine);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Win32;
+using static RalvaTia.Win32;
 using System.Windows;
 using System.Runtime.InteropServices;
 
@@ -105,7 +105,7 @@ namespace RalvaTia
 
             FSDevNotification.SubscribeDeviceInterface(m_frmMainHandle, hidGuid, out m_hDeviceInterface);
             
-            if (true ==FSDevNotification.FindDeviceFromGuid(hidGuid, out strDeviceList))
+            if (true ==FSDevNotification.FindDeviceFromGuid(hidGuid, ref strDeviceList))
             {
                 // Counting non-null entries and indexing from 0 assumes they sit together at the
                 // front of the array.

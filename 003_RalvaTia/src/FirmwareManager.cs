@@ -3,8 +3,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Threading;
 using System.IO;
-using Util;
-using Win32;
 
 
 namespace RalvaTia
@@ -103,7 +101,7 @@ namespace RalvaTia
             for (; i < MaxWaitInSeconds; i++)
             {
                 System.Threading.Thread.Sleep(1000);
-                if (true == Util.Util.UtilProcessFind(ProcessName, ref Updater)) // TRUE if the process has been found
+                if (true == Util.UtilProcessFind(ProcessName, ref Updater)) // TRUE if the process has been found
                 {
                     UtilLogger.Log("waiting for " + ProcessName + " exit...", false);
                     Updater.WaitForExit();
@@ -127,7 +125,7 @@ namespace RalvaTia
         public bool IsUpdaterRunning(string ProcessName)
         {
             Process Updater = new Process();
-            bool UpdaterIsFound = Util.Util.UtilProcessFind(ProcessName, ref Updater); ;
+            bool UpdaterIsFound = Util.UtilProcessFind(ProcessName, ref Updater); ;
 
             if (false == UpdaterIsFound)
             {
@@ -351,24 +349,24 @@ namespace RalvaTia
         {
             // The flag is stored as a DWORD of 1 or 0.
             int value = (true == bEnable) ? 1 : 0;
-            Util.Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "ManualFirmwareUpdate", value, Microsoft.Win32.RegistryValueKind.DWord);
+            Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "ManualFirmwareUpdate", value, Microsoft.Win32.RegistryValueKind.DWord);
             UtilLogger.Log("FirmwareManager::ManualFirmwareUpdateFlagSet bEnable=" + bEnable, false);
         }
 
         public void FirmwareDowngradeLevelSet(int level)
         {
-            Util.Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "DowngradeLevel", level, Microsoft.Win32.RegistryValueKind.DWord);
+            Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "DowngradeLevel", level, Microsoft.Win32.RegistryValueKind.DWord);
             UtilLogger.Log("FirmwareManager::FirmwareDowngradeLevelSet FirmwareDowngradeLevelSet=" + level, false);
         }
         public void UsbAdapterModeSet(int PID)
         {
-            Util.Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "UsbAdapterMode", PID, Microsoft.Win32.RegistryValueKind.DWord);
+            Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "UsbAdapterMode", PID, Microsoft.Win32.RegistryValueKind.DWord);
             UtilLogger.Log("FirmwareManager::UsbAdapterModeSet UsbAdapterMode=" + PID, false);
         }
 
         public void BentleyVideoFilePathSet(String path)
         {
-            Util.Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "VideoFile", path, Microsoft.Win32.RegistryValueKind.String);
+            Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "VideoFile", path, Microsoft.Win32.RegistryValueKind.String);
             UtilLogger.Log("FirmwareManager::BentleyVideoFilePathSet path=" + path, false);
         }
         /// <summary>
@@ -377,7 +375,7 @@ namespace RalvaTia
         /// </summary>
         public bool IsMessageBoxDelayDisabled()
         {
-            object objValue = Util.Util.RegistryValueGet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "DelayDisabled");
+            object objValue = Util.RegistryValueGet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "DelayDisabled");
 
             UtilLogger.Log("FirmwareManager::IsMessageBoxDelayDisabled disabled=" + objValue, false);
 
@@ -399,7 +397,7 @@ namespace RalvaTia
         /// </summary>
         public bool IsManualUpdateEnableOnStartup()
         {
-            object objValue = Util.Util.RegistryValueGet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "IsManualUpdateEnableOnStartup");
+            object objValue = Util.RegistryValueGet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "IsManualUpdateEnableOnStartup");
 
             UtilLogger.Log("FirmwareManager::IsManualUpdateEnableOnStartup objValue=" + objValue, false);
 
@@ -418,7 +416,7 @@ namespace RalvaTia
         public void ManualUpdateDisableOnStartup()
         {
             // Writes 0, so the next IsManualUpdateEnableOnStartup returns false.
-            Util.Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "IsManualUpdateEnableOnStartup", 0, Microsoft.Win32.RegistryValueKind.DWord);
+            Util.RegistryValueSet(@"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel", "IsManualUpdateEnableOnStartup", 0, Microsoft.Win32.RegistryValueKind.DWord);
         }
 
         public void MessageTMV2Show(Window winOwner)

@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using FendaTor;
 using FS_WHEEL_SWTYPE = WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE;
 using FS_WHEEL_SW_MODULETYPE = WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_SW_MODULETYPE;
 using FS_WHEEL_BASETYPE = WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_BASETYPE;
@@ -70,12 +69,7 @@ namespace RalvaTia
         #region CONSTRUCTOR
         public MainWindow()
         {
-            if (m_FirmwareManager.IsCurrentInstanceRunning())
-            {
-                Util.UtilExistingInstanceShow();
-                Application.Current.Shutdown();
-                return;
-            }
+            // The single-instance check runs in App.OnStartup, before this window is created.
 
             // Affecting webbrowser -> make sure this is before webbrowser
             Directory.SetCurrentDirectory(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));

@@ -47,6 +47,25 @@ public static bool IsWheelRimRumbleMotorsActive(uint RimType)
 
 }
 
+/// <summary>
+/// Podium DD bases: base type PDD1 to PDD2 (by enum order), or wheel type DD10, DD10_PS4 or DD20.
+/// </summary>
+public static bool IsWheelBasePodiumDD(uint BaseType, uint WheelType)
+{
+    if (BaseType >= WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_BASETYPE.PDD1 && BaseType <= WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_BASETYPE.PDD2)
+    {
+        return true;
+    }
+    if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType ||
+        WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10_PS4 == WheelType ||
+        WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType)
+    {
+        return true;
+    }
+    return false;
+
+}
+
 public static bool IsShifterModeHConnected(uint WheelBaseShifterState)
 {
     if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_SHIFTERSTATE.MODE_HPATTERN == WheelBaseShifterState)
@@ -153,7 +172,11 @@ public static string UsbAdapterProductNameGet(int ProductId)
     return sUsbAdapterProductName;
 }
 
-public static string PicWheelBaseGet(uint WheelType)
+/// <summary>
+/// BaseType is not needed for the picture: DeviceInfoGet already maps the wheel type of a CSWV25
+/// report from its base type.
+/// </summary>
+public static string PicWheelBaseGet(uint WheelType, uint BaseType)
 {
 
     string sImage;
@@ -242,13 +265,13 @@ public static string PicWheelBaseMotorGet(bool bCanFirmwareUpdateWheelMotor, uin
     }
     return sImage;
 }
-public static string PicWheelRimGet(uint RimType, byte IsRimButtonModuleConnected, bool bButtonModuleIgnore = false)
+public static string PicWheelRimGet(uint RimType, byte IsRimButtonModuleConnected, bool IsRimButtonModuleCompatible, bool bButtonModuleIgnore = false)
 {
     string sImage;
 
-    // The module test comes before every rim type, so an attached button module replaces the rim
-    // picture unless bButtonModuleIgnore is set.
-    if ((0 != (IsRimButtonModuleConnected)) && false == bButtonModuleIgnore)
+    // The module test comes before every rim type, so an attached button module on a rim that
+    // takes one replaces the rim picture unless bButtonModuleIgnore is set.
+    if ((0 != (IsRimButtonModuleConnected)) && IsRimButtonModuleCompatible && false == bButtonModuleIgnore)
     {
         sImage = "Image/DEVICE_RIM/PBME.jpg";
     }
@@ -462,7 +485,10 @@ public static string PicXboxToPcWheelRimGet(uint XboModeSwType, bool IsBMEPrevio
         return "Image/XBO_TO_PC/TIP_RUHX_XBO.jpg";
     }
 }
-public static string PicPs4ToPcWheelRimGet(uint WheelType)
+/// <summary>
+/// BaseType is not needed for the picture, for the same reason as in PicWheelBaseGet.
+/// </summary>
+public static string PicPs4ToPcWheelRimGet(uint WheelType, uint BaseType)
 {
     if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.CSLEPS4 == ((uint)WheelType))
     {
@@ -480,6 +506,18 @@ public static string PicPs4ToPcWheelRimGet(uint WheelType)
     {
         return "Image/PS4_TO_PC/TIP_PS4_TO_PC_MODE_CSL.jpg";
     }
+}
+
+/// <summary>
+/// The video rim (PSWBENT) shows its rim picture while it is attached by USB.
+/// </summary>
+public static string PicWheelRimVideoGet(bool IsWheelRimVideoConnected)
+{
+    if (IsWheelRimVideoConnected)
+    {
+        return "Image/DEVICE_RIM/SW3.jpg";
+    }
+    return "Image/DEVICE_RIM/BLANK.jpg";
 }
 
 /// <summary>
