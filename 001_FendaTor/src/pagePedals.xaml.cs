@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using RaldeVex;
 using FendaTor.Properties;
 using System.Windows.Threading;
@@ -347,6 +348,15 @@ namespace FendaTor
                 txtHandbrakeCombined.Text = percentage.ToString() + "%";
             }
 
+        }
+
+        /// <summary>
+        /// BRF, BRG and BLI write their values through their bindings; letting go of one sends the
+        /// tuning menu values to the device.
+        /// </summary>
+        private void sldTmParam_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelTuningMenu?.CmdParamSliderChanged.Execute(null);
         }
 
         private void btnTestCommand_Click(object sender, RoutedEventArgs e)

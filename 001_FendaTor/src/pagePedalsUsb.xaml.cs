@@ -96,6 +96,14 @@ namespace FendaTor
             TimerCalibrationStart();
         }
 
+        /// <summary>
+        /// CmdUsbGainChange parses its parameter as an integer, so the gain is passed as one.
+        /// </summary>
+        private void sldBRFUsb_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_deviceUsbPedals?.Sdk.CmdUsbGainChange.Execute((int)sldBRFUsb.Value);
+        }
+
         private void ApplyDeviceFamilyStyles()
         {
             // Defaults

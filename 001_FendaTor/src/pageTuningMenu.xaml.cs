@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Interop;
 namespace FendaTor
 {
@@ -334,6 +335,29 @@ namespace FendaTor
             gbxPedalSettings.Opacity = IsEnabled ? 1.0 : 0.5;
             gbxOtherSettings.Opacity = IsEnabled ? 1.0 : 0.5;
             pnlTmReset.Visibility = IsEnabled ? Visibility.Collapsed : Visibility.Visible;
+        }
+
+        /// <summary>
+        /// The tuning menu sliders write their values through their bindings; letting go of one
+        /// sends them to the device. With only USB pedals there is no tuning menu.
+        /// </summary>
+        private void sldTmParam_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelTuningMenu?.CmdParamSliderChanged.Execute(null);
+        }
+
+        /// <summary>
+        /// CmdCBPSet and CmdUsbGainChange parse their parameter as an integer, so the value is
+        /// passed as one.
+        /// </summary>
+        private void sldCBP_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.CmdCBPSet.Execute((int)sldCBP.Value);
+        }
+
+        private void sldUsbBRF_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_deviceUsbPedals?.Sdk.CmdUsbGainChange.Execute((int)sldUsbBRF.Value);
         }
 
         private void tgbSettingsModeToggle_Unchecked(object sender, RoutedEventArgs e)

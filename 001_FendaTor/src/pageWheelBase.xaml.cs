@@ -6,6 +6,7 @@ using System.Management;
 using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 
 
@@ -271,6 +272,23 @@ namespace FendaTor
                 }
             }
         }
+        /// <summary>
+        /// The tuning menu sliders write their values through their bindings; letting go of one
+        /// sends them to the device. A base without tuning menu has no WheelTuningMenu.
+        /// </summary>
+        private void sldTmParam_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_device.Sdk.WheelTuningMenu?.CmdParamSliderChanged.Execute(null);
+        }
+
+        /// <summary>
+        /// CmdSetSenNoTM parses its parameter as an integer, so the angle is passed as one.
+        /// </summary>
+        private void sldSENNoTM_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_device.Sdk.CmdSetSenNoTM.Execute((int)sldSENNoTM.Value);
+        }
+
         private void btnTestCommand_Click(object sender, RoutedEventArgs e)
         {
             var buttonSender = (Button)sender;

@@ -547,19 +547,19 @@ namespace FendaTor
                         return;
 
                     // Get selected button for Hotkey
-                    cboMouseHotkey.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedHotkey.Button;
+                    cboMouseHotkey.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedHotkey.Button;
 
                     // Configure Axes
-                    cboMouseAxisX.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedXAxis.Button;
-                    cboMouseAxisY.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedYAxis.Button;
+                    cboMouseAxisX.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedXAxis.Button;
+                    cboMouseAxisY.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedYAxis.Button;
 
                     // Configure Buttons
-                    cboMouseLeftClick.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedLeftClick.Button;
-                    cboMouseMiddleClick.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedMiddleClick.Button;
-                    cboMouseRightClick.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedRightClick.Button;
+                    cboMouseLeftClick.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedLeftClick.Button;
+                    cboMouseMiddleClick.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedMiddleClick.Button;
+                    cboMouseRightClick.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedRightClick.Button;
 
                     // Configure Wheel
-                    cboMouseWheel.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedWheelAxis.Button;
+                    cboMouseWheel.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedWheelAxis.Button;
 
                     UpdateLayout();
                 }), DispatcherPriority.Normal, null);
@@ -2318,6 +2318,70 @@ namespace FendaTor
             MainWindow.m_device.Sdk.WheelMouseEmulation.SetDefault();
             UpdateGuiMouse();
             UpdateLayout();
+        }
+
+        /// <summary>
+        /// The tuning menu sliders write their values through their bindings; letting go of one
+        /// sends them to the device.
+        /// </summary>
+        private void sldTmParam_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelTuningMenu?.CmdParamSliderChanged.Execute(null);
+        }
+
+        /// <summary>
+        /// CmdCBPSet parses its parameter as an integer, so the value is passed as one.
+        /// </summary>
+        private void sldCBP_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.CmdCBPSet.Execute((int)sldCBP.Value);
+        }
+
+        /// <summary>
+        /// Each mouse combo writes the chosen name into its Selected* entry through its binding;
+        /// the model's command then resolves the name and sends the mapping when it changed.
+        /// </summary>
+        private void cboMouseHotkey_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdHotkeyChanged.Execute(null);
+        }
+
+        private void cboMouseLeftClick_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdLeftClickChanged.Execute(null);
+        }
+
+        private void cboMouseRightClick_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdRightClickChanged.Execute(null);
+        }
+
+        private void cboMouseMiddleClick_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdMiddleClickChanged.Execute(null);
+        }
+
+        private void cboMouseAxisX_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdXAxisChanged.Execute(null);
+        }
+
+        private void cboMouseAxisY_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdYAxisChanged.Execute(null);
+        }
+
+        private void cboMouseWheel_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdMiddleAxisChanged.Execute(null);
+        }
+
+        /// <summary>
+        /// The speed reaches MouseSpeed through the binding; letting go of the slider sends it.
+        /// </summary>
+        private void sldMouseCursorSpeed_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdMouseSpeedChanged.Execute(null);
         }
 
         private void lnkSwHelp_Click(object sender, RoutedEventArgs e)

@@ -404,13 +404,13 @@ namespace FendaTor
             {
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    cboMouseHotkey.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedHotkey.Button;
-                    cboMouseAxisX.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedXAxis.Button;
-                    cboMouseAxisY.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedYAxis.Button;
-                    cboMouseLeftClick.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedLeftClick.Button;
-                    cboMouseMiddleClick.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedMiddleClick.Button;
-                    cboMouseRightClick.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedRightClick.Button;
-                    cboMouseWheel.SelectedItem = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedWheelAxis.Button;
+                    cboMouseHotkey.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedHotkey.Button;
+                    cboMouseAxisX.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedXAxis.Button;
+                    cboMouseAxisY.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedYAxis.Button;
+                    cboMouseLeftClick.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedLeftClick.Button;
+                    cboMouseMiddleClick.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedMiddleClick.Button;
+                    cboMouseRightClick.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedRightClick.Button;
+                    cboMouseWheel.SelectedValue = MainWindow.m_device.Sdk.WheelMouseEmulation.SelectedWheelAxis.Button;
                     this.UpdateLayout();
                 }), DispatcherPriority.Normal);
             }
@@ -1918,6 +1918,67 @@ namespace FendaTor
             MainWindow.m_device.Sdk.WheelMouseEmulation.SetDefault();
             this.UpdateGuiMouse();
             UpdateLayout();
+        }
+
+        /// <summary>
+        /// CmdSetSenNoTM and CmdCBPSet parse their parameter as an integer, so the value is passed
+        /// as one.
+        /// </summary>
+        private void sldSENNoTM_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.CmdSetSenNoTM.Execute((int)sldSENNoTM.Value);
+        }
+
+        private void sldCBP_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.CmdCBPSet.Execute((int)sldCBP.Value);
+        }
+
+        /// <summary>
+        /// Each mouse combo writes the chosen name into its Selected* entry through its binding;
+        /// the model's command then resolves the name and sends the mapping when it changed.
+        /// </summary>
+        private void cboMouseHotkey_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdHotkeyChanged.Execute(null);
+        }
+
+        private void cboMouseLeftClick_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdLeftClickChanged.Execute(null);
+        }
+
+        private void cboMouseRightClick_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdRightClickChanged.Execute(null);
+        }
+
+        private void cboMouseMiddleClick_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdMiddleClickChanged.Execute(null);
+        }
+
+        private void cboMouseAxisX_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdXAxisChanged.Execute(null);
+        }
+
+        private void cboMouseAxisY_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdYAxisChanged.Execute(null);
+        }
+
+        private void cboMouseWheel_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdMiddleAxisChanged.Execute(null);
+        }
+
+        /// <summary>
+        /// The speed reaches MouseSpeed through the binding; letting go of the slider sends it.
+        /// </summary>
+        private void sldMouseCursorSpeed_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelMouseEmulation?.CmdMouseSpeedChanged.Execute(null);
         }
 
         private void lnkSwHelp_Click(object sender, RoutedEventArgs e)
