@@ -326,7 +326,7 @@ namespace BravoTor
                         // The cbSize written above follows SP_DEVICE_INTERFACE_DETAIL_DATA: 8 on
                         // 64-bit, and 4 plus the char size on 32-bit. DevicePath starts right
                         // after that 4-byte cbSize field.
-                        IntPtr ptr = new IntPtr(detailDataBuffer.ToInt32() + 4);
+                        IntPtr ptr = new IntPtr(detailDataBuffer.ToInt64() + 4);
                         devicePathName[memberIndex] = Marshal.PtrToStringAuto(ptr);
 
                         if (detailDataBuffer != IntPtr.Zero)
