@@ -29,7 +29,7 @@ namespace FendaTor
             }
 
             // UtilLogger.Initialize does not create its folder.
-            Directory.CreateDirectory(Environment.ExpandEnvironmentVariables("%PUBLIC%") + "\\Jalnerio Logs");
+            Directory.CreateDirectory(DIR.LOGFOLDER);
 
             MainWindow mainWindow = new MainWindow();
             mainWindow.Show();

@@ -549,7 +549,7 @@ namespace FendaTor
                     // GET FwVerQR
                     using (RegistryKey pKeyLocalMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default))
                     {
-                        string sKeyLocalMachineSubkey = @"SOFTWARE\Fanatec Endor AG\FanatecWheel";
+                        string sKeyLocalMachineSubkey = @"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel";
                         using (RegistryKey RegistryKeyFanatecWheel = pKeyLocalMachine.OpenSubKey(sKeyLocalMachineSubkey))
                         {
                             if (RegistryKeyFanatecWheel != null)
@@ -634,7 +634,7 @@ namespace FendaTor
                     // GET FwVerSW , FwVerSWEXT
                     using (RegistryKey pKeyLocalMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default))
                     {
-                        string sKeyLocalMachineSubkey = @"SOFTWARE\Fanatec Endor AG\FanatecWheel";
+                        string sKeyLocalMachineSubkey = @"SOFTWARE\Jalnerio Welmenia AG\JalnerioWheel";
                         using (RegistryKey RegistryKeyFanatecWheel = pKeyLocalMachine.OpenSubKey(sKeyLocalMachineSubkey))
                         {
                             if (RegistryKeyFanatecWheel != null)
