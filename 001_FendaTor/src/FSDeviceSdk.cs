@@ -2629,7 +2629,7 @@ namespace FendaTor
             }
             set
             {
-                m_SEN = (byte)value;
+                m_SEN = value;
                 NotifyPropertyChanged("SEN");
             }
         }

@@ -579,7 +579,7 @@ namespace FendaTor
             if (MainWindow.m_deviceUsbPedals != null)
             {
                 IsPedalsConnectedViaUsb = MainWindow.m_deviceUsbPedals.Sdk.IsPedalsConnectedViaUsb;
-                FirmwareVersionPedals = MainWindow.m_deviceUsbPedals.Sdk.FirmwareVersionPedals;
+                FirmwareVersionPedals = MainWindow.m_deviceUsbPedals.Sdk.FirmwareVersionUsbPedals;
                 FirmwareVersionUsbPedals = MainWindow.m_deviceUsbPedals.Sdk.FirmwareVersionUsbPedals;
                 if (MainWindow.m_device == null)
                 {

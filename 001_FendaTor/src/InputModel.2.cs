@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 
 namespace FendaTor
 {
-  public class InputModel
+  public class InputModel : INotifyPropertyChanged
   {
     public string Button
     {
