@@ -14,7 +14,6 @@ namespace FendaTor
         #region Private members
 
         private IntPtr m_pCmdUsbPedals = IntPtr.Zero;
-        private JalnerioSdkLibAdapter.FS_DEVICE_INFO m_DevicePedalsInfo;
         /// <summary>
         /// The SDK has no read-back of the brake gain: the last gain sent is kept here, starting at
         /// the slider's default.
@@ -35,11 +34,11 @@ namespace FendaTor
         public FSCplCommandUsbPedalsConfig(IntPtr pCmdUsbPedals, JalnerioSdkLibAdapter.FS_DEVICE_INFO DevicePedalsInfo)
         {
             m_pCmdUsbPedals = pCmdUsbPedals;
-            m_DevicePedalsInfo = DevicePedalsInfo;
         }
 
         /// <summary>
-        /// true switches the pedals to calibration (manual) mode, false back to automatic.
+        /// true switches the pedals to automatic calibration, false to manual (FSDeviceSdk passes
+        /// the opposite of its manual-mode flag).
         /// </summary>
         public bool CalibrationModeSet(bool IsEnabled)
         {

@@ -216,7 +216,8 @@ namespace FendaTor
 
         /// <summary>
         /// Shifter input is one of the H-pattern gears (buttons 12 to 19) or a sequential button:
-        /// 28 and 29, or the paddles 4 and 5 while they are mapped to the sequential shifter.
+        /// 28 and 29, and the paddles 4 and 5 while they are mapped to the sequential shifter
+        /// (as pageShifter draws them).
         /// </summary>
         public static bool IsShifterInputSet(bool IsShifterPaddlesAsShifterSQEnabled, bool[] buttonState)
         {
@@ -228,9 +229,9 @@ namespace FendaTor
                 }
             }
 
-            if (IsShifterPaddlesAsShifterSQEnabled)
+            if (IsShifterPaddlesAsShifterSQEnabled && (buttonState[4] || buttonState[5]))
             {
-                return (buttonState[4] || buttonState[5]);
+                return true;
             }
             return (buttonState[28] || buttonState[29]);
         }
@@ -360,11 +361,13 @@ namespace FendaTor
             {
                 case DIRECTION.NORTH_EAST:      return 45;
                 case DIRECTION.NORTH_EAST_EAST: return 67;
+                case 2:                         return 90;  // east: the hat value, DIRECTION has no name for it
                 case DIRECTION.SOUTH_EAST_EAST: return 112;
                 case DIRECTION.SOUTH_EAST:      return 135;
                 case DIRECTION.SOUTH:           return 180;
                 case DIRECTION.SOUTH_WEST:      return 225;
                 case DIRECTION.SOUTH_WEST_WEST: return 247;
+                case 6:                         return 270; // west
                 case DIRECTION.NORTH_WEST_WEST: return 292;
                 case DIRECTION.NORTH_WEST:      return 315;
                 default:                        return 0;

@@ -34,7 +34,8 @@ namespace FendaTor
         public static FSSidePanel m_sidepanel;
         public static FSWebUpdate m_WebUpdate;
         /// <summary>
-        /// Pedals system config byte of the wheel, parsed by FSDevice.SystemConfigParse.
+        /// Pedals system config byte that pagePedalsNoTm parses through FSDevice.SystemConfigParse;
+        /// nothing in this program reads it from the device, so it stays 0.
         /// </summary>
         public static int m_SystemConfig;
         /// <summary>

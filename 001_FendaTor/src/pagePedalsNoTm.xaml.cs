@@ -74,7 +74,7 @@ namespace FendaTor
             };
 
             // Observer pattern: Register callback function to "updateGui" delegate.
-            MainWindow.m_device.Hid.Col01.updateGui += UpdateGui;
+            MainWindow.m_device.Hid.Col01.DeviceStateChanged += UpdateGui;
 
             // Refreshing: Pedals variant
             lstPedalsVariant.ItemsSource = MainWindow.m_device.ListPedalsVariant;
@@ -104,7 +104,7 @@ namespace FendaTor
             }
 
             // Observer pattern: Unregister callback function to "updateGui" delegate.
-            MainWindow.m_device.Hid.Col01.updateGui -= UpdateGui;
+            MainWindow.m_device.Hid.Col01.DeviceStateChanged -= UpdateGui;
         }
 
         /******************************************************************************************/

@@ -40,6 +40,7 @@ namespace FendaTor
 
             // reenable collect logs
             MainWindow.m_sidepanel.CollectLogsEnabled = true;
+            MainWindow.m_sidepanel.PropertyChanged += SidePanel_PropertyChanged;
 
             // start the tray app thread
             MainWindow.m_sidepanel.StartTrayAppThread();
@@ -129,8 +130,17 @@ namespace FendaTor
             // Pairs with StartTrayAppThread in Page_Loaded, so the tray helper runs only while the
             // page is loaded.
             MainWindow.m_sidepanel.StopTrayAppThread();
+            MainWindow.m_sidepanel.PropertyChanged -= SidePanel_PropertyChanged;
 
         } //Page_Unloaded(...)
+
+        /// <summary>
+        /// The side panel's log collection state drives the buttons and texts of UpdateGui.
+        /// </summary>
+        private void SidePanel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            UpdateGui();
+        }
         #endregion
 
         #region Events

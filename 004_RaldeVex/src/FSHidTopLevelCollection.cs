@@ -27,7 +27,6 @@ namespace RaldeVex
         public event DelegateGetDeviceState ReceiveData;
         public event DelegateGetDeviceStateRaw ReceiveDataRaw;
         public event DelegateDeviceStateChanged DeviceStateChanged;
-        public event DelegateUpdateGui updateGui;
         
         private bool[] bButtonStates = new bool[MAX_BUTTON];
 

@@ -527,22 +527,22 @@ namespace WelmeniaJalnerioSdkDll
 
         public static int FSWheelBootloaderModeSet(IntPtr pCmdWheel)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, "FSWheelBootloaderModeSet", device => device.BootloaderMode = true);
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         public static int FSWheelButtonModuleDetectionRefresh(IntPtr pCmdWheel)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, "FSWheelButtonModuleDetectionRefresh", null);
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         public static int FSWheelCDCModeSet(IntPtr pCmdWheel, byte Mode)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, "FSWheelCDCModeSet " + Mode, device => device.CdcMode = Mode);
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         public static int FSWheelCenterCalibrate(IntPtr pCmdWheel)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, "FSWheelCenterCalibrate", null);
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         public static int FSWheelClutchBitePointGet(IntPtr pCmdWheel, ref int ClutchBitePoint)
@@ -574,20 +574,14 @@ namespace WelmeniaJalnerioSdkDll
         }
 
         /// <summary>
-        /// Takes a 64-byte output report: kept in LastHidCommand and counted in HidCommandCount.
+        /// Takes a 64-byte output report.
         /// </summary>
         public static int FSWheelHidCommandSend(IntPtr pCmdWheel, IntPtr pReport)
         {
             if (IntPtr.Zero == pReport)
                 return ERROR_INVALID_PARAMETER;
 
-            byte[] report = new byte[64];
-            Marshal.Copy(pReport, report, 0, report.Length);
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null, device =>
-            {
-                device.LastHidCommand = report;
-                device.HidCommandCount++;
-            });
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         public static int FSWheelIsSettingEnabled(IntPtr pCmdWheel, int Setting, ref int IsEnabled)
@@ -625,12 +619,12 @@ namespace WelmeniaJalnerioSdkDll
 
         public static int FSWheelMotorSensorCalibrate(IntPtr pCmdWheel)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, "FSWheelMotorSensorCalibrate", device => device.MotorSensorCalibrated = true);
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         public static int FSWheelMotorSensorCalibrationErase(IntPtr pCmdWheel)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, "FSWheelMotorSensorCalibrationErase", device => device.MotorSensorCalibrated = false);
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         /// <summary>
@@ -682,27 +676,27 @@ namespace WelmeniaJalnerioSdkDll
 
         public static int FSWheelOperationHoursCounterReportEnable(IntPtr pCmdWheel, bool Enable)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, "FSWheelOperationHoursCounterReportEnable " + Enable, device => device.OperationHoursReportEnabled = Enable);
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         public static int FSWheelOperationHoursCounterReportTrigger(IntPtr pCmdWheel)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, "FSWheelOperationHoursCounterReportTrigger", null);
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         public static int FSWheelShifterCalibrate(IntPtr pCmdWheel, bool Store)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, "FSWheelShifterCalibrate " + Store, null);
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         public static int FSWheelSystemReportTrigger(IntPtr pCmdWheel)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, "FSWheelSystemReportTrigger", null);
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         public static int FSWheelUsbReportTrigger(IntPtr pCmdWheel, int Report)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, "FSWheelUsbReportTrigger " + Report, null);
+            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
         #endregion
@@ -717,12 +711,12 @@ namespace WelmeniaJalnerioSdkDll
             if (Axis < 0 || Axis > 3 || Position < 0 || Position > 1)
                 return ERROR_INVALID_PARAMETER;
 
-            return Command(pCmdPeripheral, FS_INTERFACETYPE.WHEEL_PERIPHERAL, "FSWheelPeripheralAxisCalibrate " + Axis + " " + Position, device => device.AxisCalibrated[Axis, Position] = true);
+            return Command(pCmdPeripheral, FS_INTERFACETYPE.WHEEL_PERIPHERAL, null);
         }
 
         public static int FSWheelPeripheralBootloaderModeSet(IntPtr pCmdPeripheral)
         {
-            return Command(pCmdPeripheral, FS_INTERFACETYPE.WHEEL_PERIPHERAL, "FSWheelPeripheralBootloaderModeSet", device => device.BootloaderMode = true);
+            return Command(pCmdPeripheral, FS_INTERFACETYPE.WHEEL_PERIPHERAL, null);
         }
 
         public static int FSWheelPeripheralCalibrationModeSet(IntPtr pCmdPeripheral, bool Enable)
@@ -743,7 +737,6 @@ namespace WelmeniaJalnerioSdkDll
                 if (0 != Gear && (Gear < 0x80 || Gear >= 0x80 + device.GearCalibrated.Length))
                     return ERROR_INVALID_PARAMETER;
 
-                device.Commands.Add("FSWheelPeripheralGearCalibrate " + Gear);
                 if (0 != Gear)
                 {
                     device.GearCalibrated[Gear - 0x80] = true;
@@ -801,7 +794,7 @@ namespace WelmeniaJalnerioSdkDll
             if (Size <= 0)
                 return ERROR_INVALID_PARAMETER;
 
-            return Command(pCmdFullForce, FS_INTERFACETYPE.FULL_FORCE, null, device => device.FfSampleBufferSize = Size);
+            return Command(pCmdFullForce, FS_INTERFACETYPE.FULL_FORCE, null);
         }
 
         /// <summary>
@@ -812,12 +805,11 @@ namespace WelmeniaJalnerioSdkDll
             if (Count <= 0 || SampleRate <= 0 || null == Samples || Samples.Length < Count)
                 return ERROR_INVALID_PARAMETER;
 
-            return Command(pCmdFullForce, FS_INTERFACETYPE.FULL_FORCE, null, device =>
+            return Command(pCmdFullForce, FS_INTERFACETYPE.FULL_FORCE, device =>
             {
                 FfDrain(device);
                 device.FfSampleRate = SampleRate;
                 device.FfSamplesBuffered += Count;
-                device.FfSamplesTotal += Count;
                 device.FfPlaying = true;
             });
         }
@@ -828,7 +820,7 @@ namespace WelmeniaJalnerioSdkDll
         public static int FSFfGetBufferedSampleCount(IntPtr pCmdFullForce)
         {
             long buffered = 0;
-            Command(pCmdFullForce, FS_INTERFACETYPE.FULL_FORCE, null, device =>
+            Command(pCmdFullForce, FS_INTERFACETYPE.FULL_FORCE, device =>
             {
                 FfDrain(device);
                 buffered = device.FfSamplesBuffered;
@@ -838,7 +830,7 @@ namespace WelmeniaJalnerioSdkDll
 
         public static int FSFfSamplePlayStop(IntPtr pCmdFullForce, bool Flush)
         {
-            return Command(pCmdFullForce, FS_INTERFACETYPE.FULL_FORCE, null, device =>
+            return Command(pCmdFullForce, FS_INTERFACETYPE.FULL_FORCE, device =>
             {
                 FfDrain(device);
                 device.FfSamplesBuffered = Flush ? 0 : device.FfSamplesBuffered;
@@ -918,13 +910,9 @@ namespace WelmeniaJalnerioSdkDll
             });
         }
 
-        /// <summary>
-        /// Copies all user setups to SavedTuningMenu (the device's permanent memory).
-        /// </summary>
         public static int FSTmDataSave(IntPtr pCmdTuningMenu)
         {
-            return Command(pCmdTuningMenu, FS_INTERFACETYPE.TUNING_MENU, "FSTmDataSave", device =>
-                device.SavedTuningMenu = Array.ConvertAll(device.TuningMenu, setup => TmDataFromBytes(TmDataBytes(setup))));
+            return Command(pCmdTuningMenu, FS_INTERFACETYPE.TUNING_MENU, null);
         }
 
         /// <summary>
@@ -977,15 +965,6 @@ namespace WelmeniaJalnerioSdkDll
             Marshal.StructureToPtr(data, pinned.AddrOfPinnedObject(), false);
             pinned.Free();
             return bytes;
-        }
-
-        private static FS_WHEEL_TUNING_MENU_DATA TmDataFromBytes(byte[] bytes)
-        {
-            FS_WHEEL_TUNING_MENU_DATA data = new FS_WHEEL_TUNING_MENU_DATA();
-            GCHandle pinned = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-            Marshal.PtrToStructure(pinned.AddrOfPinnedObject(), data);
-            pinned.Free();
-            return data;
         }
 
         #endregion
@@ -1204,15 +1183,12 @@ namespace WelmeniaJalnerioSdkDll
         }
 
         /// <summary>
-        /// A command: logged in Commands (unless Name is null), its effect applied; it notifies
-        /// nobody.
+        /// A command: its effect (if any) applied; it notifies nobody.
         /// </summary>
-        private static int Command(IntPtr Handle, int InterfaceType, string Name, Action<SimulatedDevice> Effect)
+        private static int Command(IntPtr Handle, int InterfaceType, Action<SimulatedDevice> Effect)
         {
             return Update(Handle, InterfaceType, false, device =>
             {
-                if (null != Name)
-                    device.Commands.Add(Name);
                 Effect?.Invoke(device);
                 return UNCHANGED;
             });

@@ -29,9 +29,7 @@
 //
 // FSEnumerateInstance(i) opens the i-th attached device; FSEnumerateInstance2(path) the first one
 // whose ProductId is the path's "pid_xxxx". The fields below the identity part hold the state the
-// SDK calls write and read, so a test can also look at them; after changing a field on the
-// "device side" (e.g. another rim) a test calls SimulatedDevices.Changed(device), which signals
-// the settings-changed events and tuning-menu callbacks, as the device would.
+// SDK calls write and read.
 namespace WelmeniaJalnerioSdkDll
 {
     using System;
@@ -78,29 +76,16 @@ namespace WelmeniaJalnerioSdkDll
         /// <summary>Indexed by FS_WHEEL_SETTING.</summary>
         public bool[] Settings = new bool[6];
         public bool AutoCalibrationMode = true;
-        /// <summary>[axis, point] of FSWheelPeripheralAxisCalibrate.</summary>
-        public bool[,] AxisCalibrated = new bool[4, 2];
         /// <summary>Positions recorded by FSWheelPeripheralGearCalibrate in the current run.</summary>
         public bool[] GearCalibrated = new bool[9];
         public byte[] MouseSettings;
-        public bool OperationHoursReportEnabled;
-        public bool MotorSensorCalibrated;
-        public bool BootloaderMode;
-        public byte CdcMode;
-        public byte[] LastHidCommand;
-        public int HidCommandCount;
         public bool SetupModeStandard = true;
         public int UserSetupIndex = 1;
         public FS_WHEEL_TUNING_MENU_DATA[] TuningMenu = new FS_WHEEL_TUNING_MENU_DATA[6];
-        public FS_WHEEL_TUNING_MENU_DATA[] SavedTuningMenu;
-        public int FfSampleBufferSize;
         public int FfSampleRate;
         public long FfSamplesBuffered;
-        public long FfSamplesTotal;
         public bool FfPlaying;
         internal DateTime m_FfClock;
-        /// <summary>Commands received, e.g. "FSWheelCDCModeSet 2", in order.</summary>
-        public readonly List<string> Commands = new List<string>();
 
         #endregion
     }
@@ -158,26 +143,6 @@ namespace WelmeniaJalnerioSdkDll
         public static void Attach(string Spec)
         {
             Attach(Parse(Spec));
-        }
-
-        public static SimulatedDevice[] Attached
-        {
-            get
-            {
-                lock (m_Lock)
-                {
-                    return (SimulatedDevice[])AttachedGet().Clone();
-                }
-            }
-        }
-
-        /// <summary>
-        /// Tells the SDK that the device changed on its own side: signals the settings-changed
-        /// events and calls the tuning-menu callbacks subscribed for it.
-        /// </summary>
-        public static void Changed(SimulatedDevice Device)
-        {
-            Notify(Device, true);
         }
 
         #endregion

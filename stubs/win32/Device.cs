@@ -1,5 +1,5 @@
-// Stand-in for the Windows HID layer (stubs/win32): what a test or tool calls to attach, drive and
-// watch the simulated devices of libsimhid.so.
+// Stand-in for the Windows HID layer (stubs/win32): what a test or tool calls to attach and drive
+// the simulated devices of libsimhid.so.
 using System.Runtime.InteropServices;
 
 namespace SimHid
@@ -11,9 +11,6 @@ namespace SimHid
 
         [DllImport("libsimhid.so")]
         static extern int simhid_input_set(ushort pid, int[] axes, int hat, uint buttons);
-
-        [DllImport("libsimhid.so")]
-        static extern int simhid_output_get(ushort pid, int index, byte[] buffer, int size, out uint code);
 
         /// <summary>
         /// Attaches the device with this product id: 3 collections (col01 game controller,
@@ -40,21 +37,6 @@ namespace SimHid
         public static bool InputSet(ushort pid, int[] axes, int hat, uint buttons)
         {
             return simhid_input_set(pid, axes, hat, buttons) != 0;
-        }
-
-        /// <summary>
-        /// The index-th output report (code 0) or IOCTL (code = control code) the program sent to
-        /// the device, oldest first; null past the end.
-        /// </summary>
-        public static byte[] Output(ushort pid, int index, out uint code)
-        {
-            byte[] buffer = new byte[64];
-            int length = simhid_output_get(pid, index, buffer, buffer.Length, out code);
-            if (length < 0)
-                return null;
-            byte[] data = new byte[length];
-            System.Array.Copy(buffer, data, length);
-            return data;
         }
     }
 }

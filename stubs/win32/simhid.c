@@ -4,7 +4,7 @@
  * It simulates USB HID devices of vendor id 0x0EB7: interface enumeration, attributes,
  * preparsed data and capabilities in Windows' layouts, input reports that change over time
  * (written into a FIFO per collection, read by the program's own FileStream), usage decoding,
- * output reports / IOCTLs (recorded), and WM_DEVICECHANGE on plug and unplug.
+ * output reports / IOCTLs (logged to SIMHID_LOG), and WM_DEVICECHANGE on plug and unplug.
  * Mono maps the dll names to this library through dllmap (see README.md).
  * Build: bash build.sh [outdir]  (gcc -shared -fPIC ... -lpthread -ldl)
  */
@@ -52,10 +52,8 @@ static const GUID GUID_HID = { 0x4D1E55B2, 0xF16F, 0x11CF, { 0x88, 0xCB, 0x00, 0
 #define DBT_DEVICEREMOVECOMPLETE    0x8004
 #define DBT_DEVTYP_DEVICEINTERFACE  5
 #define DBT_DEVTYP_HANDLE           6
-#define DEVICE_NOTIFY_ALL_INTERFACE_CLASSES 4
 
 #define IOCTL_KEYNAME_GET           0x00226028u  /* CTL_CODE(0x22, 0x80A, 0, 1) */
-#define IOCTL_SETTINGS_RELOAD       0x0022602Cu  /* CTL_CODE(0x22, 0x80B, 0, 1) */
 #define IOCTL_START_RECORD_FLAG     0x9C402408u  /* CTL_CODE(40000, 0x902, 0, 0) */
 
 typedef struct { uint32_t cbSize; GUID InterfaceClassGuid; uint32_t Flags; uintptr_t Reserved; } SP_DEVICE_INTERFACE_DATA;
@@ -105,18 +103,16 @@ static const LAYOUT LAYOUT_VENDOR3 = { 0xFF00, 0x01, 3, 8, 1, { { 0xFF00, 0x01, 
 
 /* ---- Devices ---------------------------------------------------------------------------------- */
 #define MAX_DEV 16
-#define MAX_OUT 64
 typedef struct {
     int used, present, collections, gen;
     uint16_t pid;
     int fd[3];                           /* the stand-in's own end of each collection's FIFO */
     unsigned tick;                       /* reports written so far */
     int hold; int axes[7]; int hat; unsigned buttons;   /* input values set by a test */
-    int nout; struct { uint32_t code; int len; uint8_t data[64]; } out[MAX_OUT];
 } DEVICE;
 
 #define MAX_REG 64
-typedef struct { int used; intptr_t hwnd; int type; GUID guid; int all; intptr_t handle; int dev, col, gen; } REGISTRATION;
+typedef struct { int used; intptr_t hwnd; int type; GUID guid; intptr_t handle; int dev, col, gen; } REGISTRATION;
 
 /* All state lives in one block. When the process loads a second copy of this library (another
  * path mapped by another assembly), that copy finds the block through SIMHID_STATE and shares it. */
@@ -355,15 +351,9 @@ static DEVICE *device_of_handle(intptr_t h, int *col)
     return &S->dev[idx];
 }
 
-static void record_output(DEVICE *d, uint32_t code, const void *data, int len)
+/* SIMHID_LOG: an output report (code 0) or IOCTL the program sent. */
+static void log_output(DEVICE *d, uint32_t code, const void *data, int len)
 {
-    if (len < 0) len = 0;
-    if (len > 64) len = 64;
-    if (d->nout == MAX_OUT) { memmove(&d->out[0], &d->out[1], sizeof d->out[0] * (MAX_OUT - 1)); d->nout--; }
-    d->out[d->nout].code = code;
-    d->out[d->nout].len = len;
-    if (data && len) memcpy(d->out[d->nout].data, data, (size_t)len);
-    d->nout++;
     char hex[200] = ""; for (int i = 0; i < len && i < 64; i++) snprintf(hex + strlen(hex), sizeof hex - strlen(hex), "%02x ", ((const uint8_t *)data)[i]);
     sim_log("pid %04x %s 0x%08x: %s", d->pid, code ? "IOCTL" : "OUT", code, hex);
 }
@@ -459,7 +449,7 @@ static int device_messages(DEVICE *d, int arrival, MESSAGE *m, int max)
         int seen = 0;
         for (int k = 0; k < nh; k++) seen |= hwnds[k] == g->hwnd;
         if (!seen) hwnds[nh++] = g->hwnd;
-        if (g->type == DBT_DEVTYP_DEVICEINTERFACE && (g->all || memcmp(&g->guid, &GUID_HID, sizeof(GUID)) == 0)) {
+        if (g->type == DBT_DEVTYP_DEVICEINTERFACE && memcmp(&g->guid, &GUID_HID, sizeof(GUID)) == 0) {
             for (int c = 0; c < d->collections && n < max; c++) {
                 char path[256];
                 interface_path(d, c, path, sizeof path);
@@ -520,23 +510,6 @@ EXPORT int simhid_input_set(unsigned short pid, const int *axes, int hat, unsign
     }
     pthread_mutex_unlock(&S->lock);
     return d && d->present;
-}
-
-/* Output reports (code 0) and IOCTLs (code = IOCTL) the program sent, oldest first; returns the
- * data length, or -1 past the end. */
-EXPORT int simhid_output_get(unsigned short pid, int index, unsigned char *buf, int size, unsigned int *code)
-{
-    INIT();
-    int len = -1;
-    pthread_mutex_lock(&S->lock);
-    DEVICE *d = device_find(pid);
-    if (d && index >= 0 && index < d->nout) {
-        len = d->out[index].len;
-        memcpy(buf, d->out[index].data, (size_t)(len < size ? len : size));
-        if (code) *code = d->out[index].code;
-    }
-    pthread_mutex_unlock(&S->lock);
-    return len;
 }
 
 /* ---- setupapi.dll --------------------------------------------------------------------------------- */
@@ -634,9 +607,9 @@ EXPORT int DeviceIoControl(intptr_t h, uint32_t code, void *in, uint32_t insize,
             if (returned) *returned = need;
             ok = 1;
         }
-        record_output(d, code, NULL, 0);
-    } else if (code == IOCTL_SETTINGS_RELOAD || code == IOCTL_START_RECORD_FLAG) {
-        record_output(d, code, in, (int)insize);
+        log_output(d, code, NULL, 0);
+    } else if (code == IOCTL_START_RECORD_FLAG) {
+        log_output(d, code, in, (int)insize);
         ok = 1;
     } else errno = ERROR_INVALID_FUNCTION;
     pthread_mutex_unlock(&S->lock);
@@ -730,7 +703,7 @@ EXPORT int HidD_SetOutputReport(intptr_t h, const uint8_t *buf, uint32_t len)
     int ok = 0;
     pthread_mutex_lock(&S->lock);
     DEVICE *d = device_of_handle(h, NULL);
-    if (d && buf && len == OUTPUT_REPORT_LENGTH) { record_output(d, 0, buf, (int)len); ok = 1; }
+    if (d && buf && len == OUTPUT_REPORT_LENGTH) { log_output(d, 0, buf, (int)len); ok = 1; }
     else errno = d ? ERROR_INVALID_PARAMETER : ERROR_DEVICE_NOT_CONNECTED;
     pthread_mutex_unlock(&S->lock);
     return ok;
@@ -861,7 +834,6 @@ EXPORT intptr_t RegisterDeviceNotificationA(intptr_t hwnd, const void *filter, u
         g->type = hdr->devicetype;
         if (hdr->devicetype == DBT_DEVTYP_DEVICEINTERFACE) {
             g->guid = ((const DEV_BROADCAST_DEVICEINTERFACE *)filter)->classguid;
-            g->all = (flags & DEVICE_NOTIFY_ALL_INTERFACE_CLASSES) != 0;
         } else if (hdr->devicetype == DBT_DEVTYP_HANDLE) {
             int col = 0;
             g->handle = ((const DEV_BROADCAST_HANDLE *)filter)->handle;

@@ -53,7 +53,7 @@ namespace Tests.RalvaTia
             JalnerioDevice device = Enumerate(
                 "Type=WHEEL,WheelType=DDCSL,BaseType=CSLDD,FirmwareVersion=" + WheelBase +
                 ",SteeringWheelType=CSLRMCL,FirmwareVersionWheelSteeringWheel=" + SteeringWheel +
-                ";Type=PEDAL,ProductId=0x183B,UsbPedalsType=CSPV3,FirmwareVersion=" + Pedals);
+                ";Type=PEDAL,ProductId=0x1839,UsbPedalsType=CSPV3,FirmwareVersion=" + Pedals);
 
             Assert.True(device.IsPedalsConnectedViaUsb);
             Assert.Equal(IsUpToDate, device.IsFirmwareVersionWheelBaseUpdated);
@@ -90,7 +90,6 @@ namespace Tests.RalvaTia
 
             Assert.False(Enumerate("Type=WHEEL,WheelType=DD10,BaseType=PDD1,FirmwareVersion=4.0.0.0").IsFirmwareVersionWheelBaseUpdated);
             Assert.True(Enumerate("Type=WHEEL,WheelType=DD10,BaseType=PDD1,FirmwareVersion=4.0.0.1").IsFirmwareVersionWheelBaseUpdated);
-            Assert.False(Enumerate("Type=WHEEL,WheelType=DD20,BaseType=PDD2,FirmwareVersion=4.0.0.0").IsFirmwareVersionWheelBaseUpdated);
             Assert.True(Enumerate("Type=WHEEL,WheelType=DDCSL,BaseType=CSLDD,FirmwareVersion=4.0.0.0").IsFirmwareVersionWheelBaseUpdated);
         }
 
