@@ -574,14 +574,15 @@ namespace WelmeniaJalnerioSdkDll
         }
 
         /// <summary>
-        /// Takes a 64-byte output report.
+        /// Takes a 64-byte output report on any interface of the device (the LED, rumble, force
+        /// feedback and peripheral interfaces send their commands this way too).
         /// </summary>
         public static int FSWheelHidCommandSend(IntPtr pCmdWheel, IntPtr pReport)
         {
             if (IntPtr.Zero == pReport)
                 return ERROR_INVALID_PARAMETER;
 
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
+            return Command(pCmdWheel, SimulatedDevices.AnyInterface, null);
         }
 
         public static int FSWheelIsSettingEnabled(IntPtr pCmdWheel, int Setting, ref int IsEnabled)
@@ -694,9 +695,12 @@ namespace WelmeniaJalnerioSdkDll
             return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
         }
 
+        /// <summary>
+        /// Taken on any interface of the device, as FSWheelHidCommandSend.
+        /// </summary>
         public static int FSWheelUsbReportTrigger(IntPtr pCmdWheel, int Report)
         {
-            return Command(pCmdWheel, FS_INTERFACETYPE.WHEEL, null);
+            return Command(pCmdWheel, SimulatedDevices.AnyInterface, null);
         }
 
         #endregion

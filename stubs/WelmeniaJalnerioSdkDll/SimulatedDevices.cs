@@ -181,12 +181,19 @@ namespace WelmeniaJalnerioSdkDll
         }
 
         /// <summary>
-        /// The attached device behind a handle of this kind (-1: device handle), else null.
+        /// Stands for any interface handle of a device (not its device handle) in DeviceGet.
+        /// </summary>
+        internal const int AnyInterface = -2;
+
+        /// <summary>
+        /// The attached device behind a handle of this kind (-1: device handle; AnyInterface: any
+        /// of its interfaces), else null.
         /// </summary>
         internal static SimulatedDevice DeviceGet(IntPtr Handle, int InterfaceType)
         {
             SdkHandle entry;
-            if (!m_Handles.TryGetValue(Handle, out entry) || entry.InterfaceType != InterfaceType ||
+            if (!m_Handles.TryGetValue(Handle, out entry) ||
+                (entry.InterfaceType != InterfaceType && (AnyInterface != InterfaceType || -1 == entry.InterfaceType)) ||
                 Array.IndexOf(AttachedGet(), entry.Device) < 0)
             {
                 return null;
