@@ -2629,7 +2629,7 @@ namespace FendaTor
             }
             set
             {
-                m_SEN = value;
+                m_SEN = (byte)value;
                 NotifyPropertyChanged("SEN");
             }
         }

@@ -12,9 +12,11 @@ namespace FendaTor
     {
         public const int NORTH              = 0;
         public const int NORTH_EAST         = 1;
+        public const int EAST               = 2;
         public const int SOUTH_EAST         = 3;
         public const int SOUTH              = 4;
         public const int SOUTH_WEST         = 5;
+        public const int WEST               = 6;
         public const int NORTH_WEST         = 7;
         public const int NONE               = 8;
         public const int NORTH_EAST_EAST    = 9;

@@ -310,30 +310,125 @@ namespace FendaTor
             return 64;
         }
 
-        public static Thickness ButtonPositionCSWRBMWGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSWRBMWV2Get(int index, bool HasAdvancePaddleModule) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSWRFORM_ESportV2_Get(int index, bool HasAdvancePaddleModule) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSWRFORMGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSWRFORMV2Get(int index, bool HasAdvancePaddleModule) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSWRPORSCHEGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSWRRSGet(int index, bool HasAdvancePaddleModule) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSWRUHGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSWRUHXGet(int index, bool HasAdvancePaddleModule, uint ModuleType) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSWRUHV2Get(int index, bool HasAdvancePaddleModule, uint ModuleType) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionPHubGet(int index, bool HasAdvancePaddleModule, uint ModuleType) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionRP1XGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionRP1PS4Get(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSLRP1V2Get(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSLRBMWGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSLRMCLGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSLRWRCGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSLRUHGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSLRUHV2Get(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionSWGTGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionSWRESERVEDGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionPSWBMWGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionPSWBENTGet(int index) { return PrivateButtonPositionGet(index); }
-        public static Thickness ButtonPositionCSSWPVGTGet(int index) { return PrivateButtonPositionGet(index); }
+        public static Thickness ButtonPositionCSWRBMWGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSWRBMWV2Get(int index, bool HasAdvancePaddleModule)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSWRFORM_ESportV2_Get(int index, bool HasAdvancePaddleModule)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSWRFORMGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSWRFORMV2Get(int index, bool HasAdvancePaddleModule)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSWRPORSCHEGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSWRRSGet(int index, bool HasAdvancePaddleModule)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSWRUHGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSWRUHXGet(int index, bool HasAdvancePaddleModule, uint ModuleType)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSWRUHV2Get(int index, bool HasAdvancePaddleModule, uint ModuleType)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionPHubGet(int index, bool HasAdvancePaddleModule, uint ModuleType)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionRP1XGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionRP1PS4Get(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSLRP1V2Get(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSLRBMWGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSLRMCLGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSLRWRCGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSLRUHGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSLRUHV2Get(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionSWGTGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionSWRESERVEDGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionPSWBMWGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionPSWBENTGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
+
+        public static Thickness ButtonPositionCSSWPVGTGet(int index)
+        {
+            return PrivateButtonPositionGet(index);
+        }
 
         private static Thickness PrivateButtonPositionGet(int index)
         {
@@ -361,13 +456,13 @@ namespace FendaTor
             {
                 case DIRECTION.NORTH_EAST:      return 45;
                 case DIRECTION.NORTH_EAST_EAST: return 67;
-                case 2:                         return 90;  // east: the hat value, DIRECTION has no name for it
+                case DIRECTION.EAST:            return 90;
                 case DIRECTION.SOUTH_EAST_EAST: return 112;
                 case DIRECTION.SOUTH_EAST:      return 135;
                 case DIRECTION.SOUTH:           return 180;
                 case DIRECTION.SOUTH_WEST:      return 225;
                 case DIRECTION.SOUTH_WEST_WEST: return 247;
-                case 6:                         return 270; // west
+                case DIRECTION.WEST:            return 270;
                 case DIRECTION.NORTH_WEST_WEST: return 292;
                 case DIRECTION.NORTH_WEST:      return 315;
                 default:                        return 0;

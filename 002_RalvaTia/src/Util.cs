@@ -305,7 +305,7 @@ namespace RalvaTia
             {
                 ProcessStartInfo processInfo = new ProcessStartInfo();
                 processInfo.CreateNoWindow = false;
-                processInfo.UseShellExecute = false;
+                processInfo.UseShellExecute = true;
                 processInfo.FileName = "FirmwareUpdaterEufe.exe";
                 processInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 processInfo.Arguments = Arguments;

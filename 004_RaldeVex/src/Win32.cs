@@ -128,63 +128,40 @@ namespace RaldeVex
         }
 
         /// <summary>
-        /// The Range part of the union at the end of HIDP_BUTTON_CAPS and HIDP_VALUE_CAPS. For a
-        /// single usage, UsageMin and UsageMax both hold it.
+        /// The Range part of the union at the end of HIDP_BUTTON_CAPS and HIDP_VALUE_CAPS (its first
+        /// two fields, the ones read here). For a single usage, UsageMin and UsageMax both hold it.
         /// </summary>
         [StructLayout(LayoutKind.Sequential)]
         public struct HIDP_RANGE
         {
             public ushort UsageMin;
             public ushort UsageMax;
-            public ushort StringMin;
-            public ushort StringMax;
-            public ushort DesignatorMin;
-            public ushort DesignatorMax;
-            public ushort DataIndexMin;
-            public ushort DataIndexMax;
         }
 
+        /// <summary>
+        /// 72 bytes as in hidpi.h; only UsagePage (offset 0) and the Range union (offset 56) are
+        /// read here.
+        /// </summary>
         [StructLayout(LayoutKind.Explicit, Size = 72)]
         public struct HIDP_BUTTON_CAPS
         {
-            [FieldOffset(0)] public ushort UsagePage;
-            [FieldOffset(2)] public byte ReportID;
-            [FieldOffset(3)] public byte IsAlias;
-            [FieldOffset(4)] public ushort BitField;
-            [FieldOffset(6)] public ushort LinkCollection;
-            [FieldOffset(8)] public ushort LinkUsage;
-            [FieldOffset(10)] public ushort LinkUsagePage;
-            [FieldOffset(12)] public byte IsRange;
-            [FieldOffset(13)] public byte IsStringRange;
-            [FieldOffset(14)] public byte IsDesignatorRange;
-            [FieldOffset(15)] public byte IsAbsolute;
-            [FieldOffset(56)] public HIDP_RANGE Range;
+            [FieldOffset(0)]
+            public ushort UsagePage;
+            [FieldOffset(56)]
+            public HIDP_RANGE Range;
         }
 
+        /// <summary>
+        /// 72 bytes as in hidpi.h; only UsagePage (offset 0) and the Range union (offset 56) are
+        /// read here.
+        /// </summary>
         [StructLayout(LayoutKind.Explicit, Size = 72)]
         public struct HIDP_VALUE_CAPS
         {
-            [FieldOffset(0)] public ushort UsagePage;
-            [FieldOffset(2)] public byte ReportID;
-            [FieldOffset(3)] public byte IsAlias;
-            [FieldOffset(4)] public ushort BitField;
-            [FieldOffset(6)] public ushort LinkCollection;
-            [FieldOffset(8)] public ushort LinkUsage;
-            [FieldOffset(10)] public ushort LinkUsagePage;
-            [FieldOffset(12)] public byte IsRange;
-            [FieldOffset(13)] public byte IsStringRange;
-            [FieldOffset(14)] public byte IsDesignatorRange;
-            [FieldOffset(15)] public byte IsAbsolute;
-            [FieldOffset(16)] public byte HasNull;
-            [FieldOffset(18)] public ushort BitSize;
-            [FieldOffset(20)] public ushort ReportCount;
-            [FieldOffset(32)] public int UnitsExp;
-            [FieldOffset(36)] public int Units;
-            [FieldOffset(40)] public int LogicalMin;
-            [FieldOffset(44)] public int LogicalMax;
-            [FieldOffset(48)] public int PhysicalMin;
-            [FieldOffset(52)] public int PhysicalMax;
-            [FieldOffset(56)] public HIDP_RANGE Range;
+            [FieldOffset(0)]
+            public ushort UsagePage;
+            [FieldOffset(56)]
+            public HIDP_RANGE Range;
         }
 
         /// <summary>

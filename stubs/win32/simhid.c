@@ -670,33 +670,6 @@ EXPORT int HidD_FreePreparsedData(void *pp)
     return 1;
 }
 
-EXPORT int HidD_FlushQueue(intptr_t h)
-{
-    INIT();
-    int col = 0;
-    pthread_mutex_lock(&S->lock);
-    DEVICE *d = device_of_handle(h, &col);
-    if (d) drain(d->fd[col]);
-    pthread_mutex_unlock(&S->lock);
-    return d != NULL;
-}
-
-EXPORT int HidD_GetInputReport(intptr_t h, uint8_t *buf, uint32_t len)
-{
-    INIT();
-    int col = 0, ok = 0;
-    pthread_mutex_lock(&S->lock);
-    DEVICE *d = device_of_handle(h, &col);
-    if (d && buf) {
-        uint8_t r[64];
-        int n = build_report(d, col, r);
-        if (len >= (uint32_t)n) { memcpy(buf, r, (size_t)n); ok = 1; }
-        else errno = ERROR_INVALID_PARAMETER;
-    }
-    pthread_mutex_unlock(&S->lock);
-    return ok;
-}
-
 EXPORT int HidD_SetOutputReport(intptr_t h, const uint8_t *buf, uint32_t len)
 {
     INIT();

@@ -1,14 +1,18 @@
 using System;
 using System.IO;
+using System.Threading;
 using FendaTor;
+using WelmeniaJalnerioSdkDll;
 using Xunit;
 
 namespace Tests.FendaTor
 {
     /// <summary>
-    /// Job: full force test. The effect clips are 16-bit mono WAV files that FSUtilAudioFile turns
-    /// into samples from -1 to 1.
+    /// Job: full force test. FSForceFeedbackTest starts FSUtilCplFFBTests.StartRecordedFullForce
+    /// with a clip of Effects\ beside the exe: 16-bit mono WAV files that FSUtilAudioFile turns
+    /// into samples from -1 to 1, queued on the base's full force interface.
     /// </summary>
+    [Collection("SDK stand-in")]
     public class AudioFileTests
     {
         private static string WavWrite(short channels, short[] samples)
@@ -35,6 +39,36 @@ namespace Tests.FendaTor
                 }
             }
             return path;
+        }
+
+        private static bool Wait(Func<bool> Condition)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(5);
+            while (!Condition() && DateTime.UtcNow < end)
+            {
+                Thread.Sleep(5);
+            }
+            return Condition();
+        }
+
+        [Fact]
+        public void FullForceClipIsQueuedOnTheFullForceInterfaceUntilStopped()
+        {
+            SimulatedDevices.Attach("Type=WHEEL,WheelType=DDCSL,BaseType=CSLDD");
+            int error = 0;
+            IntPtr hDevice = JalnerioSdkLibAdapter.FSEnumerateInstance2(@"\\?\hid#vid_0eb7&pid_0020", ref error);
+            IntPtr pCmdWheel = IntPtr.Zero;
+            IntPtr pCmdWheelFullForce = IntPtr.Zero;
+            JalnerioSdkLibAdapter.FSDeviceQueryInterface(hDevice, JalnerioSdkLibAdapter.FS_INTERFACETYPE.WHEEL, ref pCmdWheel);
+            JalnerioSdkLibAdapter.FSDeviceQueryInterface(hDevice, JalnerioSdkLibAdapter.FS_INTERFACETYPE.FULL_FORCE, ref pCmdWheelFullForce);
+
+            Assert.False(FSUtilCplFFBTests.StartRecordedFullForce(pCmdWheel, pCmdWheelFullForce, "Missing.wav"));
+            Assert.True(FSUtilCplFFBTests.StartRecordedFullForce(pCmdWheel, pCmdWheelFullForce, "RoadTexture.wav"));
+            Assert.True(Wait(() => FSUtilCplFFBTests.IsFullForcePlaying() && JalnerioSdkLibAdapter.FSFfGetBufferedSampleCount(pCmdWheelFullForce) > 0));
+
+            FSUtilCplFFBTests.StopPlayFullForce();
+            Assert.True(Wait(() => !FSUtilCplFFBTests.IsFullForcePlaying()));
+            Assert.Equal(0, JalnerioSdkLibAdapter.FSFfGetBufferedSampleCount(pCmdWheelFullForce));
         }
 
         [Fact]

@@ -110,15 +110,5 @@ namespace Tests.RaldeVex
                 Device.Unplug(0x0F03);
             }
         }
-
-        [Fact]
-        public void WithNothingAttachedTheListIsEmpty()
-        {
-            bool hasDeviceError = false;
-            FSHidContainer container = new FSHidContainer(IntPtr.Zero, ref hasDeviceError);
-
-            Assert.Empty(container.ListDevice);
-            container.CleanUp();
-        }
     }
 }

@@ -108,8 +108,9 @@ namespace Tests.RalvaTia
             JalnerioDevice eufeBase = Enumerate("Type=WHEEL,WheelType=GENERIC,BaseType=CSDD,FirmwareVersion=1.0.2.4," +
                 "FirmwareVersionWheelBaseWQR=1.0.1.1,FirmwareVersionWheelBaseMotor=0.0.0.1");
             Assert.True(eufeBase.IsWheelBaseEufe);
-            Assert.False(eufeBase.IsWheelBaseMotorFirmwareUpdateCapable);
             Assert.True(eufeBase.AllFirmwaresUpdated());
+            // A DD10 motor with major 1 could be updated on a base below CSDD.
+            Assert.False(Enumerate("Type=WHEEL,WheelType=DD10,BaseType=CSDD,FirmwareVersionWheelBaseMotor=1.0.0.0").IsWheelBaseMotorFirmwareUpdateCapable);
 
             const string rim = "Type=WHEEL,WheelType=DDCSL,BaseType=CSLDD,FirmwareVersion=1.3.2.1,SteeringWheelType=CSWRFORMV2,FirmwareVersionWheelSteeringWheel=2";
             Assert.True(Enumerate(rim + ",HardwareExtFlags=8").IsFirmwareVersionWheelRimUpdated);
