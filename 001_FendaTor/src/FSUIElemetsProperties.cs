@@ -290,6 +290,10 @@ namespace FendaTor
             WBSetPropertiesTestThrottleRumbe();
             SetPropertiesOtherSettings();
             WBSetPropertiesBLI();
+
+            // The methods above write the fields, not the properties, so nothing was announced.
+            // An empty property name tells the bound controls to read every flag again.
+            NotifyPropertyChanged(string.Empty);
         }
 
         //DEVICE SETUP*******************************************************************************************************************************************

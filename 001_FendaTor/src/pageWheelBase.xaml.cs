@@ -46,6 +46,8 @@ namespace FendaTor
             ApplyDeviceFamilyStyles();
             ApplyLogoStyle();
             UpdateGui();
+            // sldSEN follows the tuning menu's flags; the plain angle slider is for bases without one.
+            sldSENNoTM.Visibility = MainWindow.m_device.Sdk.HasWheelBaseTuningMenu ? Visibility.Collapsed : Visibility.Visible;
             // Bases without a tuning menu take their rotation from the SDK. The slider is written
             // only when it differs.
             if ((MainWindow.m_device.Sdk.HasWheelBaseTuningMenu == false) && (sldSENNoTM.Value != MainWindow.m_device.Sdk.SteeringWheelNoTmMaxWheelRotation))
