@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -42,6 +43,10 @@ namespace FendaTor
                  * so the controls of this page bind to the fields of the device object.
                  */
                 this.DataContext = MainWindow.m_device;
+                // A read of the tuning menu announces itself with an empty property name; the
+                // radio buttons then show the read values.
+                if (MainWindow.m_device.Sdk.WheelTuningMenu != null)
+                    MainWindow.m_device.Sdk.WheelTuningMenu.PropertyChanged += WheelTuningMenu_PropertyChanged;
             }
             else if (MainWindow.m_deviceUsbPedals != null)
             {
@@ -59,6 +64,45 @@ namespace FendaTor
         /// </summary>
         private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
+            if (MainWindow.m_device != null && MainWindow.m_device.Sdk != null && MainWindow.m_device.Sdk.WheelTuningMenu != null)
+                MainWindow.m_device.Sdk.WheelTuningMenu.PropertyChanged -= WheelTuningMenu_PropertyChanged;
+        }
+
+        /// <summary>
+        /// Raised on the tuning menu's thread: an empty name after each read, MPS or ACP after a
+        /// change of those.
+        /// </summary>
+        private void WheelTuningMenu_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "MPS" || e.PropertyName == "ACP")
+                Dispatcher.BeginInvoke(new Action(UpdateGuiRadioButtons));
+        }
+
+        /// <summary>
+        /// Checks the radio button whose CommandParameter is the device's current setup, MPS and
+        /// ACP value. SA and SC carry the standard index (device index + 6), the others the device
+        /// index, so the mode decides which row holds the current setup. rbtMpsEncAS sends no
+        /// value and is left as it is.
+        /// </summary>
+        private void UpdateGuiRadioButtons()
+        {
+            if (MainWindow.m_device == null || MainWindow.m_device.Sdk == null || MainWindow.m_device.Sdk.WheelTuningMenu == null)
+                return;
+            FSWheelTuningMenu tm = MainWindow.m_device.Sdk.WheelTuningMenu;
+
+            int setupIndex = tm.IsSimplifiedMode ? tm.StandardUserSetupIndex : tm.AdvancedUserSetupIndex;
+            RadioButtonsCheck(setupIndex, rbtSetSA, rbtSetSC, rbtSetAA, rbtSetA1, rbtSetA2, rbtSetA3, rbtSetA4, rbtSetA5);
+            RadioButtonsCheck(setupIndex, rbtSet1, rbtSet2, rbtSet3, rbtSet4, rbtSet5);
+            RadioButtonsCheck(tm.MPS, rbtMpsAuto, rbtMpsEnc, rbtMpsConst, rbtMpsPulse);
+            RadioButtonsCheck(tm.MPS, rbtMpsPulseAS, rbtMpsConstAS, rbtMpsAutoAS);
+            RadioButtonsCheck(tm.MPS, rbtMpsPulseASMissingEnc, rbtMpsConstASMissingEnc, rbtMpsAutoASMissingEnc);
+            RadioButtonsCheck(tm.ACP, rbtApmCbP, rbtApmCH, rbtApmBt, rbtApmAnA);
+        }
+
+        private static void RadioButtonsCheck(int value, params RadioButton[] radioButtons)
+        {
+            foreach (RadioButton radioButton in radioButtons)
+                radioButton.IsChecked = Convert.ToInt32(radioButton.CommandParameter) == value;
         }
 
         /// <summary>
@@ -79,6 +123,7 @@ namespace FendaTor
                     return;
 
                 ApplyDeviceFamilyStyles();
+                UpdateGuiRadioButtons();
             }), System.Windows.Threading.DispatcherPriority.Normal);
         }
 

@@ -1,6 +1,7 @@
 using RaldeVex;
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -100,6 +101,13 @@ namespace FendaTor
                 MainWindow.m_device.Sdk.WheelMouseEmulation.updateGuiMouse += UpdateGuiMouse;
             }
 
+            if (MainWindow.m_device.Sdk.WheelTuningMenu != null)
+            {
+                // A read of the tuning menu announces itself with an empty property name; the
+                // MPS and APM radio buttons then show the read values.
+                MainWindow.m_device.Sdk.WheelTuningMenu.PropertyChanged += WheelTuningMenu_PropertyChanged;
+            }
+
             // Styles and variant list are queued first; UpdateGuiSteeringWheel runs directly and
             // UpdateGui queues the rest.
             RefreshUIElements();
@@ -133,6 +141,11 @@ namespace FendaTor
             {
                 // Remove event handler
                 MainWindow.m_device.Sdk.WheelMouseEmulation.updateGuiMouse -= UpdateGuiMouse;
+            }
+
+            if (MainWindow.m_device.Sdk.WheelTuningMenu != null)
+            {
+                MainWindow.m_device.Sdk.WheelTuningMenu.PropertyChanged -= WheelTuningMenu_PropertyChanged;
             }
 
             // Clears bindings to the device while the page is not shown.
@@ -173,8 +186,45 @@ namespace FendaTor
                 UpdateGuiMpsStyle();
                 // Runs after UpdateGuiMpsStyle and restyles txtRot1–3 again by family.
                 UpdateGuiWheelButtonCol01Style();
+                UpdateGuiRadioButtons();
 
             }), null);
+        }
+
+        /// <summary>
+        /// Raised on the tuning menu's thread: an empty name after each read, MPS or ACP after a
+        /// change of those.
+        /// </summary>
+        private void WheelTuningMenu_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "MPS" || e.PropertyName == "ACP")
+            {
+                Dispatcher.BeginInvoke(new Action(UpdateGuiRadioButtons));
+            }
+        }
+
+        /// <summary>
+        /// Checks the MPS and APM radio buttons whose CommandParameter is the tuning menu's current
+        /// MPS and ACP value. rbtMpsEncAS sends no value and is left as it is.
+        /// </summary>
+        private void UpdateGuiRadioButtons()
+        {
+            if (MainWindow.m_device == null || MainWindow.m_device.Sdk == null || MainWindow.m_device.Sdk.WheelTuningMenu == null)
+                return;
+
+            FSWheelTuningMenu tm = MainWindow.m_device.Sdk.WheelTuningMenu;
+            RadioButtonsCheck(tm.MPS, rbtMpsAuto, rbtMpsEnc, rbtMpsConst, rbtMpsPulse);
+            RadioButtonsCheck(tm.MPS, rbtMpsPulseAS, rbtMpsConstAS, rbtMpsAutoAS);
+            RadioButtonsCheck(tm.MPS, rbtMpsPulseASMissingEnc, rbtMpsConstASMissingEnc, rbtMpsAutoASMissingEnc);
+            RadioButtonsCheck(tm.ACP, rbtApmCbP, rbtApmCH, rbtApmBt, rbtApmAnA);
+        }
+
+        private static void RadioButtonsCheck(int value, params RadioButton[] radioButtons)
+        {
+            foreach (RadioButton radioButton in radioButtons)
+            {
+                radioButton.IsChecked = Convert.ToInt32(radioButton.CommandParameter) == value;
+            }
         }
 
         private void ApplyDeviceFamilyStyles()
