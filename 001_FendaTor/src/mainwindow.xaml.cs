@@ -894,6 +894,7 @@ namespace FendaTor
             m_ThreadDeviceSettingsChangedEvent.DeviceWheelSet(m_device);
             m_ThreadDeviceSettingsChangedEvent.DeviceSettingsChanged += PrivateDeviceSettingsChangedEventHandler;
             m_ThreadDeviceSettingsChangedEvent.DeviceSettingsChanged += ((pagePedals)m_pagePedals).DeviceSettingsChangedEventhandler;
+            m_ThreadDeviceSettingsChangedEvent.DeviceSettingsChanged += ((pageForceFeedbackTest)m_pageFullForceTest).DeviceSettingsChangedEventhandler;
             /* Devices with Tuning Menu use Rim and Tuning Menu pages, all others the Rim page without Tuning Menu */
             if (null != m_device.Sdk.WheelTuningMenu)
             {
@@ -915,6 +916,7 @@ namespace FendaTor
 
             m_ThreadDeviceSettingsChangedEvent.DeviceSettingsChanged -= PrivateDeviceSettingsChangedEventHandler;
             m_ThreadDeviceSettingsChangedEvent.DeviceSettingsChanged -= ((pagePedals)m_pagePedals).DeviceSettingsChangedEventhandler;
+            m_ThreadDeviceSettingsChangedEvent.DeviceSettingsChanged -= ((pageForceFeedbackTest)m_pageFullForceTest).DeviceSettingsChangedEventhandler;
             /* Devices with Tuning Menu use Rim and Tuning Menu pages, all others the Rim page without Tuning Menu */
             if (null != m_device.Sdk.WheelTuningMenu)
             {
@@ -1535,6 +1537,7 @@ namespace FendaTor
             ((pageRim)m_pageRim).PageHelpLinkClick += new DelegatePageHelpEventLinkClick(btnHelp_Click);
             ((pageRimNoTm)m_pageRimNoTm).PageHelpLinkClick += new DelegatePageHelpEventLinkClick(btnHelp_Click);
             ((pageNoDevice)m_pageNoDevice).PageHelpLinkClick += new DelegatePageHelpEventLinkClick(btnHelp_Click);
+            ((pageForceFeedbackTest)m_pageFullForceTest).PageHelpLinkClick += new DelegatePageHelpEventLinkClick(btnHelp_Click);
         }
 
         /// <summary>
@@ -1546,6 +1549,7 @@ namespace FendaTor
             ((pageRim)m_pageRim).PageHelpLinkClick -= new DelegatePageHelpEventLinkClick(btnHelp_Click);
             ((pageRimNoTm)m_pageRimNoTm).PageHelpLinkClick -= new DelegatePageHelpEventLinkClick(btnHelp_Click);
             ((pageNoDevice)m_pageNoDevice).PageHelpLinkClick -= new DelegatePageHelpEventLinkClick(btnHelp_Click);
+            ((pageForceFeedbackTest)m_pageFullForceTest).PageHelpLinkClick -= new DelegatePageHelpEventLinkClick(btnHelp_Click);
         }
 
         /* Check for device which has not been initialized within the FSHidClass, e.g. when no suitable/driver filter is installed. */

@@ -595,6 +595,15 @@ namespace FendaTor
             ApplyLogoStyle();
         }
 
+        /// <summary>
+        /// The sliders write FFB and FUL through their bindings; letting go of one sends the
+        /// tuning menu to the device. A base without tuning menu has no WheelTuningMenu.
+        /// </summary>
+        private void sldTmParam_PreviewMouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            MainWindow.m_device?.Sdk.WheelTuningMenu?.CmdParamSliderChanged.Execute(null);
+        }
+
         private void lnkSwHelp_Click(object sender, RoutedEventArgs e)
         {
             // With no subscriber the click does nothing.
