@@ -471,6 +471,22 @@ namespace FendaTor
 
         #endregion
 
+        #region Radio buttons
+
+        /// <summary>
+        /// Checks the radio button whose CommandParameter is Value (a setup, MPS or APM value) and
+        /// unchecks the others.
+        /// </summary>
+        public static void RadioButtonsCheck(int Value, params RadioButton[] RadioButtons)
+        {
+            foreach (RadioButton radioButton in RadioButtons)
+            {
+                radioButton.IsChecked = (Convert.ToInt32(radioButton.CommandParameter) == Value);
+            }
+        }
+
+        #endregion
+
         #region Timers
 
         /// <summary>

@@ -91,18 +91,12 @@ namespace FendaTor
             FSWheelTuningMenu tm = MainWindow.m_device.Sdk.WheelTuningMenu;
 
             int setupIndex = tm.IsSimplifiedMode ? tm.StandardUserSetupIndex : tm.AdvancedUserSetupIndex;
-            RadioButtonsCheck(setupIndex, rbtSetSA, rbtSetSC, rbtSetAA, rbtSetA1, rbtSetA2, rbtSetA3, rbtSetA4, rbtSetA5);
-            RadioButtonsCheck(setupIndex, rbtSet1, rbtSet2, rbtSet3, rbtSet4, rbtSet5);
-            RadioButtonsCheck(tm.MPS, rbtMpsAuto, rbtMpsEnc, rbtMpsConst, rbtMpsPulse);
-            RadioButtonsCheck(tm.MPS, rbtMpsPulseAS, rbtMpsConstAS, rbtMpsAutoAS);
-            RadioButtonsCheck(tm.MPS, rbtMpsPulseASMissingEnc, rbtMpsConstASMissingEnc, rbtMpsAutoASMissingEnc);
-            RadioButtonsCheck(tm.ACP, rbtApmCbP, rbtApmCH, rbtApmBt, rbtApmAnA);
-        }
-
-        private static void RadioButtonsCheck(int value, params RadioButton[] radioButtons)
-        {
-            foreach (RadioButton radioButton in radioButtons)
-                radioButton.IsChecked = Convert.ToInt32(radioButton.CommandParameter) == value;
+            FSUtilCpl.RadioButtonsCheck(setupIndex, rbtSetSA, rbtSetSC, rbtSetAA, rbtSetA1, rbtSetA2, rbtSetA3, rbtSetA4, rbtSetA5);
+            FSUtilCpl.RadioButtonsCheck(setupIndex, rbtSet1, rbtSet2, rbtSet3, rbtSet4, rbtSet5);
+            FSUtilCpl.RadioButtonsCheck(tm.MPS, rbtMpsAuto, rbtMpsEnc, rbtMpsConst, rbtMpsPulse);
+            FSUtilCpl.RadioButtonsCheck(tm.MPS, rbtMpsPulseAS, rbtMpsConstAS, rbtMpsAutoAS);
+            FSUtilCpl.RadioButtonsCheck(tm.MPS, rbtMpsPulseASMissingEnc, rbtMpsConstASMissingEnc, rbtMpsAutoASMissingEnc);
+            FSUtilCpl.RadioButtonsCheck(tm.ACP, rbtApmCbP, rbtApmCH, rbtApmBt, rbtApmAnA);
         }
 
         /// <summary>

@@ -213,18 +213,10 @@ namespace FendaTor
                 return;
 
             FSWheelTuningMenu tm = MainWindow.m_device.Sdk.WheelTuningMenu;
-            RadioButtonsCheck(tm.MPS, rbtMpsAuto, rbtMpsEnc, rbtMpsConst, rbtMpsPulse);
-            RadioButtonsCheck(tm.MPS, rbtMpsPulseAS, rbtMpsConstAS, rbtMpsAutoAS);
-            RadioButtonsCheck(tm.MPS, rbtMpsPulseASMissingEnc, rbtMpsConstASMissingEnc, rbtMpsAutoASMissingEnc);
-            RadioButtonsCheck(tm.ACP, rbtApmCbP, rbtApmCH, rbtApmBt, rbtApmAnA);
-        }
-
-        private static void RadioButtonsCheck(int value, params RadioButton[] radioButtons)
-        {
-            foreach (RadioButton radioButton in radioButtons)
-            {
-                radioButton.IsChecked = Convert.ToInt32(radioButton.CommandParameter) == value;
-            }
+            FSUtilCpl.RadioButtonsCheck(tm.MPS, rbtMpsAuto, rbtMpsEnc, rbtMpsConst, rbtMpsPulse);
+            FSUtilCpl.RadioButtonsCheck(tm.MPS, rbtMpsPulseAS, rbtMpsConstAS, rbtMpsAutoAS);
+            FSUtilCpl.RadioButtonsCheck(tm.MPS, rbtMpsPulseASMissingEnc, rbtMpsConstASMissingEnc, rbtMpsAutoASMissingEnc);
+            FSUtilCpl.RadioButtonsCheck(tm.ACP, rbtApmCbP, rbtApmCH, rbtApmBt, rbtApmAnA);
         }
 
         private void ApplyDeviceFamilyStyles()
