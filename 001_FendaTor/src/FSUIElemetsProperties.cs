@@ -232,6 +232,28 @@ namespace FendaTor
             // exception is that some methods keep a flag's previous value in some cases (NIN, INT,
             // rotary bars, BLI). "Previous" then means the last refresh, not an earlier call in
             // this list.
+            SetPropertiesLIN(WheelType);
+            SetPropertiesFunctionTest(WheelType);
+            SetPropertiesTestForceFeedback();
+            SetPropertiesTestBaseRevLed();
+            SetPropertiesTestMotorCalibration(WheelType);
+            SetPropertiesJoystickAnaloguePaddles();
+            SetPropertiesAnaloguePaddles();
+            SetPropertiesAPM();
+            SetPropertiesTestSevenSegmentDisplay();
+            SetPropertiesTestOledDisplay();
+            SetPropertiesTestRimRevLed();
+            SetPropertiesTestRimButtonLed();
+            SetPropertiesTestRimRevStripe();
+            WBSetPropertiesManualCalibration();
+            WBSetPropertiesTestBrakeRumbe();
+            WBSetPropertiesTestThrottleRumbe();
+            // The calls below read the tuning menu, which bases such as CSR, CSW and PWC do not have.
+            if (null == MainWindow.m_device.Sdk.WheelTuningMenu)
+            {
+                NotifyPropertyChanged(string.Empty);
+                return;
+            }
             SetPropertiesStandardAutoSetup();
             SetPropertiesCustomSetup();
             SetPropertiesStandardReset();
@@ -247,7 +269,6 @@ namespace FendaTor
             SetPropertiesFFB();
             SetPropertiesFFS(WheelType);
             SetPropertiesDRI(WheelType);
-            SetPropertiesLIN(WheelType);
             SetPropertiesNDP(WheelType);
             SetPropertiesNFR(WheelType);
             SetPropertiesNIN(WheelType);
@@ -256,10 +277,6 @@ namespace FendaTor
             SetPropertiesFOR();
             SetPropertiesSPR();
             SetPropertiesDPR();
-            SetPropertiesFunctionTest(WheelType);
-            SetPropertiesTestForceFeedback();
-            SetPropertiesTestBaseRevLed();
-            SetPropertiesTestMotorCalibration(WheelType);
             SetPropertiesSteeringWheelSettings();
             SetPropertiesSHO();
             SetPropertiesSHOToggle();
@@ -268,26 +285,15 @@ namespace FendaTor
             SetPropertiesACP();
             SetPropertiesACPSteeringWheel();
             SetPropertiesCBP();
-            SetPropertiesJoystickAnaloguePaddles();
             SetPropertiesJoystick();
-            SetPropertiesAnaloguePaddles();
             SetPropertiesRightAnaloguePaddle();
-            SetPropertiesAPM();
             SetPropertiesRotaryPositionBar();
             SetPropertiesRotary3PositionBar();
             SetPropertiesRotary4PositionBar();
-            SetPropertiesTestSevenSegmentDisplay();
-            SetPropertiesTestOledDisplay();
-            SetPropertiesTestRimRevLed();
-            SetPropertiesTestRimButtonLed();
-            SetPropertiesTestRimRevStripe();
             SetPropertiesTestRimRumble();
             WBSetPropertiesPedalsSettings();
             WBSetPropertiesBRF();
             WBSetPropertiesBRG();
-            WBSetPropertiesManualCalibration();
-            WBSetPropertiesTestBrakeRumbe();
-            WBSetPropertiesTestThrottleRumbe();
             SetPropertiesOtherSettings();
             WBSetPropertiesBLI();
 

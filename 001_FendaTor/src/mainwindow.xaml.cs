@@ -774,6 +774,12 @@ namespace FendaTor
 
             m_device = new FSDevice(hid);
             m_device.Hid.Col01.DeviceStateChanged += UpdateGuiMainContent;
+            // The SDK's first refresh of the flags ran before m_device was set. With a tuning menu
+            // its reads refresh them; a base without one is refreshed here once.
+            if (null == m_device.Sdk.WheelTuningMenu && null != m_device.Sdk.UIElementsProperties)
+            {
+                m_device.Sdk.UIElementsProperties.SetPropertiesWheelBase(m_device.Sdk.WheelBaseType, m_device.Sdk.BaseType);
+            }
 
             this.PrivateThreadDeviceSettingsEventBegin();
             this.TimerDeviceSettingsChangeStart();
