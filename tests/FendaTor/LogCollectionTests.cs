@@ -12,6 +12,7 @@ namespace Tests.FendaTor
     /// Job: collect logs. UtilLogger zips the log folder under %PUBLIC%\Jalnerio Logs into its
     /// Compressed folder. The test gives PUBLIC a folder of its own before DIR reads it.
     /// </summary>
+    [Collection("PUBLIC folder")]
     public class LogCollectionTests
     {
         [Fact]
