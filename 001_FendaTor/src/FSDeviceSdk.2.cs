@@ -288,6 +288,7 @@ namespace FendaTor
             {
                 UtilLogger.Log("FSDeviceSdk::WheelBaseEnumerate m_DeviceWheelBaseInfo.Type != FS_DEVICE_TYPE.WHEEL");
                 FSDeviceRelease(m_hDeviceWheel);
+                m_hDeviceWheel = IntPtr.Zero;
                 return false;
             }
 
@@ -309,6 +310,7 @@ namespace FendaTor
             {
                 UtilLogger.Log("FSDeviceSdk::PedalsEnumerate m_DevicePedalsInfo.Type != FS_DEVICE_TYPE.PEDAL");
                 FSDeviceRelease(m_hDevicePedals);
+                m_hDevicePedals = IntPtr.Zero;
                 return false;
             }
 
@@ -330,6 +332,7 @@ namespace FendaTor
             {
                 UtilLogger.Log("FSDeviceSdk::PedalsEnumerate ShifterEnumerate.Type != FS_DEVICE_TYPE.SHIFTER");
                 FSDeviceRelease(m_hDeviceShifter);
+                m_hDeviceShifter = IntPtr.Zero;
                 return false;
             }
 
@@ -351,6 +354,7 @@ namespace FendaTor
             {
                 UtilLogger.Log("FSDeviceSdk::HandbrakeEnumerate ShifterEnumerate.Type != FS_DEVICE_TYPE.HANDBRAKE");
                 FSDeviceRelease(m_hDeviceHandbrake);
+                m_hDeviceHandbrake = IntPtr.Zero;
                 return false;
             }
 
@@ -1331,7 +1335,7 @@ namespace FendaTor
 
                 // Features
                 IsWheelRimTopLevelCollection2Used = FSUtilIsWheelRimTopLevelCollection2Used(m_DeviceWheelBaseInfo.u.Wheel.WheelType);
-                IsWheelRimUHX = (FS_WHEEL_SWTYPE.CSWRUHX == FS_DEVICE_TYPE.WHEEL) ? true : false;
+                IsWheelRimUHX = (FS_WHEEL_SWTYPE.CSWRUHX == m_DeviceWheelBaseInfo.u.Wheel.SteeringWheelType) ? true : false;
                 HasWheelBaseRevLeds = FSUtilHasWheelBaseRevLeds(m_DeviceWheelBaseInfo.u.Wheel.WheelType);
                 HasWheelRimAnalogJoystick = FSUtilHasWheelRimAnalogJoystick(m_DeviceWheelBaseInfo.u.Wheel.SteeringWheelType, m_DeviceWheelBaseInfo.u.Wheel.WheelExtInfo.SteeringWheelModuleType);
                 HasWheelRimMultiPositionSwitch = FSUtilHasWheelRimMultiPositionSwitch(m_DeviceWheelBaseInfo.u.Wheel.SteeringWheelType, m_DeviceWheelBaseInfo.u.Wheel.WheelExtInfo.SteeringWheelModuleType);
@@ -1453,7 +1457,7 @@ namespace FendaTor
                 PedalsViaUsbProductNameGet = UtilDevice.PedalsProductNameGet((uint)m_DevicePedalsInfo.u.Pedals.UsbPedalsType);
                 // In a pedals instance, WheelBaseProductName carries the pedals product name.
                 WheelBaseProductName = PedalsViaUsbProductNameGet;
-                HasClutchPedal = UtilDevice.HasClutchPedal(m_DevicePedalsInfo.u.Wheel.WheelBasePedalsType);
+                HasClutchPedal = UtilDevice.HasClutchPedal(PedalsType);
                 IsBrakeMaxVisible = IsUsbPedalsBrakeMaxVisibleCheck(PedalsType);
                 HandbrakeViaUsbPedalsVisibility = (IsUsbPedalsViaAdapter || IsUsbPedalsLegacy);
             }
@@ -2371,7 +2375,7 @@ namespace FendaTor
 
             set
             {
-                m_SEN = (byte)value;
+                m_SEN = value;
                 NotifyPropertyChanged("SEN");
             }
         }
