@@ -308,6 +308,7 @@ namespace FendaTor
             {
                 UtilLogger.Log("FSDeviceSdk::WheelBaseEnumerate m_DeviceWheelBaseInfo.Type != FS_DEVICE_TYPE.WHEEL");
                 JalnerioSdkLibAdapter.FSDeviceRelease(m_hDeviceWheel);
+                m_hDeviceWheel = IntPtr.Zero;
                 return false;
             }
 
@@ -330,6 +331,7 @@ namespace FendaTor
             {
                 UtilLogger.Log("FSDeviceSdk::PedalsEnumerate m_DevicePedalsInfo.Type != FS_DEVICE_TYPE.PEDAL");
                 JalnerioSdkLibAdapter.FSDeviceRelease(m_hDevicePedals);
+                m_hDevicePedals = IntPtr.Zero;
                 return false;
             }
 
@@ -352,6 +354,7 @@ namespace FendaTor
             {
                 UtilLogger.Log("FSDeviceSdk::PedalsEnumerate ShifterEnumerate.Type != FS_DEVICE_TYPE.SHIFTER");
                 JalnerioSdkLibAdapter.FSDeviceRelease(m_hDeviceShifter);
+                m_hDeviceShifter = IntPtr.Zero;
                 return false;
             }
 
@@ -374,6 +377,7 @@ namespace FendaTor
             {
                 UtilLogger.Log("FSDeviceSdk::HandbrakeEnumerate ShifterEnumerate.Type != FS_DEVICE_TYPE.HANDBRAKE");
                 JalnerioSdkLibAdapter.FSDeviceRelease(m_hDeviceHandbrake);
+                m_hDeviceHandbrake = IntPtr.Zero;
                 return false;
             }
 
@@ -539,8 +543,10 @@ namespace FendaTor
             JalnerioSdkLibAdapter.FSInterfaceDestroy(m_pCmdWheelTuningMenu);
             JalnerioSdkLibAdapter.FSInterfaceDestroy(m_pCmdWheelFFB);
             JalnerioSdkLibAdapter.FSInterfaceDestroy(m_pCmdPedalsViaWheelBase);
+            JalnerioSdkLibAdapter.FSInterfaceDestroy(m_pCmdWheelFullForce);
 
             m_pCmdWheel = IntPtr.Zero;
+            m_pCmdWheelFullForce = IntPtr.Zero;
             m_pCmdWheelLedRevsBase = IntPtr.Zero;
             m_pCmdWheelCspMotor = IntPtr.Zero;
             m_pCmdWheelTuningMenu = IntPtr.Zero;
@@ -1733,7 +1739,7 @@ namespace FendaTor
                 HasUsbPedalsManualCalibration = JalnerioSdkLibAdapter.FSUtilIsPedalBrakeForceSupported(PedalsType);
                 PedalsViaUsbProductNameGet = UtilDevice.PedalsProductNameGet((uint)m_DevicePedalsInfo.u.Pedals.UsbPedalsType);
                 WheelBaseProductName = PedalsViaUsbProductNameGet;
-                HasClutchPedal = UtilDevice.HasClutchPedal(m_DevicePedalsInfo.u.Wheel.WheelBasePedalsType);
+                HasClutchPedal = UtilDevice.HasClutchPedal(PedalsType);
                 IsBrakeMaxVisible = IsUsbPedalsBrakeMaxVisibleCheck(PedalsType);
                 HandbrakeViaUsbPedalsVisibility = IsUsbPedalsViaAdapter || IsUsbPedalsLegacy;
             }
@@ -2629,7 +2635,7 @@ namespace FendaTor
             }
             set
             {
-                m_SEN = (byte)value;
+                m_SEN = value;
                 NotifyPropertyChanged("SEN");
             }
         }
