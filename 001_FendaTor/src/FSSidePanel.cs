@@ -360,6 +360,7 @@ namespace FendaTor
                 {
                     Properties.Settings.Default.ShowPedals = !MainWindow.m_device.Sdk.IsPedalsConnectedViaUsb;
                     Properties.Settings.Default.Save();
+                    WbPedalsVisibility = Properties.Settings.Default.ShowPedals;
                 }
             }
 
