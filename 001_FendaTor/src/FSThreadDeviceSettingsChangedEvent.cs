@@ -46,6 +46,7 @@ namespace FendaTor
             {
                 // wake up event thread to start new job
                 m_hEventDeviceConnected.Set();
+                m_hEventSettingsUpdate.Set();
             }
         }
 
@@ -86,11 +87,12 @@ namespace FendaTor
                     }
                 }
 
-                if (m_Device != null)
+                FSDevice device = m_Device;
+                if (device != null)
                 {
                     // Wake-ups without a reported change, such as from ExitNow, raise no
                     // notification.
-                    if (m_Device.Sdk != null && m_Device.Sdk.HasWheelSettingsChanged())
+                    if (device.Sdk != null && device.Sdk.HasWheelSettingsChanged())
                     {
                         if (DeviceSettingsChanged != null)
                         {
@@ -98,8 +100,8 @@ namespace FendaTor
                         }
 
                         // for CSL Wheel Rim USB and PHUB Hub takes longer to rebuild internal menu structure
-                        if (m_Device != null && (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == m_Device.Sdk.SteeringWheelType || 
-                                                 JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.PHUB == m_Device.Sdk.SteeringWheelType)
+                        if (device != null && (JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSWRUHX == device.Sdk.SteeringWheelType || 
+                                                 JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.PHUB == device.Sdk.SteeringWheelType)
                                                  )
                         {
                             // A second notification after 500 ms lets these rims and hubs finish
