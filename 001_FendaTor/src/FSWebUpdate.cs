@@ -57,6 +57,16 @@ namespace FendaTor
             }
         }
 
+        private static int CompareVersionText(String webversion, String localversion)
+        {
+            int web, local;
+            if (int.TryParse(webversion.TrimStart('V'), out web) && int.TryParse(localversion.TrimStart('V'), out local))
+            {
+                return web.CompareTo(local);
+            }
+            return webversion.CompareTo(localversion);
+        }
+
         public void NewVersionCheck()
         {
             // These are reset before the thread starts, so readers never see the result of an
@@ -108,10 +118,10 @@ namespace FendaTor
                     String webversion = jsonContent["driver"]["latestVersion"];
                     String localversion = "V" + Util.DriverVersionGet().ToString();
 
-                    // Versions are compared as text, with "V" put before the local number. If the
-                    // web version is not greater, the update hint is cleared and no event is
-                    // raised.
-                    if (webversion.CompareTo(localversion) <= 0)
+                    // "V" is put before the local number, and both versions are compared as numbers
+                    // after the "V" when they parse, else as text. If the web version is not greater,
+                    // the update hint is cleared and no event is raised.
+                    if (CompareVersionText(webversion, localversion) <= 0)
                     {
                         MainWindow.m_sidepanel.ShowFWUpdateHintCheck();
                         MainWindow.m_sidepanel.ShowDriverUpdateHint = false;
