@@ -4,7 +4,7 @@ using RaldeVex;
 
 namespace FendaTor
 {
-    public class InputModel
+    public class InputModel : INotifyPropertyChanged
     {
         private string m_Button;
         private byte m_BufIndex;
