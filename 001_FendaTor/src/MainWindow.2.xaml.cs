@@ -57,12 +57,12 @@ namespace FendaTor
 		{
             string thisprocessname = Process.GetCurrentProcess().ProcessName;
 
-            // A count above one means another copy of this executable is running, so this window
-            // closes before any component or device setup.
+            // A count above one means another copy of this executable is running, so this process
+            // exits before any component or device setup.
             if (Process.GetProcesses().Count(p => p.ProcessName == thisprocessname) > 1)
 
             {
-                Close();
+                Environment.Exit(0);
 
                 return;
             }
