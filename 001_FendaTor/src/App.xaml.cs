@@ -14,7 +14,7 @@ namespace FendaTor
         /// <summary>
         /// The skin SkinResourceDictionary loads and pageSettings shows.
         /// </summary>
-        public static Skin Skin { get; set; }
+        public static Skin Skin { get; set; } = Skin.LightRound;
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {

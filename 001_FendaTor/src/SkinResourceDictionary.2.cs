@@ -51,8 +51,6 @@ namespace FendaTor
         public void UpdateSource()
         {
             System.Uri style = null;
-            // App.Skin is forced to LightRound here, so only LightRoundSource can be chosen below.
-            App.Skin = Skin.LightRound;
 
             if(App.Skin == Skin.DarkRound)
                 style = this.DarkRoundSource;

@@ -58,7 +58,6 @@ namespace FendaTor
             Uri oldSource = null;
 
 
-            App.Skin = Skin.LightRound;
             if (App.Skin == Skin.DarkRound)
             {
                 oldSource = DarkRoundSource;
