@@ -152,9 +152,9 @@ namespace FendaTor
                           Environment.NewLine + Environment.NewLine);
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-                UtilLogger.Exit();
+                UtilLogger.Log("UtilLogger::OperationHoursCounterLog | Write Failed! " + ex.Message.ToString());
                 return;
             }
             finally
@@ -209,9 +209,11 @@ namespace FendaTor
             {
                 String TargetFileName = null;
                 UtilLogger.GetFileName(name, ref TargetFileName);
-                UtilLogger.Copy(name, TargetFolderName + "\\" + TargetFileName, true);
-                //Delete the original file
-                UtilLogger.Delete(SearchLogFolderName + "\\" + TargetFileName);
+                if (UtilLogger.Copy(name, TargetFolderName + "\\" + TargetFileName, true))
+                {
+                    //Delete the original file
+                    UtilLogger.Delete(SearchLogFolderName + "\\" + TargetFileName);
+                }
             }
 
             String[] LogFile = new String[0];
@@ -243,8 +245,10 @@ namespace FendaTor
             {
                 String TargetFileName = null;
                 UtilLogger.GetFileName(name, ref TargetFileName);
-                UtilLogger.Copy(name, TargetFolderName + "\\" + TargetFileName, true);
-                UtilLogger.Delete(TargetFolderName + "\\" + TargetFileName);
+                if (UtilLogger.Copy(name, TargetFolderName + "\\" + TargetFileName, true))
+                {
+                    UtilLogger.Delete(name);
+                }
             }
 
             // Only files are counted, not subfolders.

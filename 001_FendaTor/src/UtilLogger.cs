@@ -110,7 +110,7 @@ namespace FendaTor
 
         /// <summary>
         /// Opens, appends and closes its own file on every call. Any failure, including a null
-        /// InputReport, also runs Exit and ends the main trace log.
+        /// InputReport, is written to the main trace log, which stays open.
         /// </summary>
         public static void OperationHoursCounterLog(byte[] InputReport)
         {
@@ -157,9 +157,9 @@ namespace FendaTor
                     pLogStreamWriter.Write("[END LOG]" + Environment.NewLine + Environment.NewLine + Environment.NewLine);
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-                Exit();
+                Log("UtilLogger::OperationHoursCounterLog | Write Failed! " + ex.Message.ToString());
                 return;
             }
             finally
@@ -224,8 +224,10 @@ namespace FendaTor
 
                 // Copy followed by Delete acts as a move, so each .events export goes into only
                 // one collection.
-                Copy(file, LogPath + "\\" + FileName, true);
-                Delete(DIR.LOGFOLDER + "\\" + FileName);
+                if (Copy(file, LogPath + "\\" + FileName, true))
+                {
+                    Delete(DIR.LOGFOLDER + "\\" + FileName);
+                }
             }
 
             ///Copy .log, .txt and .compressed files from Log Folder to sub folder
@@ -262,8 +264,10 @@ namespace FendaTor
                 string FileName = null;
                 GetFileName(file, ref FileName);
 
-                Copy(file, LogPath + "\\" + FileName, true);
-                Delete(DIR.LOGFOLDER + "\\" + FileName);
+                if (Copy(file, LogPath + "\\" + FileName, true))
+                {
+                    Delete(DIR.LOGFOLDER + "\\" + FileName);
+                }
             }
 
             // Only files count. An empty folder is removed and no archive is written, but the

@@ -43,5 +43,32 @@ namespace Tests.FendaTor
             Assert.False(File.Exists(Path.Combine(logDir, "old.compressed")));
             Directory.Delete(publicDir, true);
         }
+
+        /// <summary>
+        /// FSDevice hands each operation-hours report to UtilLogger; one that cannot be written
+        /// leaves the session trace open for the lines after it.
+        /// </summary>
+        [Fact]
+        public void FailedOperationHoursWriteKeepsTheTraceOpen()
+        {
+            string publicDir = Path.Combine(Path.GetTempPath(), "FendaTorPublic_" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("PUBLIC", publicDir);
+            string logDir = Path.Combine(publicDir, "Jalnerio Logs");
+            Directory.CreateDirectory(logDir);
+
+            UtilLogger.Initialize();
+            try
+            {
+                UtilLogger.OperationHoursCounterLog(null);
+                UtilLogger.Log("after the failed write");
+            }
+            finally
+            {
+                UtilLogger.Exit();
+            }
+
+            Assert.Contains("FCpl: after the failed write", File.ReadAllText(Path.Combine(logDir, "FwControlPanelV2.log")));
+            Directory.Delete(publicDir, true);
+        }
     }
 }
