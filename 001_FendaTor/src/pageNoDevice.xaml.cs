@@ -36,7 +36,7 @@ namespace FendaTor
 			// Shows the default layout one second after loading, unless WarningNoWbSet ran first;
 			// that method's flag is cleared again on unload.
 			if (!m_IsWarningNoWb)
-				Util.DelayAction(1000, () => NoDeviceWarningSet(""));
+				Util.DelayAction(1000, () => { if (!m_IsWarningNoWb) NoDeviceWarningSet(""); });
 		}
 		private void Page_Unloaded(object sender, RoutedEventArgs e)
 		{
@@ -74,6 +74,7 @@ namespace FendaTor
 				grbShortcuts.Visibility = Visibility.Visible;
 				grbDriverUpdate.Visibility = Visibility.Visible;
 				grpLogSettings.Visibility = Visibility.Visible;
+				grpTroubleshooting.Visibility = Visibility.Visible;
 			}
 			else
 			{
