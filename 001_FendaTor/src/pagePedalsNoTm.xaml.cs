@@ -607,6 +607,11 @@ namespace FendaTor
 
             // Get currently selected item.
             DeviceVariant selectedVariant = (lstPedalsVariant.SelectedItem as DeviceVariant);
+            if (null == selectedVariant)
+            {
+                // No variant selected.
+                return;
+            }
 
             // Select variant picture.
             MainWindow.m_device.PicPedals = selectedVariant.PicDeviceVariant;
