@@ -610,7 +610,10 @@ namespace FendaTor
         {
             // Sending a report trigger in the USB report inputs
             // will end the automatic calibration mode.
-            MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.PedalsUsbReportTrigger(MainWindow.m_deviceUsbPedals.Sdk.InterfaceCmdUsbPedals);
+            if (MainWindow.m_deviceUsbPedals != null)
+            {
+                MainWindow.m_deviceUsbPedals.Sdk.CommandUsbPedalsConfig.PedalsUsbReportTrigger(MainWindow.m_deviceUsbPedals.Sdk.InterfaceCmdUsbPedals);
+            }
 
             // Drivers must wait for calibration report inputs completed.
             m_bWaitPostCalPedalInput = true;
