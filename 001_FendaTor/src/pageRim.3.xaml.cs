@@ -892,6 +892,9 @@ namespace FendaTor
                 {
                     if (8 != lHat)
                     {
+                        // clear the previous dir icon
+                        if (8 != MainWindow.m_device.DeviceStateDataPrev.lHat[0])
+                            PrivateGuiDirArrowIconRemove(MainWindow.m_device.DeviceStateDataPrev.lHat[0] + 87);
                         // create active dir icon
                         PrivateGuiDirArrowIconCreate(lHat, lHat + 87);
                     }

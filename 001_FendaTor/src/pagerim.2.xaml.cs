@@ -1031,6 +1031,10 @@ namespace FendaTor
                     {
                         if (8 != dpadPov)
                         {
+                            // Delete the previous arrow
+                            if (8 != MainWindow.m_device.DeviceStateDataPrev.lHat[0])
+                                PrivateGuiDirArrowIconRemove(MainWindow.m_device.DeviceStateDataPrev.lHat[0] + 87);
+
                             // Add button 102-108
                             PrivateGuiDirArrowIconCreate(dpadPov, dpadPov + 87);
                         }
