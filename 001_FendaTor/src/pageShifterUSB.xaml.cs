@@ -127,7 +127,7 @@ namespace FendaTor
             switch(b.Name)
             {
                 case "btnHShifterCal":
-                    if(!bHShifterCalVisisble)
+                    if(!bHShifterCalVisisble && null != MainWindow.m_deviceUsbShifter)
                     {
                         // Disabled so the sequence cannot be restarted while a step is pending. It
                         // is re-enabled only after gear seven.
@@ -302,6 +302,9 @@ namespace FendaTor
 
         private void btnUsbAdapterModeChange_Click(object sender, RoutedEventArgs e)
         {
+            if (null == MainWindow.m_deviceUsbShifter)
+                return;
+
             // Passes SHIFTER as the device type when switching the adapter into bootloader mode.
             MainWindow.m_deviceUsbShifter.Sdk.UsbAdapterBootloaderModeSet(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_DEVICE_TYPE.SHIFTER);
         }
