@@ -2317,6 +2317,10 @@ namespace FendaTor
             dict.Source = new Uri("/FendaTor;component/Themes/Images.xaml", UriKind.RelativeOrAbsolute);
 
             SteeringWheelVariant a = lstSwVariant.SelectedItem as SteeringWheelVariant;
+            if (a == null)
+            {
+                return;
+            }
 
             MainWindow.m_device.PicWheelRim = a.PicWheelRimVariant;
             MainWindow.m_device.PicWheelRimRot = a.PicWheelRimVariant;

@@ -726,6 +726,7 @@ namespace FendaTor
                 // txtArrow82. On release, the arrow of the previous hat is the one removed.
                 if (hatData != 8)
                 {
+                    PrivateGuiDirArrowIconRemove(MainWindow.m_device.DeviceStateDataPrev.lHat[0] + 80);
                     PrivateGuiDirArrowIconCreate(hatData, hatData + 80);
                 }
                 else
@@ -740,6 +741,7 @@ namespace FendaTor
                     {
                         if (hatData != 8)
                         {
+                            if (MainWindow.m_device.DeviceStateDataPrev.lHat[0] != 8) { PrivateGuiDirArrowIconRemove(MainWindow.m_device.DeviceStateDataPrev.lHat[0] + 87); }
                             PrivateGuiDirArrowIconCreate(hatData, hatData + 87);
                         }
                         else
@@ -1874,6 +1876,10 @@ namespace FendaTor
             ResourceDictionary dictionary = new ResourceDictionary();
             dictionary.Source = new Uri("/FendaTor;component/Themes/Images.xaml", UriKind.RelativeOrAbsolute);
             SteeringWheelVariant value = lstSwVariant.SelectedItem as SteeringWheelVariant;
+            if (value == null)
+            {
+                return;
+            }
             MainWindow.m_device.PicWheelRim = value.PicWheelRimVariant;
             MainWindow.m_device.PicWheelRimRot = value.PicWheelRimVariant;
             MainWindow.m_sidepanel.PicWheelRim = value.PicWheelRimVariant;
