@@ -474,7 +474,7 @@ namespace FendaTor
 
             IntPtr ptr = Marshal.AllocHGlobal(len);
 
-            Marshal.StructureToPtr(obj, ptr, true);
+            Marshal.StructureToPtr(obj, ptr, false);
 
             Marshal.Copy(ptr, arr, 0, len);
 
