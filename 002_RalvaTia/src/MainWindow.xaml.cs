@@ -961,7 +961,8 @@ namespace RalvaTia
                 if (m_Device.IsWheelRimConnected && m_Device.IsFirmwareVersionWheelRimUpdated)
                 {
                     //Make sure BME seqence ends before FCR update.
-                    if (m_Device.IsWheelRimButtonModuleConnected && !m_Device.IsFirmwareVersionWheelRimButtonModuleUpdated)
+                    if (m_Device.IsWheelRimButtonModuleConnected && !m_Device.IsFirmwareVersionWheelRimButtonModuleUpdated &&
+                        m_Device.IsWheelBaseButtonModuleUpdateCapable)
                     {
                         UtilLogger.Log("PrivateStepWheelRimUpdate updating BME first...");
                         //Step 1 update BUTTON MODULE firmware if needed
@@ -1629,12 +1630,12 @@ namespace RalvaTia
         #endregion
 
         /// <summary>
-        /// Returns only once the module reports a version other than 0xC0. Each pass re-requests
-        /// detection and redraws the info when settings changed.
+        /// Makes one attempt while the module reports 0xC0; the timer repeats it on each tick.
+        /// Each attempt re-requests detection and redraws the info when settings changed.
         /// </summary>
         void BmeFirmwareVersionBugCheck() 
         { 
-            while (0xC0 == m_Device.FirmwareVersionWheelButtonModule)
+            if (0xC0 == m_Device.FirmwareVersionWheelButtonModule)
             {
                 // Sometimes BME does not return firmware version in 0x01 report, until reset 'manually' or 50% of the time on start, weird, may need to retry twice...
                 UtilLogger.Log("BmeFirmwareVersionBugCheck 0xC0 == m_Device.FirmwareVersionWheelButtonModule");
