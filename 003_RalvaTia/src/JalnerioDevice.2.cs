@@ -1032,7 +1032,7 @@ namespace RalvaTia
         {
             get
             {
-                return UtilFirmwareVersion.LatestFirmwareVersionUsbAdapter(m_DeviceWheelBaseInfo.ProductId);
+                return UtilFirmwareVersion.LatestFirmwareVersionUsbAdapter(m_DeviceUsbAdapterInfo.ProductId);
             }
         }
 
