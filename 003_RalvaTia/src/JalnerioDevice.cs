@@ -209,6 +209,8 @@ namespace RalvaTia
             int iIndex = 0;
             int iCompc = 0;
 
+            for (int cnt = 0; cnt < 3; cnt++) IsDeviceUsbAdapterFound[cnt] = false;
+
             while ((m_hDeviceUsbAdapter[iCompc] = WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FSEnumerateInstance(iIndex++, ref iLastError)) != IntPtr.Zero)
             {
                 DeviceInfoGet(m_hDeviceUsbAdapter[iCompc], ref m_DeviceUsbAdapterInfo[iCompc]);
@@ -831,6 +833,9 @@ namespace RalvaTia
             for (var cnt = 5; cnt >= 1; cnt--)
             {
                 WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TUNING_MENU_DATA tmd = m_TmData[cnt - 1];
+                // A setup that was never read has no data to write.
+                if (null == tmd)
+                    continue;
                 // The remap changes only the local copy; m_TmData keeps the saved values. FFS 1
                 // becomes 0 and 0 becomes 1. MPS 0 becomes 3, 1 becomes 0, and 3 becomes 1. Any
                 // other value is written unchanged.

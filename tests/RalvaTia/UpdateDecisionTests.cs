@@ -94,6 +94,27 @@ namespace Tests.RalvaTia
         }
 
         /// <summary>
+        /// RefreshFirmwareInfo releases the device and enumerates again: an adapter (pid 6802, the
+        /// stand-in's shifter) unplugged in between is no longer reported as connected.
+        /// </summary>
+        [Fact]
+        public void UnpluggedUsbAdapterIsGoneAfterTheRefresh()
+        {
+            const string wheelBase = "Type=WHEEL,WheelType=DDCSL,BaseType=CSLDD,FirmwareVersion=1.3.2.1";
+            JalnerioDevice device = Enumerate(wheelBase + ";Type=SHIFTER");
+            Assert.True(device.IsUsbAdapterConnected(0));
+
+            device.Release();
+            SimulatedDevices.Attach(wheelBase);
+            bool bDeviceWheelBaseFound = false;
+            bool bDevicePedalsFound = false;
+            bool[] bDeviceUsbAdapterFound = { false, false, false };
+            device.Enumerate(ref bDeviceWheelBaseFound, ref bDevicePedalsFound, ref bDeviceUsbAdapterFound);
+
+            Assert.False(device.IsUsbAdapterConnected(0));
+        }
+
+        /// <summary>
         /// An EUFE base (CSDD and up) leaves its motor out of the update; an EUFE rim (hardware
         /// flag 8) is compared with the four-part entry even with a major-only version.
         /// </summary>
