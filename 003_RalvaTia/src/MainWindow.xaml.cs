@@ -1646,7 +1646,13 @@ namespace RalvaTia
 
                 UtilLogger.Log("--------------------------------->> JalnerioDevice.CDC_MODE.MOTOR");
 
-                PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.MOTOR);
+                if (false == PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.MOTOR))
+                {
+                    UtilLogger.Log("PrivateStepWheelBaseMotorUpdate PrivateWheelBaseMotorOrRimUpdate failed!");
+                    PrivateStepFinish();
+                    WaitScreenDisplay(false);
+                    return false;
+                }
                 m_bWheelBaseMotorGetsUpdated = true;
 
                 m_step++; // Next step
@@ -1802,16 +1808,23 @@ namespace RalvaTia
                 }
 
                 // Update BME first since Steering Wheel USB skips MT and starts WQS directly with "now restart system" dialog to reboot the OS and exit Firmware Manager!
-                if (m_Device.IsWheelRimButtonModuleConnected && false == m_Device.IsFirmwareVersionWheelRimButtonModuleUpdated && false == m_Device.IsBrokenBMRFw())
+                if (m_Device.IsWheelRimButtonModuleConnected && false == m_Device.IsFirmwareVersionWheelRimButtonModuleUpdated && false == m_Device.IsBrokenBMRFw() &&
+                    m_Device.IsWheelBaseButtonModuleUpdateCapable)
                 {
                     UtilLogger.Log("PrivateStepWheelRimUpdate updating BME first...");
-                    PrivateStepWheelRimModuleUpdate(false);
+                    if (false == PrivateStepWheelRimModuleUpdate(false))
+                    {
+                        return false;
+                    }
                 }
 
                 else if (false == m_Device.IsFirmwareVersionPedalsUpdated)
                 {
                     UtilLogger.Log("PrivateStepWheelRimUpdate updating Pedals first...");
-                    PrivateStepUsbPedalsUpdate(false);
+                    if (false == PrivateStepUsbPedalsUpdate(false))
+                    {
+                        return false;
+                    }
                 }
 
                 else
@@ -2691,6 +2704,27 @@ namespace RalvaTia
         }
         private void VideoDownloadCompleted(object sender, AsyncCompletedEventArgs e)          // Start manual update once download completed
         {
+            if (e.Cancelled || null != e.Error)
+            {
+                UtilLogger.Log("VideoDownloadCompleted download failed or cancelled!");
+                pnlVideoDownload.Visibility = Visibility.Collapsed;
+                MessageBox.Show("The image file could not be downloaded." + Environment.NewLine + "Please check your internet connection and try again." + Environment.NewLine,
+                    "RalvaTia",
+                    MessageBoxButton.OK,
+                    MessageBoxImage.Error);
+
+                if (FirmwareManager.FIRMWARE_UPDATE_STEP.USB_WHEEL_RIM_VIDEO_UPDATE == m_step)
+                {
+                    PrivateStepFinish();
+                }
+                else
+                {
+                    ManualControlsDisabled(false); // Enable manual update controls
+                }
+                WaitScreenDisplay(false);
+                return;
+            }
+
             WaitScreenDisplay(true);
             m_EufeUsbSteeringUpdaterShow = false;
             m_EufeUsbSteeringUpdateAuto = false;
@@ -3404,7 +3438,7 @@ namespace RalvaTia
             if (m_Device.IsWheelBaseEufe && m_bWheelBaseGetsUpdated && !m_bJalnerioDeviceDetected)
             {
                 // Use of "m_bJalnerioDeviceDetected" to determine the triggered device
-                if (WheelBaseConnectionCheck(bErrorMessageShow: true))
+                if (WheelBaseConnectionCheck(1, false))
                 {
                     m_bJalnerioDeviceDetected = true;
                 }
