@@ -83,12 +83,13 @@ namespace FendaTor
         }
 
         /// <summary>
-        /// Only DD10 and DD20 map to the DD motor target here; DD10_PS4 and any unknown type fall
+        /// DD10, DD10_PS4 and DD20 map to the DD motor target here; any unknown type falls
         /// through to LATEST_EBLDC_FW.
         /// </summary>
         public static JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION LatestFirmwareVersionWheelBaseMotor(uint WheelType)
         {
             if (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType ||
+                JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10_PS4 == WheelType ||
                 JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType)
             {
                 return LATEST_EBLDC_DD_FW;

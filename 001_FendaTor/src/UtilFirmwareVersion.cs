@@ -87,7 +87,7 @@ namespace FendaTor
 
         public static JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION LatestFirmwareVersionWheelBaseMotor(uint WheelType, uint BaseType)
         {
-            if ((JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType) || (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType))
+            if ((JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType) || (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10_PS4 == WheelType) || (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType))
             {
                 return LATEST_EBLDC_DD_FW;
             }

@@ -84,6 +84,7 @@ namespace RalvaTia
         public static JalnerioSdkLibAdapter.FS_FIRMWARE_VERSION LatestFirmwareVersionWheelBaseMotor( UInt32 WheelType )
         {
             if( (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType) ||
+                (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10_PS4 == WheelType) ||
                 (JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType))
             {
                 return LATEST_EBLDC_DD_FW;

@@ -71,9 +71,7 @@ namespace RalvaTia
 
         public static FS_FIRMWARE_VERSION LatestFirmwareVersionWheelBaseMotor(uint WheelType)
         {
-            // DD10_PS4 is not matched here, unlike in LatestFirmwareVersionWheelBase, so it falls
-            // through to the major-only EBLDC entry.
-            if ((uint)FS_WHEEL_TYPE.DD10 == WheelType || (uint)FS_WHEEL_TYPE.DD20 == WheelType)
+            if ((uint)FS_WHEEL_TYPE.DD10 == WheelType || (uint)FS_WHEEL_TYPE.DD10_PS4 == WheelType || (uint)FS_WHEEL_TYPE.DD20 == WheelType)
             {
                 return LATEST_EBLDC_DD_FW;
             }

@@ -94,6 +94,19 @@ namespace Tests.RalvaTia
         }
 
         /// <summary>
+        /// DD10_PS4 is a Podium DD like DD10 and DD20, so its motor is compared with the DD motor
+        /// entry, not the major-only one of the other bases.
+        /// </summary>
+        [Fact]
+        public void PodiumDDMotorIsComparedWithTheDDMotorEntry()
+        {
+            LatestSet("LATEST_EBLDC_FW", Version(42, 0, 0, 0));
+            LatestSet("LATEST_EBLDC_DD_FW", Version(1, 0, 4, 3));
+
+            Assert.True(Enumerate("Type=WHEEL,WheelType=DD10_PS4,BaseType=PDD1,FirmwareVersion=3.0.3.2,FirmwareVersionWheelBaseMotor=1.0.4.3").IsFirmwareVersionWheelBaseMotorUpdated);
+        }
+
+        /// <summary>
         /// RefreshFirmwareInfo releases the device and enumerates again: an adapter (pid 6802, the
         /// stand-in's shifter) unplugged in between is no longer reported as connected.
         /// </summary>
