@@ -129,7 +129,6 @@ namespace RaldeVex
 			string[] detailDeviceInfo = new string[128];
 			int hr = 0;
 			Guid tGuid = Guid.Empty;
-			int nDeviceCount = 0;
 
 			// Get the HID GUID
 			Win32.HidD_GetHidGuid(ref tGuid);
@@ -141,14 +140,12 @@ namespace RaldeVex
 			if (FSDevNotification.FindDeviceFromGuid(tGuid, ref detailDeviceInfo) == false)
 				return;
 
-			// Counting non-null entries is only correct when the paths fill the array from index 0
-			// with no gaps. A failed detail read leaves a null slot, and every path after it is
-			// then missed.
-			nDeviceCount = detailDeviceInfo.Count(x => x != null);
-
-			for (hr = 0; hr < nDeviceCount; hr++)
+			// A failed detail read leaves a null slot, so the whole array is walked and null slots
+			// are skipped.
+			for (hr = 0; hr < detailDeviceInfo.Length; hr++)
 			{
-				RegisterDevice(detailDeviceInfo[hr]);
+				if (detailDeviceInfo[hr] != null)
+					RegisterDevice(detailDeviceInfo[hr]);
 			}
 		}
 
