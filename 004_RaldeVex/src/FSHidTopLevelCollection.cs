@@ -306,9 +306,8 @@ namespace RaldeVex
             
             try
             {
-                // The length passed is one byte longer than the buffer, so the API may write past
-                // it.
-                return Win32.HidD_GetInputReport(hidHandle, inputReportBuffer, inputReportBuffer.Length + 1);
+                // The length passed equals the buffer length.
+                return Win32.HidD_GetInputReport(hidHandle, inputReportBuffer, inputReportBuffer.Length);
             }
             catch (Exception ex)
             {
@@ -393,6 +392,11 @@ namespace RaldeVex
                     }
 					else
 					{
+						// skip this report and keep the read chain running
+						if (ReceiveData != null || ReceiveDataRaw != null)
+						{
+							InputReportGetBegin();
+						}
 						return;
 					}
 				}
