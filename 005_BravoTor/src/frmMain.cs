@@ -297,6 +297,10 @@ namespace BravoTor
 
         private void btnVibrate_Click(object sender, EventArgs e)
         {
+            //If no device connected, do nothing
+            if (m_WheelMap.WheelList.Count == 0)
+                return;
+
             //Will trigger a ringing for 1 second
             m_WheelMap.WheelList[0].SendCommand(0, 0xF8, 0x09, 0x01,
                 0x03,
@@ -316,6 +320,10 @@ namespace BravoTor
 
         private void btnLEDTest_Click(object sender, EventArgs e)
         {
+            //If no device connected, do nothing
+            if (m_WheelMap.WheelList.Count == 0)
+                return;
+
             // Nine LED bits, so values span two bytes, up to 0x1FF.
             byte size = 9;
             ushort val = 0;
