@@ -191,7 +191,7 @@ namespace RalvaTia
             if (m_step > FirmwareManager.FIRMWARE_UPDATE_STEP.START &&
                 m_step < FirmwareManager.FIRMWARE_UPDATE_STEP.MAX)
             {
-                // Enabled OK button instead of OKCANCEL FCLV1-57
+                // Enabled OK button instead of OKCANCEL
                 m_FirmwareManager.CustomMessageBoxShow(this,
                                                         "Premature exit warning:",
                                                         "Exiting in the middle of automatic update procedure is not recommended!\n\n",
@@ -414,7 +414,7 @@ namespace RalvaTia
             {
                 if (bErrorMessageShow) 
                 {
-                    //Enabled OK button instead of OKCANCEL FCLV1-57
+                    //Enabled OK button instead of OKCANCEL
                     MessageBox.Show("Failed to detect Jalnerio Wheel Base or has been disconnected from PC!" + Environment.NewLine + Environment.NewLine +
                                     "Suggestion:" + Environment.NewLine +
                                     " - Check if Wheel Base is in PC Mode." + Environment.NewLine +
@@ -615,7 +615,7 @@ namespace RalvaTia
 
             // Only device arrivals flagged after this point, after the base update, count for the
             // timer.
-            m_bJalnerioDeviceDetected = false;//BUGFIX_FCL-81
+            m_bJalnerioDeviceDetected = false;
             m_bWheelBaseGetsUpdated = true;
             UtilLogger.Log("PrivateWheelBaseFirmwareUpdate <<");
             return true;
@@ -650,7 +650,7 @@ namespace RalvaTia
             //WPF Window-UI bugfix will hang the app if being updated by msi (UI was using control name from earlier building)
             if (false == m_FirmwareManager.UpdaterWait("FwBaseMotorUpdater", 180))// Allow longer iterations for v2.5 and v3
             {
-                //Enabled OK button instead of OKCANCEL FCLV1-57
+                //Enabled OK button instead of OKCANCEL
                 MessageBox.Show("A problem has been encountered while starting Update Mode (" + mode + ")." + Environment.NewLine +
                 "Please contact JALNERIO support for help.", "RalvaTia", MessageBoxButton.OK, MessageBoxImage.Hand);
                 UtilLogger.Log("PrivateWheelBaseMotorOrRimUpdate failed! A problem has been encountered while starting Update Mode");
@@ -860,7 +860,7 @@ namespace RalvaTia
             {
                 WaitScreenDisplay(true);
                 // Wheel base motor firmware available and connected
-                //Enabled OK button instead of OKCANCEL FCLV1-57
+                //Enabled OK button instead of OKCANCEL
                 MessageBox.Show(m_Device.WheelBaseProductNameGet() + " Motor firmware will be updated." + Environment.NewLine,
                         "RalvaTia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.MOTOR);
@@ -885,7 +885,7 @@ namespace RalvaTia
             {
                 WaitScreenDisplay(true);
                 // Wireless Quick Release firmware available and connected
-                //Enabled OK button instead of OKCANCEL FCLV1-57
+                //Enabled OK button instead of OKCANCEL
                 MessageBox.Show(m_Device.WheelBaseProductNameGet() + " Wireless Quick Release will be updated." + Environment.NewLine,
                         "RalvaTia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.WQR);
@@ -928,7 +928,7 @@ namespace RalvaTia
                 // Passing a null animation removes any animation still holding Value from an
                 // earlier calibration. Without it, the assignment of 0 below would be masked by
                 // the animated value.
-                DoubleAnimation doubleanimation = new DoubleAnimation();//FCL-30 disable unwanted animations
+                DoubleAnimation doubleanimation = new DoubleAnimation();//disable unwanted animations
                 doubleanimation = null;
                 pbrMotorSensorCalibrate.BeginAnimation(System.Windows.Controls.Primitives.RangeBase.ValueProperty, doubleanimation);
                 pbrMotorSensorCalibrate.Visibility = Visibility.Visible;
@@ -1004,19 +1004,19 @@ namespace RalvaTia
 
                 if (false == m_Device.IsWheelRimConnected)
                 {
-                    //Enabled OK button instead of OKCANCEL FCLV1-57
+                    //Enabled OK button instead of OKCANCEL
                     MessageBox.Show("Steering wheel is not connected." + Environment.NewLine,
                         "RalvaTia", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
                 else if (m_Device.IsWheelRimConnected && false == m_Device.IsWheelRimFirmwareUpdateCapable)
                 {
-                    //Enabled OK button instead of OKCANCEL FCLV1-57
+                    //Enabled OK button instead of OKCANCEL
                     MessageBox.Show("Connected " + m_Device.WheelRimProductNameGet(false, true) + " does not need firmware update." + Environment.NewLine,
                         "RalvaTia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }
                 else if (m_Device.IsWheelRimConnected && m_Device.IsWheelRimFirmwareUpdateCapable && m_Device.IsFirmwareVersionWheelRimUpdated)
                 {
-                    //Enabled OK button instead of OKCANCEL FCLV1-57
+                    //Enabled OK button instead of OKCANCEL
                     MessageBox.Show("Connected " + m_Device.WheelRimProductNameGet(false, true) + " firmware is already up to date." + Environment.NewLine,
                         "RalvaTia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }
@@ -1026,7 +1026,7 @@ namespace RalvaTia
                     {
                         if (false == m_Device.IsFirmwareVersionWheelRimUpdated)
                         {
-                            //Enabled OK button instead of OKCANCEL FCLV1-57
+                            //Enabled OK button instead of OKCANCEL
                             string strPrompt = m_Device.WheelRimProductNameGet(false, true) + " firmware will be updated." + Environment.NewLine;
                             if (true == m_Device.IsWheelRimRumbleMotorsActive)
                             {
@@ -1034,12 +1034,12 @@ namespace RalvaTia
                                 strPrompt += "- For ClubSport Steering Wheel Formula V2 Xbox Version only, the rumble motors will be active during the steering wheel firmware update process." + Environment.NewLine + Environment.NewLine;
                             }
                             MessageBox.Show(strPrompt, "RalvaTia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                            m_bJalnerioDeviceDetected = false;//BUGFIX_FCL-81
+                            m_bJalnerioDeviceDetected = false;
                             PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.STEERING_WHEEL);
                             // For Xbox-compatible rims, a base not detected within 7 attempts,
                             // with no error box, ends the loop. Otherwise the loop re-checks the
                             // updated rim.
-                            if (m_Device.IsWheelRimXboxOneCompatible /*FCLV1-519*/ && false == WheelBaseConnectionCheck(7, false))
+                            if (m_Device.IsWheelRimXboxOneCompatible && false == WheelBaseConnectionCheck(7, false))
                             {
                                 break;
                             }
@@ -1090,14 +1090,14 @@ namespace RalvaTia
             {
                 if (m_Device.IsWheelBaseButtonModuleUpdateCapable)
                 {
-                    //Enabled OK button instead of OKCANCEL FCLV1-57
+                    //Enabled OK button instead of OKCANCEL
                     MessageBox.Show(m_Device.WheelRimProductNameGet(true, false) + " firmware will be updated." + Environment.NewLine,
                         "RalvaTia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.BUTTON_MODULE);
                 }
                 else
                 {
-                    //Enabled OK button instead of OKCANCEL FCLV1-57
+                    //Enabled OK button instead of OKCANCEL
                     MessageBox.Show("Podium Button Module Endurance (BME) firmware can only be updated when using a Podium Wheel Base Direct Drive or CSW V2.5.",
                         "RalvaTia", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
@@ -1122,7 +1122,7 @@ namespace RalvaTia
 
             if (false == m_Device.IsFirmwareVersionPedalsUpdated)
             {
-                //Enabled OK button instead of OKCANCEL FCLV1-57
+                //Enabled OK button instead of OKCANCEL
                 MessageBox.Show(m_Device.PedalsProductNameGet() + " firmware will be updated." + Environment.NewLine,
                     "RalvaTia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 PrivatePedalsViaUsbUpdate();
@@ -1162,7 +1162,7 @@ namespace RalvaTia
             {
                 btnUpdateFirmware.IsEnabled = false;
                 //Automatic process finish. If manual-finish, then update button is still active to update remaining in line
-                //Enabled OK button instead of OKCANCEL FCLV1-57
+                //Enabled OK button instead of OKCANCEL
                 MessageBox.Show("All JALNERIO device(s) are now up to date!" + Environment.NewLine + Environment.NewLine +
                                 "RalvaTia can now be closed." + Environment.NewLine,
                           "RalvaTia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -1395,7 +1395,7 @@ namespace RalvaTia
             // update result was.
             PrivateWheelBaseFirmwareUpdate(0);
             m_step = FirmwareManager.FIRMWARE_UPDATE_STEP.CONSOLE_COMPATIBILITY_CHECK;
-            m_bJalnerioDeviceDetected = false;//BUGFIX_FCL-81
+            m_bJalnerioDeviceDetected = false;
             if (true == m_bWheelBaseGetsUpdated)
             {
                 WaitScreenDisplay(true);
@@ -1421,7 +1421,7 @@ namespace RalvaTia
             UtilLogger.Log("btnManualRimUpdateFirmware_Click");
             WheelBaseConnectionCheck();
             m_ModeManualUpdate = FirmwareManager.FIRMWARE_UPDATE_STEP.WHEEL_RIM_UPDATE;
-            m_bJalnerioDeviceDetected = false;//BUGFIX_FCL-81
+            m_bJalnerioDeviceDetected = false;
             PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.STEERING_WHEEL);
             // An Xbox-compatible rim waits in the console check, and the timer then calls
             // btnNext_Click, which resets the manual mode. Other rims finish here.
@@ -1537,7 +1537,7 @@ namespace RalvaTia
             btnManualPedalsUpdateFirmware.Opacity = m_Device.IsPedalsConnectedViaUsb ? 1 : 0.6;
             btnManualWQRUpdateFirmware.IsEnabled = m_Device.IsWheelBaseWQRFirmwareUpdateCapable;
             btnManualWQRUpdateFirmware.Opacity = m_Device.IsWheelBaseWQRFirmwareUpdateCapable ? 1 : 0.6;
-            //FCLV1-456 WQR not ready for the market yet, enabling only on customer request mode:
+            //WQR not ready for the market yet, enabling only on customer request mode:
             object uManualFirmwareUpdateWQR = Util.RegistryValueGet("SOFTWARE\\WOW6432Node\\Jalnerio Welmenia AG\\JalnerioWheel", "ManualFirmwareUpdateWQR");
             // A missing value counts as 0 and hides the WQR button. The cast requires a 32-bit
             // integer value. The value is read on every call, so a change applies on the next
@@ -1553,7 +1553,7 @@ namespace RalvaTia
         /// </summary>
         private void btnManualBaseUpdateFirmware_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            WaitScreenDisplay(true); //FCL-17
+            WaitScreenDisplay(true);
         }
 
         #region Rim change timer
@@ -1570,7 +1570,6 @@ namespace RalvaTia
 
         private void TimerRimChange_Tick(object sender, EventArgs e)
         {
-            //BUGFIX_FBF-296
             if (null != m_CswV1dlg && m_CswV1dlg.IsVisible && m_FirmwareManager.IsUpdaterRunning("FwBaseUpdateWindow"))
             {
                 m_CswV1dlg.Close();
@@ -1593,7 +1592,7 @@ namespace RalvaTia
                         PrivateFirmwareUpdateNextStep();
                     }
                     // Cleared so one arrival triggers only one continuation.
-                    m_bJalnerioDeviceDetected = false;//BUGFIX_FCL-78
+                    m_bJalnerioDeviceDetected = false;
                 }
                 else if(FirmwareManager.DISPLAY_INSTRUCTION.MODE_SWITCH_PS == m_CurrentDisplayInstruction &&
                         m_DeviceMode == FirmwareManager.MODE_PID.PC)
@@ -1645,7 +1644,7 @@ namespace RalvaTia
                     DisplayInfoUpdate(true, m_Device.IsPedalsConnected);
                 }
             }
-        }//FCLV1-1780
+        }
 
         private void lnkViewChangelog_Click(object sender, RoutedEventArgs e)
         {
