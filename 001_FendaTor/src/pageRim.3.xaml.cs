@@ -870,7 +870,7 @@ namespace FendaTor
 
             if (MainWindow.m_device.DeviceStateDataPrev.lHat[0] != lHat)
             {
-                if (8 != lHat)
+                if (RaldeVex.DIRECTION.NONE != lHat)
                 {
                     // clear all nonactive dir icons
                     PrivateGuiDirArrowIconRemove(MainWindow.m_device.DeviceStateDataPrev.lHat[0] + 80);
@@ -890,10 +890,10 @@ namespace FendaTor
                     WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.CSUHV2 == MainWindow.m_device.Sdk.SteeringWheelType)
                     && false == MainWindow.m_device.Sdk.IsWheelRimButtonModuleConnected)
                 {
-                    if (8 != lHat)
+                    if (RaldeVex.DIRECTION.NONE != lHat)
                     {
                         // clear the previous dir icon
-                        if (8 != MainWindow.m_device.DeviceStateDataPrev.lHat[0])
+                        if (RaldeVex.DIRECTION.NONE != MainWindow.m_device.DeviceStateDataPrev.lHat[0])
                             PrivateGuiDirArrowIconRemove(MainWindow.m_device.DeviceStateDataPrev.lHat[0] + 87);
                         // create active dir icon
                         PrivateGuiDirArrowIconCreate(lHat, lHat + 87);

@@ -1006,7 +1006,7 @@ namespace FendaTor
             if (MainWindow.m_device.DeviceStateDataPrev.lHat[0] != dpadPov)
             {
                 // Delete arrow
-                if (8 != dpadPov)
+                if (DIRECTION.NONE != dpadPov)
                 {
                     // The arrow key is hat plus offset. Example: hat 2 gives index 82, or 103 on
                     // PSWBENT. A previous hat of 8 gives 88 or 109, which has no registered arrow,
@@ -1029,10 +1029,10 @@ namespace FendaTor
                 {
                     if (!MainWindow.m_device.Sdk.IsWheelRimButtonModuleConnected)
                     {
-                        if (8 != dpadPov)
+                        if (DIRECTION.NONE != dpadPov)
                         {
                             // Delete the previous arrow
-                            if (8 != MainWindow.m_device.DeviceStateDataPrev.lHat[0])
+                            if (DIRECTION.NONE != MainWindow.m_device.DeviceStateDataPrev.lHat[0])
                                 PrivateGuiDirArrowIconRemove(MainWindow.m_device.DeviceStateDataPrev.lHat[0] + 87);
 
                             // Add button 102-108

@@ -724,7 +724,7 @@ namespace FendaTor
             {
                 // Hat value 8 is the released position. Arrow names are hat + 80, e.g. hat 2 →
                 // txtArrow82. On release, the arrow of the previous hat is the one removed.
-                if (hatData != 8)
+                if (hatData != DIRECTION.NONE)
                 {
                     PrivateGuiDirArrowIconRemove(MainWindow.m_device.DeviceStateDataPrev.lHat[0] + 80);
                     PrivateGuiDirArrowIconCreate(hatData, hatData + 80);
@@ -739,9 +739,9 @@ namespace FendaTor
                 {
                     if (false == MainWindow.m_device.Sdk.IsWheelRimButtonModuleConnected)
                     {
-                        if (hatData != 8)
+                        if (hatData != DIRECTION.NONE)
                         {
-                            if (MainWindow.m_device.DeviceStateDataPrev.lHat[0] != 8) { PrivateGuiDirArrowIconRemove(MainWindow.m_device.DeviceStateDataPrev.lHat[0] + 87); }
+                            if (MainWindow.m_device.DeviceStateDataPrev.lHat[0] != DIRECTION.NONE) { PrivateGuiDirArrowIconRemove(MainWindow.m_device.DeviceStateDataPrev.lHat[0] + 87); }
                             PrivateGuiDirArrowIconCreate(hatData, hatData + 87);
                         }
                         else
