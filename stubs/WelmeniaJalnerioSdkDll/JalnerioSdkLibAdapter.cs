@@ -1,6 +1,6 @@
 // STAND-IN: this file stands in for the vendor's device SDK, a native DLL and its .NET adapter
 // (JalnerioSdkLibAdapter), which are not in the repo and cannot be had. It keeps the adapter's
-// shape as the built files of FendaTor (001) and RalvaTia (003) call it, and does the work in
+// shape as the built files of FendaTor and RalvaTia call it, and does the work in
 // memory: the devices it reports are simulated ones (see SimulatedDevices.cs).
 //
 // Which devices are attached is set ONLY by

@@ -25,7 +25,7 @@ namespace Tests.FendaTor
             {
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
             }
-            string project = Path.Combine(root, "001_FendaTor");
+            string project = Path.Combine(root, "FendaTor");
 
             Assembly fendaTor = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FendaTor.exe"));
             string[] shipped;
