@@ -127,60 +127,60 @@ namespace FendaTor
         private void ApplyDeviceFamilyStyles()
         {
             //init prossible device styles
-            Style s = (Style)Application.Current.Resources["CSLSliderStyle"];
+            Style sldStyle = (Style)Application.Current.Resources["CSLSliderStyle"];
             // Each style starts as the CSL variant, so hardware with no matching family flag is
             // shown in CSL colours.
-            Style rs = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
-            Style b = (Style)Application.Current.Resources["CSLButtonStyle"];
-            Style t = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
-            Style r = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
-            Style y = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
-            Style s2 = (Style)Application.Current.Resources["CSLSliderStyle"];
-            Style s3 = (Style)Application.Current.Resources["CSLSliderStyle"];
+            Style rdbStyle = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
+            Style btnStyle = (Style)Application.Current.Resources["CSLButtonStyle"];
+            Style tgbStyle = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
+            Style rdbRimStyle = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
+            Style tgbRimStyle = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
+            Style sldRimStyle = (Style)Application.Current.Resources["CSLSliderStyle"];
+            Style sldPedalsStyle = (Style)Application.Current.Resources["CSLSliderStyle"];
 
             //wheel base
             if (MainWindow.m_device.isPodiumWheelBase)
             {
                 // Only the first matching flag counts, checked in the order Podium, ClubSport,
                 // CSL.
-                s = (Style)Application.Current.Resources["PodiumSliderStyle"];
-                rs = (Style)Application.Current.Resources["PodiumRadioButtonStyle"];
-                b = (Style)Application.Current.Resources["PodiumButtonStyle"];
-                t = (Style)Application.Current.Resources["PodiumToggleButtonStyle"];
+                sldStyle = (Style)Application.Current.Resources["PodiumSliderStyle"];
+                rdbStyle = (Style)Application.Current.Resources["PodiumRadioButtonStyle"];
+                btnStyle = (Style)Application.Current.Resources["PodiumButtonStyle"];
+                tgbStyle = (Style)Application.Current.Resources["PodiumToggleButtonStyle"];
             }
             else if (MainWindow.m_device.isClubSportWheelBase)
             {
-                s = (Style)Application.Current.Resources["ClubSportSliderStyle"];
-                rs = (Style)Application.Current.Resources["ClubSportRadioButtonStyle"];
-                b = (Style)Application.Current.Resources["ClubSportButtonStyle"];
-                t = (Style)Application.Current.Resources["ClubSportToggleButtonStyle"];
+                sldStyle = (Style)Application.Current.Resources["ClubSportSliderStyle"];
+                rdbStyle = (Style)Application.Current.Resources["ClubSportRadioButtonStyle"];
+                btnStyle = (Style)Application.Current.Resources["ClubSportButtonStyle"];
+                tgbStyle = (Style)Application.Current.Resources["ClubSportToggleButtonStyle"];
             }
             else if (MainWindow.m_device.isCSLWheelBase)
             {
-                s = (Style)Application.Current.Resources["CSLSliderStyle"];
-                rs = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
-                b = (Style)Application.Current.Resources["CSLButtonStyle"];
-                t = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
+                sldStyle = (Style)Application.Current.Resources["CSLSliderStyle"];
+                rdbStyle = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
+                btnStyle = (Style)Application.Current.Resources["CSLButtonStyle"];
+                tgbStyle = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
             }
 
             //steering wheel
             if (MainWindow.m_device.isPodiumSteeringWheel)
             {
-                r = (Style)Application.Current.Resources["PodiumRadioButtonStyle"];
-                y = (Style)Application.Current.Resources["PodiumToggleButtonStyle"];
-                s2 = (Style)Application.Current.Resources["PodiumSliderStyle"];
+                rdbRimStyle = (Style)Application.Current.Resources["PodiumRadioButtonStyle"];
+                tgbRimStyle = (Style)Application.Current.Resources["PodiumToggleButtonStyle"];
+                sldRimStyle = (Style)Application.Current.Resources["PodiumSliderStyle"];
             }
             else if (MainWindow.m_device.isClubSportSteeringWheel)
             {
-                r = (Style)Application.Current.Resources["ClubSportRadioButtonStyle"];
-                y = (Style)Application.Current.Resources["ClubSportToggleButtonStyle"];
-                s2 = (Style)Application.Current.Resources["ClubSportSliderStyle"];
+                rdbRimStyle = (Style)Application.Current.Resources["ClubSportRadioButtonStyle"];
+                tgbRimStyle = (Style)Application.Current.Resources["ClubSportToggleButtonStyle"];
+                sldRimStyle = (Style)Application.Current.Resources["ClubSportSliderStyle"];
             }
             else if (MainWindow.m_device.isCSLSteeringWheel)
             {
-                r = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
-                y = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
-                s2 = (Style)Application.Current.Resources["CSLSliderStyle"];
+                rdbRimStyle = (Style)Application.Current.Resources["CSLRadioButtonStyle"];
+                tgbRimStyle = (Style)Application.Current.Resources["CSLToggleButtonStyle"];
+                sldRimStyle = (Style)Application.Current.Resources["CSLSliderStyle"];
             }
 
             //pedals
@@ -188,73 +188,73 @@ namespace FendaTor
             {
                 // Pedals are checked in a different order from the wheel base and steering wheel:
                 // Podium, CSL, ClubSport.
-                s3 = (Style)Application.Current.Resources["PodiumSliderStyle"];
+                sldPedalsStyle = (Style)Application.Current.Resources["PodiumSliderStyle"];
             }
             else if (MainWindow.m_device.isCSLPedals)
             {
-                s3 = (Style)Application.Current.Resources["CSLSliderStyle"];
+                sldPedalsStyle = (Style)Application.Current.Resources["CSLSliderStyle"];
             }
             else if (MainWindow.m_device.isClubSportPedals)
             {
-                s3 = (Style)Application.Current.Resources["ClubSportSliderStyle"];
+                sldPedalsStyle = (Style)Application.Current.Resources["ClubSportSliderStyle"];
             }
 
 
             //wheel base settings style
-            tgbSettingsModeToggle.Style = t;
-            rbtSetSA.Style = rs;
-            rbtSetSC.Style = rs;
-            rbtSetAA.Style = rs;
-            rbtSetA1.Style = rs;
-            rbtSetA2.Style = rs;
-            rbtSetA3.Style = rs;
-            rbtSetA4.Style = rs;
-            rbtSetA5.Style = rs;
-            btnTmResetAdvancedMode.Style = b;
-            rbtSet1.Style = rs;
-            rbtSet2.Style = rs;
-            rbtSet3.Style = rs;
-            rbtSet4.Style = rs;
-            rbtSet5.Style = rs;
-            btnTmReset.Style = b;
-            sldDPR.Style = s;
-            sldFEI.Style = s;
-            sldFFB.Style = s;
-            sldFOR.Style = s;
-            sldINT.Style = s;
-            sldNDP.Style = s;
-            sldNFR.Style = s;
-            sldNIN.Style = s;
-            sldSEN.Style = s;
-            sldDRI.Style = s;
-            sldSPR.Style = s;
-            tgbSettingsFFBLinearityEnable.Style = t;
-            tgbSettingsFFBLinearityASEnable.Style = t;
+            tgbSettingsModeToggle.Style = tgbStyle;
+            rbtSetSA.Style = rdbStyle;
+            rbtSetSC.Style = rdbStyle;
+            rbtSetAA.Style = rdbStyle;
+            rbtSetA1.Style = rdbStyle;
+            rbtSetA2.Style = rdbStyle;
+            rbtSetA3.Style = rdbStyle;
+            rbtSetA4.Style = rdbStyle;
+            rbtSetA5.Style = rdbStyle;
+            btnTmResetAdvancedMode.Style = btnStyle;
+            rbtSet1.Style = rdbStyle;
+            rbtSet2.Style = rdbStyle;
+            rbtSet3.Style = rdbStyle;
+            rbtSet4.Style = rdbStyle;
+            rbtSet5.Style = rdbStyle;
+            btnTmReset.Style = btnStyle;
+            sldDPR.Style = sldStyle;
+            sldFEI.Style = sldStyle;
+            sldFFB.Style = sldStyle;
+            sldFOR.Style = sldStyle;
+            sldINT.Style = sldStyle;
+            sldNDP.Style = sldStyle;
+            sldNFR.Style = sldStyle;
+            sldNIN.Style = sldStyle;
+            sldSEN.Style = sldStyle;
+            sldDRI.Style = sldStyle;
+            sldSPR.Style = sldStyle;
+            tgbSettingsFFBLinearityEnable.Style = tgbStyle;
+            tgbSettingsFFBLinearityASEnable.Style = tgbStyle;
             //steering wheel style
-            tgbSettingsSHOAS.Style = y;
-            rbtApmAnA.Style = r;
-            rbtApmBt.Style = r;
-            rbtApmCbP.Style = r;
-            rbtApmCH.Style = r;
-            rbtMpsAuto.Style = r;
-            rbtMpsConst.Style = r;
-            rbtMpsEnc.Style = r;
-            rbtMpsPulse.Style = r;
-            rbtMpsAutoAS.Style = r;
-            rbtMpsEncAS.Style = r;
-            rbtMpsConstAS.Style = r;
-            rbtMpsPulseAS.Style = r;
-            rbtMpsAutoASMissingEnc.Style = r;
-            rbtMpsConstASMissingEnc.Style = r;
-            rbtMpsPulseASMissingEnc.Style = r;
-            sldCBP.Style = s2;
+            tgbSettingsSHOAS.Style = tgbRimStyle;
+            rbtApmAnA.Style = rdbRimStyle;
+            rbtApmBt.Style = rdbRimStyle;
+            rbtApmCbP.Style = rdbRimStyle;
+            rbtApmCH.Style = rdbRimStyle;
+            rbtMpsAuto.Style = rdbRimStyle;
+            rbtMpsConst.Style = rdbRimStyle;
+            rbtMpsEnc.Style = rdbRimStyle;
+            rbtMpsPulse.Style = rdbRimStyle;
+            rbtMpsAutoAS.Style = rdbRimStyle;
+            rbtMpsEncAS.Style = rdbRimStyle;
+            rbtMpsConstAS.Style = rdbRimStyle;
+            rbtMpsPulseAS.Style = rdbRimStyle;
+            rbtMpsAutoASMissingEnc.Style = rdbRimStyle;
+            rbtMpsConstASMissingEnc.Style = rdbRimStyle;
+            rbtMpsPulseASMissingEnc.Style = rdbRimStyle;
+            sldCBP.Style = sldRimStyle;
             //pedal styles
-            sldBRF.Style = s3;
-            sldBRG.Style = s3;
+            sldBRF.Style = sldPedalsStyle;
+            sldBRG.Style = sldPedalsStyle;
             // sldBLI always gets the ClubSport slider style, whatever hardware is connected.
             sldBLI.Style = (Style)Application.Current.Resources["ClubSportSliderStyle"];
             //other settings style
-            sldSHO.Style = s;
+            sldSHO.Style = sldStyle;
 
             //refresh hints
             ResourceDictionary rd = new ResourceDictionary();

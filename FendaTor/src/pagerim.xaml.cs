@@ -2301,12 +2301,12 @@ namespace FendaTor
                     // lstSwVariant.
                     int lastSelectedIndex = MainWindow.m_device.LoadRimVariant();
                     lstSwVariant.SelectedIndex = lastSelectedIndex;
-                    SteeringWheelVariant a = lstSwVariant.SelectedItem as SteeringWheelVariant;
+                    SteeringWheelVariant swVariant = lstSwVariant.SelectedItem as SteeringWheelVariant;
                     // The rim picture is set in three places together.
                     // lstSwVariant_MouseLeftButtonUp sets the same three.
-                    MainWindow.m_device.PicWheelRim = a.PicWheelRimVariant;
-                    MainWindow.m_device.PicWheelRimRot = a.PicWheelRimVariant;
-                    MainWindow.m_sidepanel.PicWheelRim = a.PicWheelRimVariant;
+                    MainWindow.m_device.PicWheelRim = swVariant.PicWheelRimVariant;
+                    MainWindow.m_device.PicWheelRimRot = swVariant.PicWheelRimVariant;
+                    MainWindow.m_sidepanel.PicWheelRim = swVariant.PicWheelRimVariant;
                 }
             }), System.Windows.Threading.DispatcherPriority.Background, null);
         }
@@ -2316,15 +2316,15 @@ namespace FendaTor
             ResourceDictionary dict = new ResourceDictionary();
             dict.Source = new Uri("/FendaTor;component/Themes/Images.xaml", UriKind.RelativeOrAbsolute);
 
-            SteeringWheelVariant a = lstSwVariant.SelectedItem as SteeringWheelVariant;
-            if (a == null)
+            SteeringWheelVariant swVariant = lstSwVariant.SelectedItem as SteeringWheelVariant;
+            if (swVariant == null)
             {
                 return;
             }
 
-            MainWindow.m_device.PicWheelRim = a.PicWheelRimVariant;
-            MainWindow.m_device.PicWheelRimRot = a.PicWheelRimVariant;
-            MainWindow.m_sidepanel.PicWheelRim = a.PicWheelRimVariant;
+            MainWindow.m_device.PicWheelRim = swVariant.PicWheelRimVariant;
+            MainWindow.m_device.PicWheelRimRot = swVariant.PicWheelRimVariant;
+            MainWindow.m_sidepanel.PicWheelRim = swVariant.PicWheelRimVariant;
             // The logo is recomputed after the save. ApplyLogoStyle picks the P1 and UH logos from
             // Properties.Settings variant values.
             MainWindow.m_device.SaveRimVariant(lstSwVariant.SelectedIndex);
