@@ -40,8 +40,8 @@ namespace FendaTor
                 return;
             }
 
-            // Only a real device wakes the worker parked on the connected event; setting null
-            // sends no wake-up.
+            // Only a real device wakes the worker, from either of its waits; setting null sends
+            // no wake-up.
             if (IsRunning() && device != null)
             {
                 // wake up event thread to start new job

@@ -33,7 +33,7 @@ namespace FendaTor
 			MainWindow.m_sidepanel.EnableControlsNoDevice();
 			pnlNoDeviceFound.Visibility = Visibility.Collapsed;
 
-			// Shows the default layout one second after loading, unless WarningNoWbSet ran first;
+			// Shows the default layout one second after loading, unless WarningNoWbSet runs first;
 			// that method's flag is cleared again on unload.
 			if (!m_IsWarningNoWb)
 				Util.DelayAction(1000, () => { if (!m_IsWarningNoWb) NoDeviceWarningSet(""); });
