@@ -1601,13 +1601,13 @@ namespace FendaTor
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
                     IdRimVariant = 0,
-                    PicWheelRimVariant = res["imgRim_CSLRMCL"].ToString(),
+                    PicWheelRimVariant = res["imgRim_CSLRMCL_ALT"].ToString(),
                     NameWheelRimVariant = "Product picture with racing style button caps"
                 });
                 ListSteeringWheelVariant.Add(new SteeringWheelVariant
                 {
                     IdRimVariant = 1,
-                    PicWheelRimVariant = res["imgRim_CSLRMCL_ALT"].ToString(),
+                    PicWheelRimVariant = res["imgRim_CSLRMCL"].ToString(),
                     NameWheelRimVariant = "Product picture with original style button caps"
                 });
             }

@@ -801,9 +801,8 @@ namespace FendaTor
 				}
 
                 // This runs again so the properties reflect interfaces and EUFE versions fetched
-                // just above. Rim firmware strings come from m_deviceTemp, but many other fields
-                // come from the snapshot, which may now hold versions the update wrote.
-                PrivatePropertySet(m_deviceTemp);
+                // just above, which the update wrote into the snapshot.
+                PrivatePropertySet(m_DeviceWheelBaseInfo);
 
 				if (HasApmChange || HasButtonModuleChange)
 				{

@@ -259,7 +259,7 @@ namespace FendaTor
             // If shifter input (in first or second connectivity mode) is set, then request shifter display
             // If shifter input is not set, then don't show the shifter, but save WbShifterVisibility in member variable instead
 
-            if (MainWindow.m_device.IsShifterInputSet())
+            if (MainWindow.m_device != null && MainWindow.m_device.IsShifterInputSet())
             {
                 // Notify MainWindow about new shifter state
                 m_MainWindow.MainContentShifterSet();
@@ -286,9 +286,7 @@ namespace FendaTor
                 Properties.Settings.Default.Save();
             }
 
-            // Both branches end here so the main content is redrawn. The shifter-input check above
-            // dereferences MainWindow.m_device, so this command assumes a wheel base device object
-            // exists.
+            // Both branches end here so the main content is redrawn.
             m_MainWindow.UpdateGuiMainContent();
         }
 

@@ -604,11 +604,10 @@ namespace FendaTor
                 m_IsDRIEnabled = false;
             }
 
-            // DRI is hidden on exactly these four base types and shown on every other one.
-            // DD10_PS4 is not in this list, so DRI stays visible for it, unlike NIN and INT below,
-            // which treat DD10_PS4 with the other direct drive bases.
+            // DRI is hidden on the direct drive base types and shown on every other one.
             if (WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DDCSL == WheelType ||
                 WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10 == WheelType ||
+                WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD10_PS4 == WheelType ||
                 WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.DD20 == WheelType ||
                 WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_TYPE.GTDDPRO == WheelType)
             {

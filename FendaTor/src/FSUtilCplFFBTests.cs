@@ -366,7 +366,7 @@ namespace FendaTor
                     JalnerioSdkLibAdapter.FSFfSetSampleBufferSize(pCmdWheelFullForce, 10);
 
                     // power play effect
-                    for (int i = 0; (i + bufferSize) < (sampleListCount) && !m_fStopPlayFullForce; i += bufferSize)
+                    for (int i = 0; (i + bufferSize) <= (sampleListCount) && !m_fStopPlayFullForce; i += bufferSize)
                     {
                         // Get up to bufferSize samples and pass them to SamplePlayStart();
                         ArraySegment<float> segment = new ArraySegment<float>(sampleListFloatArray, i, bufferSize);

@@ -123,8 +123,8 @@ namespace FendaTor
                     // the update hint is cleared and no event is raised.
                     if (CompareVersionText(webversion, localversion) <= 0)
                     {
-                        MainWindow.m_sidepanel.ShowFWUpdateHintCheck();
                         MainWindow.m_sidepanel.ShowDriverUpdateHint = false;
+                        MainWindow.m_sidepanel.ShowFWUpdateHintCheck();
                         IsOnlineUpdateChecked = true;
                         return;
                     }
@@ -140,8 +140,8 @@ namespace FendaTor
                     return;
                 }
 
-                MainWindow.m_sidepanel.ShowFWUpdateHintCheck();
                 MainWindow.m_sidepanel.ShowDriverUpdateHint = true;
+                MainWindow.m_sidepanel.ShowFWUpdateHintCheck();
                 IsOnlineUpdateChecked = true;
                 // Raised last and on the worker thread, so handlers see the hint and
                 // IsOnlineUpdateChecked already set.

@@ -139,9 +139,7 @@ namespace FendaTor
                     pLogStreamWriter.Write("Operation Hours Counter" + Environment.NewLine);
                     pLogStreamWriter.Write("Driver Package V" + Util.DriverVersionGet().ToString() + Environment.NewLine);
                     pLogStreamWriter.Write("Call Date: " + DateTime.Now.ToString() + Environment.NewLine);
-                    // hh is the 12-hour field with no AM/PM marker, so 14:05:09.123 is written as
-                    // 02:05:09.123.
-                    pLogStreamWriter.Write("Call Time: " + DateTime.Now.ToString("hh:mm:ss.fff") + Environment.NewLine);
+                    pLogStreamWriter.Write("Call Time: " + DateTime.Now.ToString("HH:mm:ss.fff") + Environment.NewLine);
                     pLogStreamWriter.Write("----------------------------------------------------" + Environment.NewLine);
                     pLogStreamWriter.Write("[START LOG]" + Environment.NewLine);
                     string Report = string.Empty;

@@ -427,7 +427,7 @@ namespace FendaTor
         {
             bool busy = MainWindow.m_device.Sdk.IsWbPedalsBusy;
 
-            if (false == MainWindow.m_device.Sdk.IsWbPedalsManualModeEnabled)
+            if (MainWindow.m_device.Sdk.IsWbPedalsManualModeEnabled)
             {
                 grdStatusPedalsBusy.Visibility = (busy ? Visibility.Visible : Visibility.Collapsed);
                 grbPedalSettings.IsEnabled = (busy ? this.IsEnabled = false : this.IsEnabled = true);
@@ -436,7 +436,7 @@ namespace FendaTor
             else
             {
                 // Hidden, unlike Collapsed, keeps the banner's space in its Auto-height row. In
-                // manual mode the banner is hidden and the settings and test groups stay usable
+                // automatic mode the banner is hidden and the settings and test groups stay usable
                 // even while busy.
                 grdStatusPedalsBusy.Visibility = Visibility.Hidden;
                 grbPedalSettings.IsEnabled = true;

@@ -257,8 +257,9 @@ namespace FendaTor
         {
             if (MainWindow.m_deviceUsbPedals.Sdk.IsUsbPedalsLegacy)
             {
-                // Legacy axes span 0..1024, with a tick every tenth (102.4). Only these two modes
-                // are set here. UpdateGuiUsbPedals sets its own maximums on every change.
+                // Legacy axes span 0..1024, with a tick every tenth (102.4), and the handbrake is
+                // 8-bit. Only these two modes are set here. UpdateGuiUsbPedals sets its own
+                // maximums on every change.
                 double max = 0x0400;  // 1024 max.
                 double dif = 102.4f;  // Decimal(102.4)
 
@@ -268,6 +269,8 @@ namespace FendaTor
                 sldBrake.TickFrequency = dif;
                 sldClutch.Maximum = max;
                 sldClutch.TickFrequency = dif;
+                sldHandbrake.Maximum = 0x00ff;
+                sldHandbrake.TickFrequency = 25.5;
             }
             else if (MainWindow.m_deviceUsbPedals.Sdk.IsUsbPedalsViaAdapter)
             {
@@ -360,8 +363,8 @@ namespace FendaTor
             if (sldHandbrake.Value != v_HandbrakeValuePercent)
             {
                 sldHandbrake.Value = v_HandbrakeValuePercent;
-                // The percentage divides by 255 no matter what the slider maximum is. For example,
-                // 127 / 255 * 100 = 49.8, which shows 49%.
+                // The percentage is on the 8-bit scale. For example, 127 / 255 * 100 = 49.8, which
+                // shows 49%.
                 int v_HandbrakeValuePercentDisp = (int)(((double)v_HandbrakeValuePercent / 255d) * 100d);
                 txtHandbrake.Text = v_HandbrakeValuePercentDisp.ToString() + "%";
             }

@@ -200,12 +200,13 @@ namespace FendaTor
             cboMouseRightClick.Style = comboBoxStyle;
             cboMouseWheel.Style = comboBoxStyle;
 
-            // While bTogglesInitialized is false, the wheel tab is forced checked and disabled,
-            // making the wheel panel the start view.
+            // The first time, the wheel tab is forced checked and disabled, making the wheel
+            // panel the start view.
             if (!bTogglesInitialized)
             {
                 tgbWheelSettings.IsChecked = true;
                 tgbWheelSettings.IsEnabled = false;
+                bTogglesInitialized = true;
             }
             else
             {
@@ -1046,8 +1047,7 @@ namespace FendaTor
                 return;
             }
             // Rx becomes a screen position centred at 127. 0 → 127; 1–127 → 128 − Rx (27 → 101);
-            // above 128 → 382 − Rx (228 → 154). Exactly 128 matches no branch and keeps the
-            // previous xPos.
+            // 128 and above → 382 − Rx (228 → 154).
             if (MainWindow.m_device.DeviceStateDataPrev.lAxisRx != MainWindow.m_device.DeviceStateData.lAxisRx)
             {
                 if (MainWindow.m_device.DeviceStateData.lAxisRx == 0)
@@ -1058,13 +1058,13 @@ namespace FendaTor
                 {
                     xPos = (255 - (MainWindow.m_device.DeviceStateData.lAxisRx + 127));
                 }
-                else if (MainWindow.m_device.DeviceStateData.lAxisRx > 128)
+                else if (MainWindow.m_device.DeviceStateData.lAxisRx >= 128)
                 {
                     xPos = (255 - (MainWindow.m_device.DeviceStateData.lAxisRx - 127));
                 }
                 MainWindow.m_device.DeviceStateDataPrev.lAxisRx = MainWindow.m_device.DeviceStateData.lAxisRx;
             }
-            // Ry uses the same mapping for yPos, including keeping the old value at exactly 128.
+            // Ry uses the same mapping for yPos.
             if (MainWindow.m_device.DeviceStateDataPrev.lAxisRy != MainWindow.m_device.DeviceStateData.lAxisRy)
             {
                 if (MainWindow.m_device.DeviceStateData.lAxisRy == 0)
@@ -1075,7 +1075,7 @@ namespace FendaTor
                 {
                     yPos = (255 - (MainWindow.m_device.DeviceStateData.lAxisRy + 127));
                 }
-                else if (MainWindow.m_device.DeviceStateData.lAxisRy > 128)
+                else if (MainWindow.m_device.DeviceStateData.lAxisRy >= 128)
                 {
                     yPos = (255 - (MainWindow.m_device.DeviceStateData.lAxisRy - 127));
                 }

@@ -69,6 +69,18 @@ namespace Tests.FendaTor
             FSUtilCplFFBTests.StopPlayFullForce();
             Assert.True(Wait(() => !FSUtilCplFFBTests.IsFullForcePlaying()));
             Assert.Equal(0, JalnerioSdkLibAdapter.FSFfGetBufferedSampleCount(pCmdWheelFullForce));
+
+            // A clip of exactly one 100 ms chunk (800 samples at 8 kHz) is played too.
+            string oneChunk = Path.Combine(Path.GetDirectoryName(typeof(FSUtilCplFFBTests).Assembly.Location), "Effects", "OneChunk.wav");
+            string clip = WavWrite(1, new short[800]);
+            File.Copy(clip, oneChunk, true);
+            File.Delete(clip);
+            Assert.True(FSUtilCplFFBTests.StartRecordedFullForce(pCmdWheel, pCmdWheelFullForce, "OneChunk.wav"));
+            bool queued = Wait(() => JalnerioSdkLibAdapter.FSFfGetBufferedSampleCount(pCmdWheelFullForce) > 0);
+            FSUtilCplFFBTests.StopPlayFullForce();
+            File.Delete(oneChunk);
+            Assert.True(queued);
+            Assert.True(Wait(() => !FSUtilCplFFBTests.IsFullForcePlaying()));
         }
 
         [Fact]

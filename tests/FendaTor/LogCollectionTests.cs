@@ -57,6 +57,7 @@ namespace Tests.FendaTor
             Directory.CreateDirectory(logDir);
 
             UtilLogger.Initialize();
+            int hourBefore = DateTime.Now.Hour;
             try
             {
                 UtilLogger.OperationHoursCounterLog(null);
@@ -68,6 +69,9 @@ namespace Tests.FendaTor
             }
 
             Assert.Contains("FCpl: after the failed write", File.ReadAllText(Path.Combine(logDir, "FwControlPanelV2.log")));
+            // The call time is on the 24-hour clock.
+            string callTime = File.ReadAllLines(Path.Combine(logDir, "FwOperationHoursCounter.log")).First(l => l.StartsWith("Call Time: "));
+            Assert.Contains(int.Parse(callTime.Substring(11, 2)), new[] { hourBefore, DateTime.Now.Hour });
             Directory.Delete(publicDir, true);
         }
     }
