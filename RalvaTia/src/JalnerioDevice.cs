@@ -991,7 +991,7 @@ namespace RalvaTia
                 // A connected video rim also has its rim firmware checked against the PSWBENT
                 // rules with the Eufe flag set, whatever the base type. Its video firmware is then
                 // checked against LatestFirmwareVersionWheelRimVideo.
-                if (!UtilFirmwareVersion.IsFirmwareVersionWheelRimUpdated(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_BASETYPE.UNINITIALIZED, WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBENT, FirmwareVersionWheelSteeringWheel, true))
+                if (!UtilFirmwareVersion.IsFirmwareVersionWheelRimUpdated(WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_BASETYPE.UNINITIALIZED, WelmeniaJalnerioSdkDll.JalnerioSdkLibAdapter.FS_WHEEL_SWTYPE.PSWBENT, FirmwareVersionWheelSteeringWheelUsb, true))
                     bRet = false;
                 if (!IsFirmwareVersionWheelRimVideoUpdated)
                     bRet = false;
@@ -1693,12 +1693,9 @@ namespace RalvaTia
             return UtilDevice.PicPedalsGet( m_IsDevicePedalsViaUsbFound, m_DeviceWheelBaseInfo.u.Wheel.WheelBasePedalsType, (uint)m_DevicePedalsInfo.u.Pedals.UsbPedalsType);
         }
         
-        /// <summary>
-        /// Always passes 0, so the same picture is returned whichever adapters are connected.
-        /// </summary>
-        public String PicUsbAdapterGet()
+        public String PicUsbAdapterGet(int index)
         {
-            return UtilDevice.PicUsbAdapterGet(0);
+            return UtilDevice.PicUsbAdapterGet(UsbAdapterProductIdGet(index));
         }
 
         public String PicWQRGet()

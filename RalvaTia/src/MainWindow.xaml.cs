@@ -271,9 +271,9 @@ namespace RalvaTia
             imgWheelRimVideo.Source = new BitmapImage(new Uri(m_Device.PicWheelRimVideoGet(), UriKind.Relative));
             imgWheelRimModule.Source = new BitmapImage(new Uri(m_Device.PicWheelRimModuleGet(), UriKind.Relative));
             imgPedals.Source = new BitmapImage(new Uri(m_Device.PicPedalsGet(), UriKind.Relative));
-            imgUsbAdapter.Source = new BitmapImage(new Uri(m_Device.PicUsbAdapterGet(), UriKind.Relative));
-            imgUsbAdapter2.Source = new BitmapImage(new Uri(m_Device.PicUsbAdapterGet(), UriKind.Relative));
-            imgUsbAdapter3.Source = new BitmapImage(new Uri(m_Device.PicUsbAdapterGet(), UriKind.Relative));
+            imgUsbAdapter.Source = new BitmapImage(new Uri(m_Device.PicUsbAdapterGet(0), UriKind.Relative));
+            imgUsbAdapter2.Source = new BitmapImage(new Uri(m_Device.PicUsbAdapterGet(1), UriKind.Relative));
+            imgUsbAdapter3.Source = new BitmapImage(new Uri(m_Device.PicUsbAdapterGet(2), UriKind.Relative));
 
             pnlWheelBase.Visibility = IsDeviceWheelBaseConnected ? Visibility.Visible : Visibility.Collapsed;
             pnlWheelBaseMotor.Visibility = m_Device.IsWheelBaseMotorFirmwareUpdateCapable ? Visibility.Visible : Visibility.Collapsed;
@@ -966,7 +966,10 @@ namespace RalvaTia
                         {
                             m_IsCurrentlyUpdatingToSemanticVersion = true;
                             // QRv25 need to update first, before semantic V2 semantic FW 1.2.0 (PROD beta, production)
-                            PrivateStepWheelBaseWQRUpdate();
+                            if (false == PrivateStepWheelBaseWQRUpdate())
+                            {
+                                return;
+                            }
 
                             // Update to Semantic V2 semantic
                             PrivateFirmwareUpdateNextStep();
@@ -1720,7 +1723,13 @@ namespace RalvaTia
                         }
                     }
 
-                    PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.WQR);
+                    if (false == PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.WQR))
+                    {
+                        UtilLogger.Log("PrivateStepWheelBaseWQRUpdate PrivateWheelBaseMotorOrRimUpdate failed!");
+                        PrivateStepFinish();
+                        WaitScreenDisplay(false);
+                        return false;
+                    }
 
                     WheelBaseConnectionCheck();
                     WaitScreenDisplay(false);
@@ -1832,10 +1841,11 @@ namespace RalvaTia
                     if (false == m_Device.IsFirmwareVersionUsbAdapterUpdated(0) || false == m_Device.IsFirmwareVersionUsbAdapterUpdated(1) || false == m_Device.IsFirmwareVersionUsbAdapterUpdated(2))
                     {
                         UtilLogger.Log("PrivateStepWheelRimUpdate updating USB adapter first...");
-                        if (PrivateStepUsbAdapterUpdate(false))
+                        if (false == PrivateStepUsbAdapterUpdate(false))
                         {
-                            continue;
+                            return false;
                         }
+                        continue;
                     }
 
                     if (false == m_Device.IsWheelRimConnected || false == m_Device.IsWheelRimFirmwareUpdateCapable || true == m_Device.IsFirmwareVersionWheelRimUpdated)
@@ -2549,6 +2559,7 @@ namespace RalvaTia
 
             if (!PrivateWheelBaseFirmwareUpdate(0))
             {
+                chkManualUpdateMode.IsEnabled = true;
                 WaitScreenDisplay(false);
                 return;
             }
@@ -2619,7 +2630,12 @@ namespace RalvaTia
             m_ModeManualUpdate = FirmwareManager.FIRMWARE_UPDATE_STEP.WHEEL_BASE_MOTOR_UPDATE;
             UtilLogger.Log("--------------------------------->> JalnerioDevice.CDC_MODE.MOTOR");
 
-            PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.MOTOR);
+            if (false == PrivateWheelBaseMotorOrRimUpdate(JalnerioDevice.CDC_MODE.MOTOR))
+            {
+                UtilLogger.Log("btnManualMotorUpdateFirmware_Click PrivateWheelBaseMotorOrRimUpdate failed!");
+                WaitScreenDisplay(false);
+                return;
+            }
             m_bWheelBaseMotorGetsUpdated = true;
             m_step = FirmwareManager.FIRMWARE_UPDATE_STEP.WHEEL_BASE_MOTOR_CALIBRATION;
             PrivateFirmwareUpdateNextStep();
@@ -3061,7 +3077,7 @@ namespace RalvaTia
 
             // Page refresh
             m_step = FirmwareManager.FIRMWARE_UPDATE_STEP.CONSOLE_COMPATIBILITY_CHECK;
-            m_bWheelBaseGetsUpdated = false;
+            m_bWheelBaseGetsUpdated = true;
             WaitScreenDisplay(false);
             PrivateFirmwareUpdateNextStep();
         }

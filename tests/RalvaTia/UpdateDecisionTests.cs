@@ -128,6 +128,18 @@ namespace Tests.RalvaTia
         }
 
         /// <summary>
+        /// Each USB adapter row shows the picture of its own adapter's mode.
+        /// </summary>
+        [Fact]
+        public void UsbAdapterRowShowsItsOwnAdapterPicture()
+        {
+            JalnerioDevice device = Enumerate("Type=WHEEL,WheelType=DDCSL,BaseType=CSLDD;Type=SHIFTER;Type=HANDBRAKE,ProductId=6803");
+
+            Assert.Equal("Image/DEVICE_OTHERS/OTHERS_USB_ADAPTER_SHIFTER.jpg", device.PicUsbAdapterGet(0));
+            Assert.Equal("Image/DEVICE_OTHERS/OTHERS_USB_ADAPTER_HANDBRAKE.jpg", device.PicUsbAdapterGet(1));
+        }
+
+        /// <summary>
         /// An EUFE base (CSDD and up) leaves its motor out of the update; an EUFE rim (hardware
         /// flag 8) is compared with the four-part entry even with a major-only version.
         /// </summary>
