@@ -127,6 +127,9 @@ namespace BravoTor
             if (!b) return false; ;
 
             //get the state of the controlers buttons
+            // usageLength is reset before each parse, because HidP_GetUsages overwrites it with
+            // the count found in the report.
+            usageLength = ButtonCaps.Range.UsageMax - ButtonCaps.Range.UsageMin + 1;
 
             result = Win32.HidP_GetUsages(0, ButtonCaps.UsagePage, (ushort)0, usageValues, ref usageLength,
                 pPreparsedData, report, report.Length);
@@ -252,7 +255,7 @@ namespace BravoTor
 
             try
             {
-                bool b = Win32.HidD_GetInputReport(hidHandle, inputReportBuffer, inputReportBuffer.Length + 1);
+                bool b = Win32.HidD_GetInputReport(hidHandle, inputReportBuffer, inputReportBuffer.Length);
                 return b;
             }
             catch (Exception ex)

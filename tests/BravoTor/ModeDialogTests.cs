@@ -166,6 +166,50 @@ namespace Tests.BravoTor
             }
         }
 
+        /// <summary>
+        /// Reads col01 reports from the wheel's own stream until one carries these buttons, and
+        /// decodes it as GetInputReportData does.
+        /// </summary>
+        static bool[] PressedButtons(FWheel wheel, uint buttons)
+        {
+            Device.InputSet(AdapterPid, new int[7], 8, buttons);
+            object caps = Field(wheel, "Capabilities");
+            byte[] report = new byte[(ushort)caps.GetType().GetField("InputReportByteLength").GetValue(caps)];
+            do
+            {
+                Assert.Equal(report.Length, wheel.FileStreamDeviceData.Read(report, 0, report.Length));
+            }
+            while ((report[16] | report[17] << 8) != buttons);
+
+            Type stateType = typeof(FWheel).Assembly.GetType("BravoTor.Win32+DEVICE_STATE");
+            object[] args = { wheel.DeviceHandle, report, Activator.CreateInstance(stateType, 128) };
+            Assert.True((bool)typeof(FWHid).GetMethod("GetDeviceState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(wheel, args));
+            return (bool[])stateType.GetField("buttonState").GetValue(args[2]);
+        }
+
+        [Fact]
+        public void ButtonsPressedAfterAReportWithFewerAreAllDecoded()
+        {
+            RunningDialog dialog = null;
+            Device.Plug(AdapterPid, 1);
+            try
+            {
+                dialog = Start();
+                FWheel adapter = Assert.Single(dialog.WheelMap.WheelList);
+
+                Assert.DoesNotContain(true, PressedButtons(adapter, 0));
+                bool[] pressed = PressedButtons(adapter, 0x5);
+
+                Assert.True(pressed[0] && pressed[2], "buttons 1 and 3 were not both decoded");
+            }
+            finally
+            {
+                Close(dialog);
+                Device.Unplug(AdapterPid);
+                DeleteValues();
+            }
+        }
+
         [Fact]
         public void AdapterPluggedInAfterLoadIsListed()
         {
